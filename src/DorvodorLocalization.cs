@@ -1,0 +1,188 @@
+using System;
+using System.Collections.Generic;
+using I2.Loc;
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "DorvodorLocalization", menuName = "Dorvodor/DorvodorLocalization", order = 1)]
+public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalization>
+{
+	private const string menuPath = "Dorvodor/Localization/";
+
+	public List<LocalizedMaterial> localizedMaterials = new List<LocalizedMaterial>();
+
+	[HideInInspector] public string[] ignoreTapeScenePaths;
+
+	[HideInInspector] public string[] ignoreSubtitlesPaths;
+
+    [HideInInspector]
+	public string tapeScenesFolder = "Assets/Data/TapeScenes";
+
+    [HideInInspector]
+    public string subtitlesFolder = "Assets/Subtitles";
+
+    public static string CurrentLanguage => LocalizationManager.CurrentLanguage;
+
+    public static List<string> AllLanguages => LocalizationManager.GetAllLanguages();
+
+    public static void AddLocalizationTerm(string term, string category, string text, bool dummy = false)
+    {
+        string word = term + " : " + category + " : " + text;
+        if (dummy)
+        {
+            word += " (dummy)";
+            Debug.Log(word);
+        }
+        else
+        {
+            if (!Application.isPlaying)
+            {
+                Debug.Log("Can only add localization terms during runtime (while application is playing)\nSimply press Play and try again!");
+                return;
+            }
+            string text2 = category + "/" + term;
+            // Only source 0 is edited. New terms get the text as translation 0.
+            if (!LocalizationManager.Sources[0].ContainsTerm(text2))
+            {
+                Debug.Log("ADDING NEW LOCALIZATION TERM: \"" + term + "\" in Category: \"" + category + "\"\n" + word);
+                LocalizationManager.Sources[0].AddTerm(text2).SetTranslation(0, text);
+            }
+            else
+            {
+                // An existing term is rebuilt only when its trimmed text differs. The "already
+                // exists" warning is logged even when it is replaced.
+                text = text.Trim();
+                string text3 = ScriptableObjectSingleton<DorvodorLocalization>.Instance.GetTranslation(category, term).Trim();
+                if (!string.Equals(text3, text))
+                {
+                    word = word + "\nOld text: \"" + text3 + "\"\nNew text: \"" + text + "\"";
+                    Debug.Log("UPDATING EXISTING LOCALIZATION TERM: " + term + " in Category: " + category + "\n" + word);
+                    LocalizationManager.Sources[0].RemoveTerm(text2);
+                    LocalizationManager.Sources[0].AddTerm(text2).SetTranslation(0, text);
+                }
+                Debug.LogWarning("Localization term: " + term + " already exists! Skipping...");
+            }
+        }
+    }
+
+    public void SetDefaultLanguage()
+    {
+        List<string> allLanguagesCode = LocalizationManager.GetAllLanguagesCode();
+        // Only the two-letter prefix of the culture is matched. Chinese also needs the full name,
+        // such as zh-CN against zh-TW, since both share "zh". With no match, index 0 is used.
+        string value = System.Globalization.CultureInfo.CurrentCulture.Name.Substring(0,2);
+
+        int num = 0;
+        for (int i = 0; i < allLanguagesCode.Count; i++)
+        {
+            if (!(allLanguagesCode[i] == value))
+            {
+                continue;
+            }
+            if(value != "zh" || allLanguagesCode[i] == System.Globalization.CultureInfo.CurrentCulture.Name)
+            {
+                Debug.Log("Using " + allLanguagesCode[i] + " as default");
+                num = i;
+                break;
+            }
+        }
+        // The chosen index is also stored under the "Language" PlayerPrefs key.
+        ChangeLanguage(num);
+        PlayerPrefs.SetInt("Language", num);
+        PlayerPrefs.Save();
+    }
+
+    public void ChangeLanguage(int newLanguageIndex)
+    {
+        List<string> allLanguages = LocalizationManager.GetAllLanguages();
+        // Negative indexes are not rejected here.
+        if (newLanguageIndex >= allLanguages.Count)
+        {
+            Debug.LogError("New language index out of bounds!");
+            return;
+        }
+        LocalizationManager.CurrentLanguage = LocalizationManager.GetAllLanguages()[newLanguageIndex];
+        if (Event_OnLanguageChanged != null)
+        {
+            Event_OnLanguageChanged();
+        }
+    }
+
+    public string GetTranslation(string category, string key, bool throwErrorIfKeyNotFound = true)
+    {
+        string text = category + "/" + key;
+        string translation = LocalizationManager.GetTranslation(text, true, 0, true); ;
+        if (translation == null)
+        {
+            if (throwErrorIfKeyNotFound)
+            {
+                Debug.LogWarning("Error getting translation with key '" + text + "'!");
+            }
+            // A missing translation falls back to the bare key, not to "category/key".
+            translation = key;
+        }
+        return translation;
+    }
+
+    public bool IsUsingAsianLanguage()
+    {
+        if (!(CurrentLanguage == "Japanese") && !(CurrentLanguage == "Chinese") && !(CurrentLanguage == "Chinese (Traditional)"))
+        {
+            return CurrentLanguage == "Korean";
+        }
+        return true;
+    }
+
+    public int GetCurrentLanguageIndex()
+    {
+        return GetLanguageIndex(CurrentLanguage);
+    }
+
+    public int GetLanguageIndex(string language)
+    {
+        for (int i = 0; i < AllLanguages.Count; i++)
+        {
+            if (AllLanguages[i] == language)
+            {
+                return i;
+            }
+        }
+        // -1 means the language is not in the list.
+        return -1;
+    }
+
+
+    public Dictionary<int, LocalizedMaterial> GetLocalizedMaterials(MeshRenderer meshRenderer)
+    {
+        Dictionary<int, LocalizedMaterial> dictionary = new Dictionary<int, LocalizedMaterial>();
+        for (int i = 0; i < meshRenderer.sharedMaterials.Length; i++)
+        {
+            for(int j = 0; j < localizedMaterials.Count; j ++)
+			{
+				// A null slot is logged once per localized material entry and never mapped.
+				if(meshRenderer.sharedMaterials[i] == null)
+				{
+                    Debug.LogError("Material is null", meshRenderer.gameObject);
+                    continue;
+                }
+
+                LocalizedMaterial localizedMaterial = localizedMaterials[j];
+                // Unity adds "(Instance)" or "(Clone)" to runtime copies, so names are matched
+                // without these suffixes. A material named "Wood (Instance)" matches "Wood".
+                string name = meshRenderer.sharedMaterials[i].name.Replace("(Instance)", "").Replace("(Clone)", "").Trim();
+
+                if (meshRenderer.sharedMaterials[i] == localizedMaterial.TargetMaterial || name == localizedMaterial.TargetMaterial.name)
+                {
+                    // Keys are material slot indexes. Only the first matching entry is kept for
+                    // each slot.
+                    dictionary.Add(i, localizedMaterial);
+                    break;
+                }
+			}
+		}
+        return dictionary;
+    }
+
+    public delegate void OnLanguageChangedEventHandler();
+
+    public event OnLanguageChangedEventHandler Event_OnLanguageChanged;
+}

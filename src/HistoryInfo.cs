@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty ScriptableObject type with no fields.
+/// </summary>
+public class HistoryInfo : ScriptableObject
+{
+}

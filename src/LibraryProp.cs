@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class LibraryProp : MonoBehaviour
+{
+	public string propId;
+
+	public void Interact()
+	{
+		Singleton<SaveManager>.Instance.Data.InteractWithProp(propId);
+	}
+
+	/// <summary>
+	/// Editor context-menu action. Each id is logged with its object as context, so the log entry
+	/// points at that prop.
+	/// </summary>
+	[ContextMenu("Fetch Ids")]
+	public void FetchIds()
+	{
+		List<LibraryProp> list = new List<LibraryProp>(Object.FindObjectsOfType<LibraryProp>());
+		for (int i = 0; i < list.Count; i++)
+		{
+			Debug.Log((object)list[i].propId, list[i]);
+		}
+	}
+}

@@ -1,0 +1,25 @@
+using UnityEngine;
+
+public class ResetInputsButton : MonoBehaviour
+{
+    private UnityEngine.UI.Button button;
+    private ControlRemapScreen inputScreen;
+
+    private void Awake()
+    {
+        button = GetComponent<UnityEngine.UI.Button>();
+        button.onClick.AddListener(ResetInputMapping);
+        inputScreen = GetComponentInParent<ControlRemapScreen>();
+    }
+
+    /// <summary>
+    /// Restores default keyboard and mouse maps only; other controller types keep their bindings.
+    /// Button labels are redrawn to match.
+    /// </summary>
+    private void ResetInputMapping()
+    {
+        Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Keyboard);
+        Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Mouse);
+        inputScreen.UpdateButtonVisuals();
+    }
+}

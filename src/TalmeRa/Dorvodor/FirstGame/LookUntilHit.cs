@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace TalmeRa.Dorvodor.FirstGame {
+    public class LookUntilHit : MonoBehaviour {
+        [SerializeField] private Key keyBeStruck;
+        void OnTriggerEnter(Collider other) {
+            /// <summary>
+            /// Method handles the special collisional conditions that can happen (for now, specifically to satisfy album puzzle condition)
+            /// </summary>
+            /// 
+            ///
+            if (other.tag == "Clef") {
+                Music musicIssued = other.GetComponent<Clef>().givenForm();
+                // Only a clef of exactly this key hides the object; other keys and non-clef
+                // colliders are ignored.
+                if (musicIssued.clefKey == keyBeStruck)
+                    {
+                        gameObject.SetActive(false);
+                    }
+            }
+        }
+    }
+}
