@@ -29,7 +29,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
         InstanceAlreadyExists(true);
     }
 
-    public bool InstanceAlreadyExists(bool destroyThis)
+    public bool InstanceAlreadyExists(bool destroyThis = true)
     {
         // Returns true for any component that is not the current Instance, optionally destroying
         // its whole GameObject.

@@ -1,0 +1,23 @@
+// Stand-in for the engine's Ray: an origin and a unit direction.
+using System;
+
+namespace UnityEngine
+{
+    public struct Ray
+    {
+        private Vector3 _direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            _direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; set; }
+
+        // Always kept normalized.
+        public Vector3 direction { get => _direction; set => _direction = value.normalized; }
+
+        public Vector3 GetPoint(float distance) => origin + _direction * distance;
+    }
+}

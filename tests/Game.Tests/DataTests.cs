@@ -1,0 +1,54 @@
+using System.IO;
+using I2.Loc.SimpleJSON;
+using UnityEngine;
+using Xunit;
+
+public class DataTests : EngineTest
+{
+    [Fact]
+    public void SrtParserReadsBlocksAndSkipsMalformedLines()
+    {
+        File.WriteAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "TestSubtitles.srt"),
+            "1\n00:00:01,000 --> 00:00:02,500\nHello\nthere\n\nx\n2\nnot a time\n00:00:03,000 --> 00:00:04,000\nBye");
+        var parser = new SRTParser("TestSubtitles");
+        File.Delete(Path.Combine(System.AppContext.BaseDirectory, "Resources", "TestSubtitles.srt"));
+
+        Assert.Equal(2, parser._subtitles.Count);
+        Assert.Equal((1d, 2.5d, "Hello\r\nthere\r\n"), (parser._subtitles[0].From, parser._subtitles[0].To, parser._subtitles[0].Text));
+        Assert.Same(SubtitleBlock.Blank, parser.GetForTime(0.5));
+        Assert.Equal("Bye", parser.GetForTime(3.5).Text);
+        Assert.Null(parser.GetForTime(5.0));
+        Assert.Null(SRTParser.Load(null));
+    }
+
+    [Fact]
+    public void BuildFlagsComeFromTheShippedAsset()
+    {
+        Assert.False(BuildManager.isDemo);
+        Assert.False(BuildManager.developmentBuild);
+        Assert.False(BuildManager.developmentMode);
+        Assert.False(BuildManager.trailerMode);
+        Assert.True(BuildManager.isReleased);
+        Assert.Contains(BuildManager.gameVersion, BuildManager.compatibleGameVersions);
+    }
+
+    [Fact]
+    public void SimpleJsonRoundTripsTextAndWritesBinary()
+    {
+        var root = new JSONClass();
+        var list = new JSONArray();
+        list.Add(null, "a \"quoted\" word");
+        list.Add(null, "2");
+        root.Add("Languages", list);
+        root["Name"] = "Term";
+
+        JSONNode parsed = JSON.Parse(root.ToString());
+        Assert.Equal("Term", parsed["Name"].Value);
+        Assert.Equal(2, parsed["Languages"].Count);
+        Assert.Equal("a \"quoted\" word", parsed["Languages"][0].Value);
+
+        var stream = new MemoryStream();
+        parsed.Serialize(new BinaryWriter(stream));
+        Assert.Equal((byte)JSONBinaryTag.Class, stream.ToArray()[0]);
+    }
+}
