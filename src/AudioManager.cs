@@ -159,7 +159,7 @@ public class AudioManager : Singleton<AudioManager>
         }
     }
 
-    public static void StopAllAudio(STOP_MODE stopMode)
+    public static void StopAllAudio(STOP_MODE stopMode = STOP_MODE.IMMEDIATE)
     {
         // Stops instances but does not release or untrack them. Update releases them once they
         // leave PLAYING and STARTING while the game is unpaused.

@@ -83,7 +83,7 @@ public class GridPoint : Resettable
 			{
 				if (pieces[i].type == TrainPieceType.Start)
 				{
-					Singleton<PlayerInputController>.Instance.DropHeldObject(returnToStartPosition: false, forceDrop: false);
+					Singleton<PlayerInputController>.Instance.DropHeldObject(activatePhysics: false, usePhysicsVomit: false);
 					trainEngine.AssignStart(pieces[i]);
 					break;
 				}
@@ -101,7 +101,7 @@ public class GridPoint : Resettable
 				}
 			}
 			AudioManager.PlaySFX(trainPiece.placeSfx, null, base.transform);
-			Singleton<PlayerInputController>.Instance.DropHeldObject(returnToStartPosition: false, forceDrop: false);
+			Singleton<PlayerInputController>.Instance.DropHeldObject(activatePhysics: false, usePhysicsVomit: false);
 			AssignPiece(trainPiece, trainPiece.rotation);
 		}
 		else
@@ -189,7 +189,7 @@ public class GridPoint : Resettable
 		if ((bool)component)
 		{
 			component.rotation = rotation;
-			component.TogglePhysics(state: false);
+			component.TogglePhysics(enabled: false);
 		}
 	}
 

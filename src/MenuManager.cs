@@ -195,4 +195,13 @@ public class MenuManager : Singleton<MenuManager>, ILocalizationTermFinder
             }
         }
     }
+
+    /// <summary>
+    /// Invoked by name from Overflow once the overflow has ended. The ending itself runs from the
+    /// overflow's tape event; from here on the game can no longer be paused, as in the other endings.
+    /// </summary>
+    public void StartEnding()
+    {
+        CanPause = false;
+    }
 }

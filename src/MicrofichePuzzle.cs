@@ -79,15 +79,15 @@ public class MicrofichePuzzle : Resettable
 		itemDeposit.onDepositItem += OnDepositItemOnTV;
 		itemDeposit.onRemoveItem += OnRemoveItemOnTV;
 		PlayerInputController.Instance.OnHeldItemChanged += Event_OnHeldItemChanged;
-		startStatic1TapeEvent.AddListener(delegate
+		startStatic1TapeEvent.AddListener(delegate ()
 		{
 			EnableStatic(1);
 		});
-		startStatic2TapeEvent.AddListener(delegate
+		startStatic2TapeEvent.AddListener(delegate ()
 		{
 			EnableStatic(2);
 		});
-		startStatic3TapeEvent.AddListener(delegate
+		startStatic3TapeEvent.AddListener(delegate ()
 		{
 			EnableStatic(3);
 		});
@@ -226,7 +226,7 @@ public class MicrofichePuzzle : Resettable
 			SetItemDepositClickable(enabled: false);
 			// DisableClick is set after SetClickable so the placed card cannot be picked back up
 			// while it sits on the TV.
-			item.Clickable.SetClickable(enabled: false, disableClick: false);
+			item.Clickable.SetClickable(state: false, disableClick: false);
 			item.Clickable.DisableClick = true;
 			currentMicrofiche = item as Microfiche;
 			// Burning waits for the TV to unpause. The handler is removed again in
@@ -247,7 +247,7 @@ public class MicrofichePuzzle : Resettable
 			TV.Instance.onUnPauseTV -= OnUnPauseTV;
 			TV.Instance.RemoveObjTrigger.IgnoreObject(item, ignore: false);
 			item.Clickable.DisableClick = false;
-			item.Clickable.SetClickable(enabled: true, disableClick: false);
+			item.Clickable.SetClickable(state: true, disableClick: false);
 		}
 	}
 
@@ -334,7 +334,7 @@ public class MicrofichePuzzle : Resettable
 		// The card is returned to its respawn parent before physics is enabled, so it does not
 		// stay attached to the TV.
 		currentMicrofiche.transform.parent = currentMicrofiche.respawnPosition.parent;
-		currentMicrofiche.TogglePhysics(physicsEnabled: true, applyForce: true);
+		currentMicrofiche.TogglePhysics(enabled: true, toggleColliders: true);
 		currentMicrofiche.HeldObjRigidbody.AddForce(itemDeposit.transform.forward * dropForce + itemDeposit.transform.up * dropForce, ForceMode.Impulse);
 		Vector3 vector = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
 		// The random factor in -1..1 can flip the torque direction or shrink it to near zero.

@@ -96,7 +96,7 @@ public class MicrofilmReader : InteractableObject
 		{
 			SetGlassTrayInteractable(enabled: false);
 		};
-		InteractClickable.SetClickable(enabled: false, disableClick: false);
+		InteractClickable.SetClickable(state: false, disableClick: false);
 		InteractClickable.DisableClick = true;
 		return true;
 	}
@@ -227,7 +227,7 @@ public class MicrofilmReader : InteractableObject
 		// A microfiche can be taken out only with the tray open and the player's hands empty.
 		if (insertedMicrofiche != null && trayIsOpen && PlayerInputController.Instance.HeldObject == null)
 		{
-			PlayerInputController.Instance.PutHoldableObjectIntoPlayersHand(insertedMicrofiche, updateStates: false);
+			PlayerInputController.Instance.PutHoldableObjectIntoPlayersHand(insertedMicrofiche, force: false);
 			RemoveMicrofiche();
 			return;
 		}
@@ -237,13 +237,13 @@ public class MicrofilmReader : InteractableObject
 			if ((bool)insertedMicrofiche)
 			{
 				InteractClickable.DisableClick = false;
-				InteractClickable.SetClickable(enabled: true, disableClick: false);
+				InteractClickable.SetClickable(state: true, disableClick: false);
 			}
 		}
 		else
 		{
 			AudioManager.PlaySFX(openTraySfx, null, base.transform);
-			InteractClickable.SetClickable(enabled: false, disableClick: false);
+			InteractClickable.SetClickable(state: false, disableClick: false);
 		}
 		// This toggles the tray. When the tray opens, the image is hidden.
 		AllowInsertingMicrofiche(!trayIsOpen);

@@ -68,6 +68,6 @@ public class MonkeyStatue : Resettable
 		}
 		onSuccess?.Invoke(state);
 		// The statue stays unclickable after any SetSuccess call, including SetSuccess(false).
-		clickable.SetClickable(enabled: false, disableClick: false);
+		clickable.SetClickable(state: false, disableClick: false);
 	}
 }

@@ -153,7 +153,7 @@ public class OfficeDesk : Resettable
 		yield return new WaitForSeconds(duration - 4f);
 		// Set before the fade and credits, so the flag is stored even if the credits never finish.
 		Singleton<SaveManager>.Instance.Data.SetVariable(TalmeRa.Dorvodor.SecondGame.SaveVariables.BadEndingObtained, true);
-		yield return Singleton<PlayerCamera>.Instance.Fade(fadeOut: false, 2f, Color.black);
+		yield return Singleton<PlayerCamera>.Instance.Fade(fadeIn: false, 2f, Color.black);
 		Singleton<GameManager>.Instance.StopLibraryAmbience();
 		yield return new WaitForSeconds(5f);
 		if (Singleton<DorvodorSteamworks>.Instance != null)

@@ -12,7 +12,7 @@ public class PhysSounds : MonoBehaviour
             // Collisions slower than 0.2 units/s, like resting contact, make no sound.
             if (collision.relativeVelocity.magnitude > 0.2f)
             {
-                AudioManager.PlaySFX(PhysSoundFmodEvent, transform: transform);
+                AudioManager.PlaySFX(PhysSoundFmodEvent, attachedToTransform: transform);
             }
         }
     }

@@ -107,7 +107,7 @@ public class PlayerCamera : Singleton<PlayerCamera>
 		skipButtonAction?.Invoke();
 	}
 
-	public void StartPauseButtonGlow(bool instant)
+	public void StartPauseButtonGlow(bool instant = false)
 	{
 		if (pauseButtonGlowCoroutine != null)
 		{
@@ -145,7 +145,7 @@ public class PlayerCamera : Singleton<PlayerCamera>
 		}
 	}
 
-	public void StopPauseButtonGlow(bool instant)
+	public void StopPauseButtonGlow(bool instant = false)
 	{
 		// Nothing to fade when the glow is already hidden.
 		if (!PauseButtonGlow.gameObject.activeSelf)

@@ -585,7 +585,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 	}
 
 	//Returns the HoldableObject that was dropped
-	public HoldableObject DropHeldObject(bool activatePhysics, bool usePhysicsVomit = true)
+	public HoldableObject DropHeldObject(bool activatePhysics = false, bool usePhysicsVomit = true)
 	{
         Vector3 dropPosition = HeldObjectDropTransform.position;
 

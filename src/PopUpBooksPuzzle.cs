@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using TalmeRa.Dorvodor.Videos;
 using TalmeRa.Dorvodor.SecondGame;
 
 /// <summary>
@@ -186,7 +185,7 @@ public class PopUpBooksPuzzle : Resettable
                 duration -= Time.deltaTime;
                 yield return null;
             }
-            var fade = Singleton<PlayerCamera>.Instance.Fade(fadeOut: false, fadeDuration: 0f, fadeColor: Color.black);
+            var fade = Singleton<PlayerCamera>.Instance.Fade(fadeIn: false, time: 0f, fadeColor: Color.black);
             yield return fade;
             // The cutscene was started with endScene true, so it never returns the camera; it is
             // stopped here before leaving for the title screen.

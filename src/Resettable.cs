@@ -95,7 +95,7 @@ public class Resettable : MonoBehaviour
 		onRespawn?.Invoke();
 	}
     
-    public virtual void SetOverrideRespawnPosition(Transform parent, Vector3 position, Quaternion rotation, bool setParent)
+    public virtual void SetOverrideRespawnPosition(Transform parent, Vector3 position, Quaternion rotation, bool setParent = true)
     {
 	    overrideRespawnPosition = new ItemPosition(parent, position, rotation);
 
@@ -105,7 +105,7 @@ public class Resettable : MonoBehaviour
 		
 	}
 
-    public virtual void RemoveOverrideRespawnPosition(bool setParent)
+    public virtual void RemoveOverrideRespawnPosition(bool setParent = true)
 	{
 		overrideRespawnPosition = null;
 

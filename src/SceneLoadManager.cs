@@ -24,7 +24,7 @@ public class SceneLoadManager : Singleton<SceneLoadManager>
     /// <summary>
     /// Audio stops even when the request is refused because another load is already running.
     /// </summary>
-    public void LoadScene(string sceneName, bool fadeOut)
+    public void LoadScene(string sceneName, bool fadeOut = false)
     {
         AudioManager.StopAllAudio(FMOD.Studio.STOP_MODE.IMMEDIATE);
 
@@ -99,17 +99,17 @@ public class SceneLoadManager : Singleton<SceneLoadManager>
         sceneLoadCoroutine = null;
     }
 
-    public void GoToTitle(bool fadeOut)
+    public void GoToTitle(bool fadeOut = false)
     {
         LoadScene(TITLE, fadeOut);
     }
 
-    public void GoToGame(bool fadeOut)
+    public void GoToGame(bool fadeOut = false)
     {
         LoadScene(GAME, fadeOut);
     }
 
-    public void GoToDemo(bool fadeOut)
+    public void GoToDemo(bool fadeOut = false)
     {
         LoadScene(DEMO, fadeOut);
     }

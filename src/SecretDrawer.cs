@@ -67,7 +67,7 @@ public class SecretDrawer : Resettable
 
         Singleton<GameManager>.Instance.StopLibraryAmbience();
 
-        yield return Singleton<PlayerCamera>.Instance.Fade(fadeOut: false, time: 2, color: Color.black);
+        yield return Singleton<PlayerCamera>.Instance.Fade(fadeIn: false, time: 2, fadeColor: Color.black);
 
         MenuSingleton<CreditsMenu>.Instance.gameObject.SetActive(true);
 

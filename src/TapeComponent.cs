@@ -200,7 +200,7 @@ public class TapeComponent : MonoBehaviour
     /// <summary>
     /// Replaces the current scene with a new one, optionally keeping the video player state.
     /// </summary>
-    public void ReplaceCurrentScene(SceneData sceneData, bool keepVideoPosition, System.Action onComplete = null)
+    public void ReplaceCurrentScene(SceneData sceneData, bool keepVideoPosition = false, System.Action onComplete = null)
     {
         StartCoroutine(ReplaceCurrentSceneDelay(sceneData, keepVideoPosition, onComplete));
 

@@ -244,7 +244,7 @@ public class Title : Singleton<Title>, ILocalizationTermFinder
             Singleton<SceneLoadManager>.Instance.LoadScene("Attic_Intro");
 
         // Sound attaches to the start button's transform.
-        AudioManager.PlaySFX(startGameFmodEvent, transform: StartGameClickable.gameObject.transform);
+        AudioManager.PlaySFX(startGameFmodEvent, attachedToTransform: StartGameClickable.gameObject.transform);
     }
 
     void Continue(GameObject clickedObj)

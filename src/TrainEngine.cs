@@ -83,7 +83,7 @@ public class TrainEngine : HoldableObject
         TogglePhysics(false);
         trainSet.SetInteractable(false);
 
-        AudioManager.PlaySFX(engineSfx, transform: transform);
+        AudioManager.PlaySFX(engineSfx, attachedToTransform: transform);
     }
 
     public void UnassignStart()
@@ -138,7 +138,7 @@ public class TrainEngine : HoldableObject
                         UnassignStart();
                         HeldObjRigidbody.AddForce(transform.forward * fallOffForce, ForceMode.Impulse);
 
-                        AudioManager.PlaySFX(crashSfx, transform: transform);
+                        AudioManager.PlaySFX(crashSfx, attachedToTransform: transform);
 
                         return;
                     }
@@ -163,7 +163,7 @@ public class TrainEngine : HoldableObject
                 {
                     stations.Add(path.piece);
 
-                    AudioManager.PlaySFX(GetStationSfx(path.piece.type), transform: path.piece.transform);
+                    AudioManager.PlaySFX(GetStationSfx(path.piece.type), attachedToTransform: path.piece.transform);
 
                     Debug.Log(stations.Count.ToString() + " : " + path.piece.type.ToString());
                 }

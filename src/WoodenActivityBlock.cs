@@ -168,7 +168,7 @@ public class WoodenActivityBlock : Resettable
             TapeEvent tapeEvent = enableTapeEvents[i];
             // tapeEvent is copied per iteration so each closure records its own event. Each event
             // therefore enables the sides once, no matter how often it fires.
-            tapeEvent.AddListener(delegate {
+            tapeEvent.AddListener(delegate () {
                 if(triggeredEnableTapeEvents.Contains(tapeEvent))
                 {
                     return;
@@ -182,7 +182,7 @@ public class WoodenActivityBlock : Resettable
         {
             TapeEvent tapeEvent = disableTapeEvents[i];
             // Same once-per-event guard as above, but for disabling.
-            tapeEvent.AddListener(delegate {
+            tapeEvent.AddListener(delegate () {
                 if (triggeredDisableTapeEvents.Contains(tapeEvent))
                 {
                     return;
@@ -206,17 +206,17 @@ public class WoodenActivityBlock : Resettable
         hideFryingPanTapeEvent.AddListener(HideFryingPan);
 
 
-        showFryingPanRedHerringsTapeEvent.AddListener(delegate {
+        showFryingPanRedHerringsTapeEvent.AddListener(delegate () {
             ShowFryingPanProps(true);
         });
-        showNightlightRedHerringsTapeEvent.AddListener(delegate {
+        showNightlightRedHerringsTapeEvent.AddListener(delegate () {
             ShowNightlightProps(true);
         });
 
-        hideFryingPanRedHerringsTapeEvent.AddListener(delegate {
+        hideFryingPanRedHerringsTapeEvent.AddListener(delegate () {
             ShowFryingPanProps(false);
         });
-        hideNightlightRedHerringsTapeEvent.AddListener(delegate {
+        hideNightlightRedHerringsTapeEvent.AddListener(delegate () {
             ShowNightlightProps(false);
         });
 

@@ -6,6 +6,26 @@ using Xunit;
 public class DataTests : EngineTest
 {
     [Fact]
+    public void TapeEventCallsListenersAndForwardsSignals()
+    {
+        var tapeEvent = ScriptableObject.CreateInstance<TapeEvent>();
+        var target = ScriptableObject.CreateInstance<TapeEvent>();
+        tapeEvent.signals = new[] { new TapeEventSignal { tapeEvent = target, values = new[] { "7" } } };
+        int calls = 0, received = 0;
+        System.Action listener = () => calls++;
+        tapeEvent.AddListener(listener);
+        target.onReceiveSignal = (sender, signal) => received += signal.GetIntValue();
+
+        tapeEvent.Run();
+        Assert.Equal((1, 7), (calls, received));
+        Assert.Contains(tapeEvent, TapeEvent.ClearEventsOnLoad);
+
+        tapeEvent.RemoveListener(listener);
+        tapeEvent.Run();
+        Assert.Equal((1, 14), (calls, received));
+    }
+
+    [Fact]
     public void SrtParserReadsBlocksAndSkipsMalformedLines()
     {
         File.WriteAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "TestSubtitles.srt"),

@@ -185,7 +185,7 @@ namespace TalmeRa.Dorvodor.FirstGame
             if(Singleton<SaveManager>.Instance.Data.GetInt(SaveVariables.SecretTapesUnlocked) >= 5)
             {
 
-                AudioManager.PlaySFX(this.MysteryEnterSound, transformToFollow: this.Trapdoor.transform);
+                AudioManager.PlaySFX(this.MysteryEnterSound, attachedToTransform: this.Trapdoor.transform);
                 this.MysteryRimLight.SetActive(true);
                 this.MysteryFigure.SetActive(true);
                 yield return Singleton<AnimationManager>.Instance.PlayAnimation(this.CameraTrueEndClip);
@@ -244,12 +244,12 @@ namespace TalmeRa.Dorvodor.FirstGame
             TVRef.ForcePauseTV(true, true);
             TVRef.TVIsPaused = false;
             TVRef.InteractClickable.SetClickable(false, false);
-            Singleton<VideoManager>.Instance.PlayVideo(TurnOffVideo, isLooping: false);
+            Singleton<VideoManager>.Instance.PlayVideo(TurnOffVideo, loopInFull: false);
             // The trapdoor is turned to z -160 degrees so the player can walk to the ending
             // trigger; the empty attic ending uses the same angle.
             Trapdoor.transform.rotation = Quaternion.Euler(0f, 0f, -160f);
             TrapdoorWhiteout.gameObject.SetActive(true);
-            AudioManager.PlaySFX(AtticMusicFmodEvent, transformToFollow: AtticMusicTransform);
+            AudioManager.PlaySFX(AtticMusicFmodEvent, attachedToTransform: AtticMusicTransform);
             MeatMan.SetActive(true);
             for (int i = 0; i < Meats.Length; i++)
             {
@@ -310,13 +310,13 @@ namespace TalmeRa.Dorvodor.FirstGame
             Singleton<PlayerCamera>.Instance.HideButtons();
             Singleton<CursorManager>.Instance.SetCursorVisible(false);
 
-            AudioManager.PlaySFX(TrapdoorBang, transformToFollow: Trapdoor.transform);
+            AudioManager.PlaySFX(TrapdoorBang, attachedToTransform: Trapdoor.transform);
             // The video audio fade runs on its own while the camera turn is awaited.
             StartCoroutine(Singleton<VideoManager>.Instance.FadeVideoAudio(1));
             yield return Singleton<AnimationManager>.Instance.PlayAnimation(CameraTurnAround);
             MonsterRenderer.enabled = true;
-            AudioManager.PlaySFX(TrapdoorBreak, transformToFollow: Trapdoor.transform);
-            AudioManager.PlaySFX(MonsterSounds, transformToFollow: MonsterRenderer.transform);
+            AudioManager.PlaySFX(TrapdoorBreak, attachedToTransform: Trapdoor.transform);
+            AudioManager.PlaySFX(MonsterSounds, attachedToTransform: MonsterRenderer.transform);
             // The door, camera backup and light blink animations start together and are not
             // awaited; only the monster animation sets when the ending loops.
             Singleton<AnimationManager>.Instance.PlayAnimation(EndingDoorOpenAnim);
