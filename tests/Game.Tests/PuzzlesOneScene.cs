@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+/// <summary>
+/// The library scene's common objects for the PuzzlesOne job tests (player with camera, save,
+/// audio, cursor, menu and Steam managers, a floor), and small ways to click, listen and build.
+/// AnimationManager and ItemManager come last, from Ready(), once the job's objects exist.
+/// </summary>
+public abstract class PuzzlesOneTest : EngineTest
+{
+    protected PlayerInputController Player;
+    protected Camera Cam;
+
+    protected PuzzlesOneTest() { Build(); }
+
+    /// <summary>Quits and starts the scene again on the same save folder.</summary>
+    protected void Restart()
+    {
+        Engine.Reset();
+        Engine.PersistentDataPath = DataPath;
+        Build();
+    }
+
+    void Build()
+    {
+        GraphicsScreen.cachedResolutions = new List<ResolutionOption>();
+        Make<SaveManager>(setup: s => s.AutoSaveIcon = Make<Image>("AutoSaveIcon"));
+        Make<CursorManager>(); Make<MenuManager>(); Make<DorvodorSteamworks>();
+        Make<AudioManager>(setup: a => a.DefaultPoolSize = 0);
+        Box("Floor", new Vector3(0, -0.5f, 0), new Vector3(50, 1, 50));
+        var go = new GameObject("Player");
+        go.SetActive(false);
+        go.transform.position = Vector3.up;
+        go.AddComponent<CharacterController>();
+        Cam = new GameObject("Camera").AddComponent<Camera>();
+        Cam.tag = "MainCamera";
+        Cam.transform.SetParent(go.transform, false);
+        Cam.transform.localPosition = new Vector3(0, 0.6f, 0);
+        Player = go.AddComponent<PlayerInputController>();
+        Player.CrosshairImage = Make<Image>("Crosshair");
+        Player.ClickableLayerMask = LayerMask.GetMask("Default", "HeldObject");
+        Player.CameraTransform = Player.CameraCrouchTransform = Child(go.transform, "CamPos", Cam.transform.localPosition);
+        Player.HeldObjectHoldTransform = Child(Cam.transform, "Hold", new Vector3(0.3f, -0.3f, 0.5f));
+        Player.HeldObjectDropTransform = Child(go.transform, "Drop", new Vector3(0, 1, 1));
+        var pc = go.AddComponent<PlayerCamera>();
+        pc.BlackoutImage = Make<Image>("Blackout");
+        pc.PauseButtonGlow = Make<Image>("PauseGlow");
+        pc.PauseButton = Make<Button>("Pause"); pc.BackButton = Make<Button>("Back"); pc.SkipButton = Make<Button>("Skip");
+        go.SetActive(true);
+        Player.ToggleMovement(true);
+    }
+
+    /// <summary>The managers that gather the scene's animators and resettables, then the first frame.</summary>
+    protected static void Ready()
+    {
+        Make<AnimationManager>();
+        Make<ItemManager>();
+        Engine.Frame();
+    }
+
+    protected static Transform Child(Transform parent, string name, Vector3 local)
+    {
+        var t = new GameObject(name).transform;
+        t.SetParent(parent, false);
+        t.localPosition = local;
+        return t;
+    }
+
+    protected static GameObject Box(string name, Vector3 position, Vector3 scale)
+    {
+        var go = new GameObject(name);
+        go.transform.position = position;
+        go.transform.localScale = scale;
+        go.AddComponent<BoxCollider>();
+        return go;
+    }
+
+    protected static ClickableObject Clickable(string name, Vector3 position) =>
+        Box(name, position, Vector3.one * 0.2f).AddComponent<ClickableObject>();
+
+    /// <summary>A prop the player can pick up: small box collider, sleeping rigidbody, clickable.</summary>
+    protected static T Holdable<T>(string name, Vector3 position, Action<T> setup = null) where T : HoldableObject
+    {
+        GameObject go = Box(name, position, Vector3.one * 0.2f);
+        go.SetActive(false);
+        go.AddComponent<Rigidbody>();
+        go.AddComponent<ClickableObject>();
+        T h = go.AddComponent<T>();
+        setup?.Invoke(h);
+        go.SetActive(true);
+        return h;
+    }
+
+    /// <summary>A clip of that length in an animator on the object (added if it has none).</summary>
+    protected static AnimationClip Clip(GameObject owner, string name, float length = 1f)
+    {
+        var animator = owner.GetComponent<Animator>() ?? owner.AddComponent<Animator>();
+        animator.runtimeAnimatorController ??= new RuntimeAnimatorController();
+        var clip = new AnimationClip { name = name, length = length };
+        animator.runtimeAnimatorController.animationClips = animator.runtimeAnimatorController.animationClips.Append(clip).ToArray();
+        return clip;
+    }
+
+    protected static EventReference Sfx(string name) => new EventReference { Path = "event:/" + name };
+
+    protected static TapeEvent Ev(string name)
+    {
+        var e = ScriptableObject.CreateInstance<TapeEvent>();
+        e.name = name;
+        e.signals = new TapeEventSignal[0];
+        return e;
+    }
+
+    /// <summary>Aims the mouse at the object and clicks with the interact button.</summary>
+    protected void Click(Component target)
+    {
+        Press(target);
+        Engine.ReleaseMouse(0);
+        Engine.Frame();
+        Engine.Run(0.15f);
+    }
+
+    protected void Press(Component target)
+    {
+        Engine.SetMousePosition(Cam.WorldToScreenPoint(target.transform.position));
+        Engine.PressMouse(0);
+        Engine.Frame();
+    }
+
+    /// <summary>Whether an SFX of that name was started through AudioManager and still plays.</summary>
+    protected static bool Played(string name) => AudioManager.IsPlaying(Sfx(name));
+
+    protected static bool Achieved(string name) => new Steamworks.Data.Achievement(name).State;
+
+    protected static bool Logged(string text) => Engine.Log.Any(l => l.message.Contains(text));
+
+    protected string SaveFile => File.ReadAllText(Path.Combine(DataPath, "save.sav"));
+
+    protected static SaveData Data => SaveManager.Instance.Data;
+}
