@@ -165,6 +165,7 @@ public class Computer : InteractableObject {
 
     public void DisplayCustomerHistory(CustomerInfo info) {
         Clear();
+        DisplayScreen(listScreen);
         profilePicture.gameObject.SetActive(true);
         if (info.customProfilePicture != null) {
             profilePicture.sprite = info.customProfilePicture;
@@ -259,6 +260,7 @@ public class Computer : InteractableObject {
 
     public void DisplaySearchCustomers(string text, List<CustomerInfo> customers) {
         Clear();
+        DisplayScreen(listScreen);
         titleText.text = text;
         for (int i = 0; i < customers.Count; i++) {
             var customer = customers[i];

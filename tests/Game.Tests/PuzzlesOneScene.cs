@@ -45,6 +45,7 @@ public abstract class PuzzlesOneTest : EngineTest
         Player = go.AddComponent<PlayerInputController>();
         Player.CrosshairImage = Make<Image>("Crosshair");
         Player.ClickableLayerMask = LayerMask.GetMask("Default", "HeldObject");
+        Player.DropForce = 0;
         Player.CameraTransform = Player.CameraCrouchTransform = Child(go.transform, "CamPos", Cam.transform.localPosition);
         Player.HeldObjectHoldTransform = Child(Cam.transform, "Hold", new Vector3(0.3f, -0.3f, 0.5f));
         Player.HeldObjectDropTransform = Child(go.transform, "Drop", new Vector3(0, 1, 1));
@@ -126,15 +127,28 @@ public abstract class PuzzlesOneTest : EngineTest
         Engine.Run(0.15f);
     }
 
-    protected void Press(Component target)
+    protected void Press(Component target) => Press(Cam.WorldToScreenPoint(target.transform.position));
+
+    protected static void Press(Vector3 screen)
     {
-        Engine.SetMousePosition(Cam.WorldToScreenPoint(target.transform.position));
+        Engine.SetMousePosition(screen);
         Engine.PressMouse(0);
         Engine.Frame();
     }
 
-    /// <summary>Whether an SFX of that name was started through AudioManager and still plays.</summary>
-    protected static bool Played(string name) => AudioManager.IsPlaying(Sfx(name));
+    /// <summary>Clicks at the sky: drops what the player holds.</summary>
+    protected static void ClickNothing()
+    {
+        Press(new Vector3(960, 1070, 0));
+        Engine.ReleaseMouse(0);
+        Engine.Frame();
+        Engine.Run(0.15f);
+    }
+
+    /// <summary>How many SFX of that name AudioManager started that still play (the stand-in's events are endless).</summary>
+    protected static int Plays(string name) => AudioManager.GetAllInstancesOfSfx(Sfx(name)).Count;
+
+    protected static bool Played(string name) => Plays(name) > 0;
 
     protected static bool Achieved(string name) => new Steamworks.Data.Achievement(name).State;
 
