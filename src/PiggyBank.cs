@@ -267,8 +267,7 @@ public class PiggyBank : HoldableObject
         this.coins = amount;
         this.UpdateText();
 
-        // This colour is set after UpdateText and overrides its colour: green at the goal, white
-        // otherwise, so the overflow colour from UpdateText never lasts.
+        // At the goal this overrides the colour UpdateText chose with green.
         if(this.coins == this.coinGoal)
         {
             this.text.color = Color.green;
@@ -276,10 +275,6 @@ public class PiggyBank : HoldableObject
             {
                 AudioManager.PlaySFX(this.correctCoinsSfx, null, this.transform);
             }
-        }
-        else
-        {
-            this.text.color = Color.white;
         }
     }
 

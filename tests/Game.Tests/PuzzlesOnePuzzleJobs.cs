@@ -19,27 +19,18 @@ public class PuzzlesOnePuzzleJobs : PuzzlesOneTest
         otherTape = Holdable<HoldableObject>("OtherTape", new Vector3(2, 0.1f, 3));
         solvedTape = Holdable<HoldableObject>("SolvedTape", new Vector3(-2, 0.1f, 3));
         solvedTape.gameObject.SetActive(false);
-        frog = new Puzzle
-        {
-            Name = "Frog", Id = PuzzleId.Frog, startSfx = Sfx("frogStart"), lockPuzzleVariables = new(), onEnableVariables = new(),
-            PreviousPuzzleTapes = new() { prevTape }, OtherTapesToDisable = new() { otherTape }, SolvedPuzzleTapes = new() { solvedTape },
-            PuzzleEnabledEvents = new() { Ev("EnableFrog") }, PuzzleDisabledEvents = new[] { Ev("DisableFrog") },
-            PuzzleItems = new[] { new PuzzleItem { Name = "Jar", Item = jar, ActiveTransform = spot, HideOnDisable = true } },
-        };
-        piggy = new Puzzle
-        {
-            Name = "Piggy", Id = PuzzleId.PiggyBank, lockPuzzleVariables = new() { "LockPiggy" }, onEnableVariables = new(),
-            PreviousPuzzleTapes = new(), OtherTapesToDisable = new(), SolvedPuzzleTapes = new(),
-            PuzzleEnabledEvents = new() { Ev("EnablePiggy") }, PuzzleDisabledEvents = new TapeEvent[0], PuzzleItems = new PuzzleItem[0],
-        };
+        frog = NewPuzzle("Frog", PuzzleId.Frog);
+        frog.startSfx = Sfx("frogStart");
+        frog.PreviousPuzzleTapes.Add(prevTape);
+        frog.OtherTapesToDisable.Add(otherTape);
+        frog.SolvedPuzzleTapes.Add(solvedTape);
+        frog.PuzzleDisabledEvents = new[] { Ev("DisableFrog") };
+        frog.PuzzleItems = new[] { new PuzzleItem { Name = "Jar", Item = jar, ActiveTransform = spot, HideOnDisable = true } };
+        piggy = NewPuzzle("Piggy", PuzzleId.PiggyBank);
+        piggy.lockPuzzleVariables.Add("LockPiggy");
         GameObject tv = Box("TVTrigger", new Vector3(0, 0.5f, 5), Vector3.one);
         tv.GetComponent<BoxCollider>().isTrigger = true;
-        Make<PuzzleManager>(setup: m =>
-        {
-            m.Puzzles = new[] { frog, piggy };
-            m.TVRemoveObjTrigger = tv.AddComponent<RemoveHeldObjTrigger>();
-            m.TableRemoveObjTrigger = Make<RemoveHeldObjTrigger>("TableTrigger");
-        });
+        Puzzles(frog, piggy).TVRemoveObjTrigger = tv.AddComponent<RemoveHeldObjTrigger>();
         rightTable = new GameObject("RightTable");
         rightTable.SetActive(false);
         TrainSet train = Make<TrainSet>(setup: t => { t.saveData = new(); t.canInteractIndicator = Make<MeshRenderer>(); t.canInteractIndicator.sharedMaterial = new Material("Lamp"); });

@@ -52,6 +52,7 @@ public abstract class PuzzlesOneTest : EngineTest
         var pc = go.AddComponent<PlayerCamera>();
         pc.BlackoutImage = Make<Image>("Blackout");
         pc.PauseButtonGlow = Make<Image>("PauseGlow");
+        pc.PauseButtonGlow.gameObject.SetActive(false);
         pc.PauseButton = Make<Button>("Pause"); pc.BackButton = Make<Button>("Back"); pc.SkipButton = Make<Button>("Skip");
         go.SetActive(true);
         Player.ToggleMovement(true);
@@ -136,14 +137,24 @@ public abstract class PuzzlesOneTest : EngineTest
         Engine.Frame();
     }
 
-    /// <summary>Clicks at the sky: drops what the player holds.</summary>
+    /// <summary>Clicks at the sky: drops what the player holds, and lets it land.</summary>
     protected static void ClickNothing()
     {
         Press(new Vector3(960, 1070, 0));
         Engine.ReleaseMouse(0);
         Engine.Frame();
-        Engine.Run(0.15f);
+        Engine.Run(1f);
     }
+
+    /// <summary>A puzzle as the scene lists it, with empty lists and one enable event.</summary>
+    protected static Puzzle NewPuzzle(string name, PuzzleId id) => new Puzzle
+    {
+        Name = name, Id = id, lockPuzzleVariables = new(), onEnableVariables = new(), PreviousPuzzleTapes = new(), OtherTapesToDisable = new(),
+        SolvedPuzzleTapes = new(), PuzzleEnabledEvents = new() { Ev("Enable" + name) }, PuzzleDisabledEvents = new TapeEvent[0], PuzzleItems = new PuzzleItem[0],
+    };
+
+    protected static PuzzleManager Puzzles(params Puzzle[] puzzles) =>
+        Make<PuzzleManager>(setup: m => { m.Puzzles = puzzles; m.TableRemoveObjTrigger = Make<RemoveHeldObjTrigger>("TableTrigger"); });
 
     /// <summary>How many SFX of that name AudioManager started that still play (the stand-in's events are endless).</summary>
     protected static int Plays(string name) => AudioManager.GetAllInstancesOfSfx(Sfx(name)).Count;
