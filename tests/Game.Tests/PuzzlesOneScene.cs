@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using FMODUnity;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -117,6 +118,20 @@ public abstract class PuzzlesOneTest : EngineTest
         e.name = name;
         e.signals = new TapeEventSignal[0];
         return e;
+    }
+
+    /// <summary>
+    /// Gives each public TapeEvent and EventReference field of the script an event or SFX named
+    /// after the field, and with an owner each AnimationClip field a 4 s clip of that name.
+    /// </summary>
+    protected static void Fill(Component script, GameObject clips = null)
+    {
+        foreach (FieldInfo f in script.GetType().GetFields())
+        {
+            if (f.FieldType == typeof(TapeEvent)) f.SetValue(script, Ev(f.Name));
+            else if (f.FieldType == typeof(EventReference)) f.SetValue(script, Sfx(f.Name));
+            else if (f.FieldType == typeof(AnimationClip) && clips != null) f.SetValue(script, Clip(clips, f.Name, 4));
+        }
     }
 
     /// <summary>Aims the mouse at the object and clicks with the interact button.</summary>
