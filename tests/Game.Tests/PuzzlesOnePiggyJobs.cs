@@ -99,7 +99,7 @@ public class PuzzlesOnePiggyJobs : PuzzlesOneTest
         Assert.True(bank.tape.gameObject.activeSelf);
         Assert.True(Achieved("PIGGY_ACHIEVEMENT_1_1"));
         Assert.True(Data.GetBool("CompletedPiggyBank") && Data.GetBool("LastPuzzleWasPiggy") && Data.PuzzleIsSolved("Piggy"));
-        Assert.Contains("\"CurrentPuzzleSolved\":true,\"CurrentPuzzleSolvedTapeIndex\":0", SaveFile);
+        Assert.Contains("\"CurrentPuzzleSolved\":true,\"CurrentPuzzleSolvedTapeIndex\":0,\"PreviousPuzzleSolvedTapeIndex\":0", SaveFile);
     }
 
     [Fact]
