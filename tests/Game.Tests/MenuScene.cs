@@ -1,0 +1,147 @@
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Video = UnityEngine.Video;
+
+/// <summary>
+/// Builds the objects of the game's menu scenes as a scene file holds them: each hierarchy under an
+/// inactive root whose fields are set first, so Awake runs on activation as when a scene loads.
+/// </summary>
+public abstract class MenuTest : EngineTest, IDisposable
+{
+    void IDisposable.Dispose() { System.IO.File.AppendAllLines("/tmp/m6/log.txt", new[] { "==== " + GetType().Name }.Concat(UnityEngine.StandIn.Engine.Log.Select(l => l.type + ": " + l.message))); Dispose(); } // DEBUG
+
+    protected MenuManager Menus;
+    protected PauseMenu Pause;
+    protected OptionsScreen Options;
+    protected GraphicsScreen Graphics;
+    protected SubtitleScreen Subtitles;
+    protected InputScreen InputOptions;
+    protected ControlRemapScreen Remap;
+    protected InputActionMapper MoveRow;
+
+    /// <summary>A player's machine runs under a named culture, which the default language is read from.</summary>
+    protected MenuTest() { System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US"); }
+
+    /// <summary>A new object under parent (inactive when it has none) with component T set up.</summary>
+    protected static T On<T>(Transform parent, string name, Action<T> setup = null) where T : Component
+    {
+        var go = new GameObject(name);
+        if (parent == null) go.SetActive(false);
+        else go.transform.SetParent(parent, false);
+        T c = go.GetComponent<T>() ?? go.AddComponent<T>();
+        setup?.Invoke(c);
+        return c;
+    }
+
+    protected static T Live<T>(T c) where T : Component { c.transform.root.gameObject.SetActive(true); return c; }
+
+    protected static TextMeshProUGUI Text(Transform parent, string name, string text = "") => On<TextMeshProUGUI>(parent, name, t => t.text = text);
+
+    protected static MenuToggle Toggle(Transform parent, string label) => On<MenuToggle>(parent, label, t =>
+    {
+        t.LabelText = Text(t.transform, "Label", label);
+        t.ToggleText = Text(t.transform, "Value");
+    });
+
+    protected static MenuSlider Slider(Transform parent, string label) => On<MenuSlider>(parent, label, s =>
+    {
+        s.SliderLabelText = Text(s.transform, "Label", label);
+        s.SliderValueText = Text(s.transform, "Value");
+        s.Slider = s.gameObject.AddComponent<Slider>();
+    });
+
+    /// <summary>A screen under the menu, authored inactive as every screen but the shown one.</summary>
+    protected static T Screen<T>(Transform menu, Action<T> setup) where T : MenuScreen
+    {
+        T s = On(menu, typeof(T).Name, setup);
+        s.gameObject.SetActive(false);
+        return s;
+    }
+
+    /// <summary>The player with its camera, the cursor, save, audio, video, subtitle and scene-load managers, the
+    /// confirmation window, and the menu manager holding the pause menu and its screens.</summary>
+    protected void GameScene()
+    {
+        Live(On<CursorManager>(null, "CursorManager"));
+        Live(On<PlayerInputController>(null, "Player", p =>
+        {
+            p.gameObject.AddComponent<CharacterController>();
+            p.CrosshairImage = On<Image>(p.transform, "Crosshair");
+            p.ClickableLayerMask = LayerMask.GetMask("Default", "HeldObject");
+            On<PlayerCamera>(p.transform, "Camera", c =>
+            {
+                c.gameObject.AddComponent<Camera>().tag = "MainCamera";
+                c.gameObject.tag = "MainCamera";
+                c.BlackoutImage = On<Image>(c.transform, "Blackout");
+                c.PauseButton = On<Button>(c.transform, "PauseButton");
+                c.BackButton = On<Button>(c.transform, "BackButton");
+                c.SkipButton = On<Button>(c.transform, "SkipButton");
+                c.PauseButtonGlow = On<Image>(c.transform, "Glow");
+            });
+        }));
+        Live(On<SaveManager>(null, "SaveManager", s => s.AutoSaveIcon = On<Image>(s.transform, "AutoSaveIcon")));
+        Live(On<SceneLoadManager>(null, "SceneLoadManager", s =>
+        {
+            s.LoadingText = Text(s.transform, "Loading");
+            s.AutoSaveText = Text(s.transform, "AutoSave");
+            s.AutoSaveWarning = s.AutoSaveText.gameObject;
+        }));
+        Live(On<ConfirmationWindow>(null, "ConfirmationWindow", w => Text(w.transform, "Text")));
+        Live(On<SubtitleManager>(null, "Subtitles", s => s.gameObject.AddComponent<TextMeshProUGUI>()));
+        Live(On<VideoManager>(null, "VideoManager", v => { v.gameObject.AddComponent<Video.VideoPlayer>(); v.gameObject.AddComponent<AudioSource>(); }));
+        Menus = On<MenuManager>(null, "MenuManager", m =>
+        {
+            Pause = On<PauseMenu>(m.transform, "PauseMenu", p =>
+            {
+                Screen<MainPauseScreen>(p.transform, null);
+                Options = Screen<OptionsScreen>(p.transform, o =>
+                {
+                    o.VolumeSlider = Slider(o.transform, "Volume");
+                    o.LanguageToggle = Toggle(o.transform, "Language");
+                    o.StartingTapeToggle = Toggle(o.transform, "Starting Tape");
+                    o.Buttons = new[] { On<MenuButton>(o.transform, "Graphics", b => b.ButtonText = Text(b.transform, "Text", "Graphics")) };
+                });
+                Graphics = Screen<GraphicsScreen>(p.transform, g =>
+                {
+                    g.QualatyLevel = Toggle(g.transform, "Quality");
+                    g.VSync = Toggle(g.transform, "VSync");
+                    g.Fullscreen = Toggle(g.transform, "Fullscreen");
+                    g.TargetFPS = Toggle(g.transform, "Target FPS");
+                    g.Resolution = Toggle(g.transform, "Resolution");
+                });
+                Subtitles = Screen<SubtitleScreen>(p.transform, s =>
+                {
+                    s.EnableSubtitlesToggle = Toggle(s.transform, "Subtitles");
+                    s.SubtitleSizeSlider = Slider(s.transform, "Subtitle Size");
+                    s.SubtitleColorToggle = Toggle(s.transform, "Subtitle Color");
+                });
+                InputOptions = Screen<InputScreen>(p.transform, i =>
+                {
+                    i.MouseSensitivitySlider = Slider(i.transform, "Mouse Sensitivity");
+                    i.LookInvertToggle = Toggle(i.transform, "Invert Look");
+                });
+                Remap = Screen<ControlRemapScreen>(p.transform, r => MoveRow = On<InputActionMapper>(r.transform, "Move", a =>
+                {
+                    a.ActionID = 1;
+                    a.ActionLabel = Text(a.transform, "Label", "Move");
+                    a.PositiveAxisButton = On<Button>(a.transform, "Forward");
+                    a.PositiveAxisLabel = Text(a.PositiveAxisButton.transform, "Text", "Forward");
+                    a.NegativeAxisButton = On<Button>(a.transform, "Backward");
+                    a.NegativeAxisLabel = Text(a.NegativeAxisButton.transform, "Text", "Backward");
+                }));
+            });
+        });
+        Live(Menus);
+        Live(On<AudioManager>(null, "AudioManager", a =>
+        {
+            a.DefaultPoolSize = 2;
+            a.PooledAudioObject = On<PoolableAudio>(null, "PooledAudio", p => p.gameObject.AddComponent<AudioSource>()).gameObject;
+        }));
+        UnityEngine.StandIn.Engine.Frame();
+    }
+
+    protected bool Logged(string start) => UnityEngine.StandIn.Engine.Log.Any(l => l.message.StartsWith(start));
+}
