@@ -67,14 +67,15 @@ public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalizati
     public void SetDefaultLanguage()
     {
         List<string> allLanguagesCode = LocalizationManager.GetAllLanguagesCode();
-        // Only the two-letter prefix of the culture is matched. Chinese also needs the full name,
-        // such as zh-CN against zh-TW, since both share "zh". With no match, index 0 is used.
+        // The culture's two-letter prefix matches a code or a code's region form, such as "pt" and
+        // pt-BR. Chinese also needs the full name, such as zh-CN against zh-TW, since both share
+        // "zh". With no match, index 0 is used.
         string value = System.Globalization.CultureInfo.CurrentCulture.Name.Substring(0,2);
 
         int num = 0;
         for (int i = 0; i < allLanguagesCode.Count; i++)
         {
-            if (!(allLanguagesCode[i] == value))
+            if (allLanguagesCode[i] != value && !allLanguagesCode[i].StartsWith(value + "-"))
             {
                 continue;
             }

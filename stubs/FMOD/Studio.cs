@@ -170,12 +170,26 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        public RESULT getPaused(out bool paused)
+        {
+            State s = Live;
+            paused = s != null && s.paused;
+            return s != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+
         public RESULT setPaused(bool paused)
         {
             State s = Live;
             if (s == null) return RESULT.ERR_INVALID_HANDLE;
             s.paused = paused;
             return RESULT.OK;
+        }
+
+        public RESULT getVolume(out float volume)
+        {
+            State s = Live;
+            volume = s != null ? s.volume : 0f;
+            return s != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
         public RESULT setVolume(float volume)
@@ -236,6 +250,14 @@ namespace FMOD.Studio
         {
             globals[name] = value;
             return RESULT.OK;
+        }
+
+        /// <summary>A global parameter's value; ERR_EVENT_NOTFOUND for a name never set.</summary>
+        public RESULT getParameterByName(string name, out float value)
+        {
+            value = 0f;
+            bool found = name != null && globals.TryGetValue(name, out value);
+            return found ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
 
         /// <summary>The global parameters that have been set.</summary>

@@ -143,5 +143,13 @@ public abstract class MenuTest : EngineTest, IDisposable
         UnityEngine.StandIn.Engine.Frame();
     }
 
+    /// <summary>Pauses and presses Options on the main pause screen; a frame lets the screen's widgets start.</summary>
+    protected void OpenOptions()
+    {
+        Menus.PauseGame(true);
+        Pause.GetComponentInChildren<MainPauseScreen>().OptionsButton();
+        UnityEngine.StandIn.Engine.Frame();
+    }
+
     protected bool Logged(string start) => UnityEngine.StandIn.Engine.Log.Any(l => l.message.StartsWith(start));
 }
