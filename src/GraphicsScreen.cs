@@ -119,6 +119,7 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
         }
 
         Fullscreen.InitalizeToggle(fullscreen);
+        setFullscreen = Screen.fullScreen;
         Fullscreen.OnValueChanged += ChangedFullscreen;
         Debug.Log("Initalized Fullscreen");
 
@@ -259,8 +260,8 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
             PlayerPrefs.SetInt("QualityLevel", setQualatyLevel);
             QualitySettings.SetQualityLevel(setQualatyLevel);
         }
-        // This compares the pending choice with the live mode, since setFullscreen starts as true
-        // rather than as -1.
+        // This compares the pending choice with the live mode: setFullscreen holds the live mode
+        // until the toggle changes, rather than -1.
         if (setFullscreen != Screen.fullScreen)
         {
             int fullscreenValue;
@@ -384,6 +385,7 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
         setTargetFPS = -1;
         setVsync = -1;
         setResoluitionIndex = -1;
+        setFullscreen = Screen.fullScreen;
 
         base.HideScreen();
     }

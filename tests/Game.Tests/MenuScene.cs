@@ -54,7 +54,7 @@ public abstract class MenuTest : EngineTest, IDisposable
     });
 
     /// <summary>A screen under the menu, authored inactive as every screen but the shown one.</summary>
-    protected static T Screen<T>(Transform menu, Action<T> setup) where T : MenuScreen
+    protected static T Page<T>(Transform menu, Action<T> setup) where T : MenuScreen
     {
         T s = On(menu, typeof(T).Name, setup);
         s.gameObject.SetActive(false);
@@ -96,15 +96,15 @@ public abstract class MenuTest : EngineTest, IDisposable
         {
             Pause = On<PauseMenu>(m.transform, "PauseMenu", p =>
             {
-                Screen<MainPauseScreen>(p.transform, null);
-                Options = Screen<OptionsScreen>(p.transform, o =>
+                Page<MainPauseScreen>(p.transform, null);
+                Options = Page<OptionsScreen>(p.transform, o =>
                 {
                     o.VolumeSlider = Slider(o.transform, "Volume");
                     o.LanguageToggle = Toggle(o.transform, "Language");
                     o.StartingTapeToggle = Toggle(o.transform, "Starting Tape");
                     o.Buttons = new[] { On<MenuButton>(o.transform, "Graphics", b => b.ButtonText = Text(b.transform, "Text", "Graphics")) };
                 });
-                Graphics = Screen<GraphicsScreen>(p.transform, g =>
+                Graphics = Page<GraphicsScreen>(p.transform, g =>
                 {
                     g.QualatyLevel = Toggle(g.transform, "Quality");
                     g.VSync = Toggle(g.transform, "VSync");
@@ -112,18 +112,19 @@ public abstract class MenuTest : EngineTest, IDisposable
                     g.TargetFPS = Toggle(g.transform, "Target FPS");
                     g.Resolution = Toggle(g.transform, "Resolution");
                 });
-                Subtitles = Screen<SubtitleScreen>(p.transform, s =>
+                Subtitles = Page<SubtitleScreen>(p.transform, s =>
                 {
                     s.EnableSubtitlesToggle = Toggle(s.transform, "Subtitles");
                     s.SubtitleSizeSlider = Slider(s.transform, "Subtitle Size");
                     s.SubtitleColorToggle = Toggle(s.transform, "Subtitle Color");
                 });
-                InputOptions = Screen<InputScreen>(p.transform, i =>
+                InputOptions = Page<InputScreen>(p.transform, i =>
                 {
                     i.MouseSensitivitySlider = Slider(i.transform, "Mouse Sensitivity");
                     i.LookInvertToggle = Toggle(i.transform, "Invert Look");
+                    i.MouseSensitivitySlider.Slider.onValueChanged.AddListener(v => i.SetMouseSensitivity());
                 });
-                Remap = Screen<ControlRemapScreen>(p.transform, r => MoveRow = On<InputActionMapper>(r.transform, "Move", a =>
+                Remap = Page<ControlRemapScreen>(p.transform, r => MoveRow = On<InputActionMapper>(r.transform, "Move", a =>
                 {
                     a.ActionID = 1;
                     a.ActionLabel = Text(a.transform, "Label", "Move");
