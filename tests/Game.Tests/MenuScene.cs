@@ -126,12 +126,13 @@ public abstract class MenuTest : EngineTest, IDisposable
                 });
                 Remap = Page<ControlRemapScreen>(p.transform, r => MoveRow = On<InputActionMapper>(r.transform, "Move", a =>
                 {
+                    On<Button>(r.transform, "ResetInputs").gameObject.AddComponent<ResetInputsButton>();
                     a.ActionID = 1;
                     a.ActionLabel = Text(a.transform, "Label", "Move");
-                    a.PositiveAxisButton = On<Button>(a.transform, "Forward");
-                    a.PositiveAxisLabel = Text(a.PositiveAxisButton.transform, "Text", "Forward");
-                    a.NegativeAxisButton = On<Button>(a.transform, "Backward");
-                    a.NegativeAxisLabel = Text(a.NegativeAxisButton.transform, "Text", "Backward");
+                    a.PositiveAxisLabel = Text(a.transform, "ForwardLabel", "Forward");
+                    a.PositiveAxisButton = Text(a.transform, "Forward").gameObject.AddComponent<Button>();
+                    a.NegativeAxisLabel = Text(a.transform, "BackwardLabel", "Backward");
+                    a.NegativeAxisButton = Text(a.transform, "Backward").gameObject.AddComponent<Button>();
                 }));
             });
         });
