@@ -41,6 +41,12 @@ public class CreditsScreen : MenuScreen
 
     }
 
+    public override void ShowScreen()
+    {
+        base.ShowScreen();
+        StartCoroutine(FadeCreditsRoutine(false));
+    }
+
 
     /// <summary>
     /// The alphas are reversed against the name: fadeIn goes from opaque to clear. The fade takes
