@@ -200,6 +200,15 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        /// <summary>The value kept under that name; ERR_EVENT_NOTFOUND for a name never set on this instance.</summary>
+        public RESULT getParameterByName(string name, out float value)
+        {
+            State s = Live;
+            value = 0f;
+            if (s == null) return RESULT.ERR_INVALID_HANDLE;
+            return name != null && s.parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
+        }
+
         /// <summary>Keeps the value under that name (the stand-in's events accept any parameter name).</summary>
         public RESULT setParameterByName(string name, float value, bool ignoreseekspeed = false)
         {
