@@ -72,3 +72,78 @@ public class MenuAudioJobs : MenuTest
         Assert.Equal((PLAYBACK_STATE.STOPPED, PLAYBACK_STATE.STOPPED), (State(hum), State(radio.EventInstance)));
     }
 }
+
+public class MenuHelperJobs : MenuTest
+{
+    [Fact]
+    public void HoveredButtonsHighlightAndClicksPlayTheirSounds()
+    {
+        GameScene();
+        UnityEngine.UI.Button Make(string name, string sound) => Live(On<UnityEngine.UI.Button>(null, name, b =>
+        {
+            Text(b.transform, "Text", name);
+            b.gameObject.AddComponent<UnityEngine.UI.Image>();
+            b.gameObject.AddComponent<UIMouseOver>().TextHighlight = true;
+            b.GetComponent<UIMouseOver>().UISound = RuntimeManager.PathToEventReference(sound);
+        }));
+        UnityEngine.UI.Button resume = Make("Resume", "event:/UI/Click"), quiet = Make("Quiet", null);
+        TMPro.TextMeshProUGUI text = resume.GetComponentInChildren<TMPro.TextMeshProUGUI>();
+
+        Engine.ClickUI(resume.gameObject);
+        ColorUtility.TryParseHtmlString("#2E3287", out Color highlight);
+        Assert.Equal(highlight, text.color);
+        Assert.Equal(Color.white, resume.GetComponent<UnityEngine.UI.Image>().color);
+        Assert.True(AudioManager.IsPlaying(resume.GetComponent<UIMouseOver>().UISound));
+        Engine.ClickUI(quiet.gameObject);
+        Assert.Equal((Color.white, Color.clear), (text.color, resume.GetComponent<UnityEngine.UI.Image>().color));
+        Assert.False(Logged("Failed to play sfx"));
+
+        ClickableObject bell = Live(On<ClickableObject>(null, "Bell", c => On<PlaySFXOnClick>(c.transform, "Sound", p =>
+        {
+            (p.clickableObject, p.onMouseUp, p.is3D) = (c, true, true);
+            p.onClickFmodEvent = RuntimeManager.PathToEventReference("event:/Bell");
+        })));
+        Engine.AddAudioEvent("event:/Bell", 0, true);
+        bell.MouseDownInput();
+        Assert.False(AudioManager.IsPlaying(RuntimeManager.PathToEventReference("event:/Bell")));
+        bell.MouseUpInput();
+        Assert.True(AudioManager.IsPlaying(RuntimeManager.PathToEventReference("event:/Bell")));
+        Assert.False(Logged("Passed fmod event 'event:/Bell' is 3D, but no transform"));
+    }
+
+    [Fact]
+    public void PlaytimeCountsOnFromTheSavedTimeAndWhileHidden()
+    {
+        PlayerPrefs.SetFloat("Playtime", 3600f);
+        Playtime.LastOpenedMenuTime = 0f;
+        Playtime clock = Live(On<Playtime>(null, "Playtime", p => p.gameObject.AddComponent<TMPro.TextMeshProUGUI>()));
+        TMPro.TextMeshProUGUI text = clock.GetComponent<TMPro.TextMeshProUGUI>();
+        Engine.Run(2.1f);
+        Assert.Equal("01:00:02", text.text);
+
+        clock.gameObject.SetActive(false);
+        Assert.Equal(3602.1f, PlayerPrefs.GetFloat("Playtime"), 1);
+        Engine.Run(3f);
+        clock.gameObject.SetActive(true);
+        Assert.Equal("01:00:05", text.text);
+    }
+
+    [Fact]
+    public void LaunchPicksAndKeepsAPictureAndShowsTheSteamName()
+    {
+        Material[] pictures = { new Material("Brother"), new Material("Sister"), new Material("Both") };
+        MeshRenderer first = Live(On<RandomizeMaterialOnLaunch>(null, "SiblingPicture", r => r.RandomMaterials = pictures)).GetComponent<MeshRenderer>();
+        int pick = PlayerPrefs.GetInt("SiblingPicture", -1);
+        Assert.Same(pictures[pick], first.sharedMaterial);
+        Assert.False(Logged("Randomize Material component"));
+
+        MeshRenderer copy = Live(On<RandomizeMaterialOnLaunch>(null, "Frame", r => r.RandomMaterials = pictures)).GetComponent<MeshRenderer>();
+        Assert.Same(pictures[pick], copy.sharedMaterial);
+        Assert.True(Logged("Randomize Material component on Frame has a different player pref var name"));
+
+        Live(On<DorvodorSteamworks>(null, "Steam"));
+        TMPro.TextMeshProUGUI version = Live(On<TMPro.TextMeshProUGUI>(null, "Version", t => t.gameObject.AddComponent<SteamBetaNameDisplay>()));
+        Engine.Frame();
+        Assert.Equal("v1.0 - SteamID: " + System.Environment.UserName, version.text);
+    }
+}
