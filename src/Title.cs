@@ -199,12 +199,12 @@ public class Title : Singleton<Title>, ILocalizationTermFinder
     void NewGame()
     {
         DisableClickables();
-        StartNewGame();
+        StartCoroutine(NewGameRoutine());
     }
 
     /// <summary>
     /// Fades to black, shows the letter, fades back in, then waits for Rewired action 4 before
-    /// starting. NewGame does not call this.
+    /// starting. NewGame starts this.
     /// </summary>
     IEnumerator NewGameRoutine()
     {

@@ -115,7 +115,6 @@ public class MenuHelperJobs : MenuTest
     public void PlaytimeCountsOnFromTheSavedTimeAndWhileHidden()
     {
         PlayerPrefs.SetFloat("Playtime", 3600f);
-        Playtime.LastOpenedMenuTime = 0f;
         Playtime clock = Live(On<Playtime>(null, "Playtime", p => p.gameObject.AddComponent<TMPro.TextMeshProUGUI>()));
         TMPro.TextMeshProUGUI text = clock.GetComponent<TMPro.TextMeshProUGUI>();
         Engine.Run(2.1f);

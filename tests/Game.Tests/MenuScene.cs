@@ -1,7 +1,9 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Video = UnityEngine.Video;
 
@@ -11,8 +13,6 @@ using Video = UnityEngine.Video;
 /// </summary>
 public abstract class MenuTest : EngineTest, IDisposable
 {
-    void IDisposable.Dispose() { System.IO.File.AppendAllLines("/tmp/m6/log.txt", new[] { "==== " + GetType().Name }.Concat(UnityEngine.StandIn.Engine.Log.Select(l => l.type + ": " + l.message))); Dispose(); } // DEBUG
-
     protected MenuManager Menus;
     protected PauseMenu Pause;
     protected OptionsScreen Options;
@@ -22,8 +22,24 @@ public abstract class MenuTest : EngineTest, IDisposable
     protected ControlRemapScreen Remap;
     protected InputActionMapper MoveRow;
 
+    readonly CultureInfo culture = CultureInfo.CurrentCulture;
+
     /// <summary>A player's machine runs under a named culture, which the default language is read from.</summary>
-    protected MenuTest() { System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US"); }
+    protected MenuTest()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        Launch();
+    }
+
+    void IDisposable.Dispose()
+    {
+        CultureInfo.CurrentCulture = culture;
+        Launch();
+        Dispose();
+    }
+
+    /// <summary>The game's static state as at launch (a scene unloaded by Engine.Reset gets no OnDisable).</summary>
+    static void Launch() => (ControlRemapScreen.ControlRemapIsOpen, Title.doDemoZoom, Playtime.LastOpenedMenuTime) = (false, false, 0f);
 
     /// <summary>A new object under parent (inactive when it has none) with component T set up.</summary>
     protected static T On<T>(Transform parent, string name, Action<T> setup = null) where T : Component
@@ -61,11 +77,20 @@ public abstract class MenuTest : EngineTest, IDisposable
         return s;
     }
 
+    protected static OptionsScreen OptionsPage(Transform menu) => Page<OptionsScreen>(menu, o =>
+    {
+        o.VolumeSlider = Slider(o.transform, "Volume");
+        o.LanguageToggle = Toggle(o.transform, "Language");
+        o.StartingTapeToggle = Toggle(o.transform, "Starting Tape");
+        o.Buttons = new[] { On<MenuButton>(o.transform, "Graphics", b => b.ButtonText = Text(b.transform, "Text", "Graphics")) };
+    });
+
     /// <summary>The player with its camera, the cursor, save, audio, video, subtitle and scene-load managers, the
     /// confirmation window, and the menu manager holding the pause menu and its screens.</summary>
     protected void GameScene()
     {
         Live(On<CursorManager>(null, "CursorManager"));
+        Live(On<BoxCollider>(null, "Floor", f => (f.transform.position, f.transform.localScale) = (new Vector3(0, -1.5f, 0), new Vector3(50, 1, 50))));
         Live(On<PlayerInputController>(null, "Player", p =>
         {
             p.gameObject.AddComponent<CharacterController>();
@@ -74,7 +99,6 @@ public abstract class MenuTest : EngineTest, IDisposable
             On<PlayerCamera>(p.transform, "Camera", c =>
             {
                 c.gameObject.AddComponent<Camera>().tag = "MainCamera";
-                c.gameObject.tag = "MainCamera";
                 c.BlackoutImage = On<Image>(c.transform, "Blackout");
                 c.PauseButton = On<Button>(c.transform, "PauseButton");
                 c.BackButton = On<Button>(c.transform, "BackButton");
@@ -97,13 +121,7 @@ public abstract class MenuTest : EngineTest, IDisposable
             Pause = On<PauseMenu>(m.transform, "PauseMenu", p =>
             {
                 Page<MainPauseScreen>(p.transform, null);
-                Options = Page<OptionsScreen>(p.transform, o =>
-                {
-                    o.VolumeSlider = Slider(o.transform, "Volume");
-                    o.LanguageToggle = Toggle(o.transform, "Language");
-                    o.StartingTapeToggle = Toggle(o.transform, "Starting Tape");
-                    o.Buttons = new[] { On<MenuButton>(o.transform, "Graphics", b => b.ButtonText = Text(b.transform, "Text", "Graphics")) };
-                });
+                Options = OptionsPage(p.transform);
                 Graphics = Page<GraphicsScreen>(p.transform, g =>
                 {
                     g.QualatyLevel = Toggle(g.transform, "Quality");
@@ -142,7 +160,48 @@ public abstract class MenuTest : EngineTest, IDisposable
             a.DefaultPoolSize = 2;
             a.PooledAudioObject = On<PoolableAudio>(null, "PooledAudio", p => p.gameObject.AddComponent<AudioSource>()).gameObject;
         }));
-        UnityEngine.StandIn.Engine.Frame();
+        Engine.Frame();
+    }
+
+    /// <summary>The title scene: the game scene's managers, the title menu with its options screen, and the title's
+    /// clickables in front of the camera (the start button at the centre of the screen).</summary>
+    protected Title TitleScene(bool gameStarted)
+    {
+        GameScene();
+        SaveManager.Instance.Data.GameStarted = gameStarted;
+        Live(On<TitleMenu>(null, "TitleMenu", t => OptionsPage(t.transform)));
+        ClickableObject Clickable(Transform title, string name) => On<ClickableObject>(title, name, c => c.gameObject.AddComponent<MeshRenderer>());
+        Title screen = Live(On<Title>(null, "Title", t =>
+        {
+            (t.QuitClickable, t.OptionsClickable, t.StartGameClickable) = (Clickable(t.transform, "Quit"), Clickable(t.transform, "Options"), Clickable(t.transform, "Start"));
+            t.StartGameClickable.gameObject.AddComponent<BoxCollider>();
+            t.StartGameClickable.GetComponent<MeshRenderer>().sharedMaterial = new Material("Start");
+            t.StartGameClickable.gameObject.AddComponent<MaterialLocalizer>();
+            t.StartGameClickable.transform.position = new Vector3(0, 0, 2);
+            t.ContinueClickable = Clickable(t.transform, "Continue");
+            t.ContinueClickable.gameObject.SetActive(false);
+            t.VersionNumber = Text(t.transform, "Version");
+            t.NewGameMaterial = new Material("NewGame");
+            t.KateLetter = On<Image>(t.transform, "KateLetter", i => i.gameObject.AddComponent<TalmeRa.Dorvodor.FirstGame.KateLetterLocalization>()).gameObject;
+            t.KateLetter.SetActive(false);
+            (t.letterFadeTime, t.delayZoomDuration, t.zoomOutDuration) = (0.5f, 0.5f, 1f);
+            t.demoZoomPosition = On<Transform>(t.transform, "ZoomStart", z => z.position = new Vector3(0, 1, -5));
+            t.cameraPosition = On<Transform>(t.transform, "ZoomEnd", z => z.position = new Vector3(0, 1, 0));
+            t.startGameFmodEvent = FMODUnity.RuntimeManager.PathToEventReference("event:/UI/StartGame");
+            t.SettingResetDebugSound = FMODUnity.RuntimeManager.PathToEventReference("event:/UI/Reset");
+        }));
+        Engine.SetMousePosition(new Vector3(960, 540, 0));
+        Engine.Frame();
+        return screen;
+    }
+
+    /// <summary>A click with the player's interact button at the mouse, and the click lockout's wait.</summary>
+    protected static void Click()
+    {
+        Engine.PressMouse(0);
+        Engine.Frame();
+        Engine.ReleaseMouse(0);
+        Engine.Run(0.2f);
     }
 
     /// <summary>Pauses and presses Options on the main pause screen; a frame lets the screen's widgets start.</summary>
@@ -150,8 +209,8 @@ public abstract class MenuTest : EngineTest, IDisposable
     {
         Menus.PauseGame(true);
         Pause.GetComponentInChildren<MainPauseScreen>().OptionsButton();
-        UnityEngine.StandIn.Engine.Frame();
+        Engine.Frame();
     }
 
-    protected bool Logged(string start) => UnityEngine.StandIn.Engine.Log.Any(l => l.message.StartsWith(start));
+    protected bool Logged(string start) => Engine.Log.Any(l => l.message.StartsWith(start));
 }
