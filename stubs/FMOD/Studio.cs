@@ -170,6 +170,13 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        public RESULT getPaused(out bool paused)
+        {
+            State s = Live;
+            paused = s != null && s.paused;
+            return s != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+
         public RESULT setPaused(bool paused)
         {
             State s = Live;
@@ -178,12 +185,28 @@ namespace FMOD.Studio
             return RESULT.OK;
         }
 
+        public RESULT getVolume(out float volume)
+        {
+            State s = Live;
+            volume = s != null ? s.volume : 0f;
+            return s != null ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
+        }
+
         public RESULT setVolume(float volume)
         {
             State s = Live;
             if (s == null) return RESULT.ERR_INVALID_HANDLE;
             s.volume = volume;
             return RESULT.OK;
+        }
+
+        /// <summary>The value kept under that name; ERR_EVENT_NOTFOUND for a name never set on this instance.</summary>
+        public RESULT getParameterByName(string name, out float value)
+        {
+            State s = Live;
+            value = 0f;
+            if (s == null) return RESULT.ERR_INVALID_HANDLE;
+            return name != null && s.parameters.TryGetValue(name, out value) ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
 
         /// <summary>Keeps the value under that name (the stand-in's events accept any parameter name).</summary>
@@ -236,6 +259,14 @@ namespace FMOD.Studio
         {
             globals[name] = value;
             return RESULT.OK;
+        }
+
+        /// <summary>A global parameter's value; ERR_EVENT_NOTFOUND for a name never set.</summary>
+        public RESULT getParameterByName(string name, out float value)
+        {
+            value = 0f;
+            bool found = name != null && globals.TryGetValue(name, out value);
+            return found ? RESULT.OK : RESULT.ERR_EVENT_NOTFOUND;
         }
 
         /// <summary>The global parameters that have been set.</summary>
