@@ -488,9 +488,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 		if (enabled)
 		{
             //Check if looking to far before enabling the camera as to not snap the cam direction
-            xRotation = mainCam.transform.eulerAngles.x;
-            // eulerAngles.x is in the range 0 to 360, so when looking up (for example 350) this
-            // clamps to 90 and does not give -10.
+            xRotation = Mathf.DeltaAngle(0f, mainCam.transform.eulerAngles.x);
             xRotation = Mathf.Clamp(xRotation, -90f, 90f);
         }
 	}

@@ -77,6 +77,13 @@ namespace UnityEngine
             return a + delta * Clamp01(t);
         }
 
+        // The shortest difference from current to target in degrees, in -180..180.
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
 
         // t wrapped into 0..length.

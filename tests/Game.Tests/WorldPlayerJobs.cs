@@ -1,0 +1,123 @@
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+public class WorldPlayerJobs : WorldTest
+{
+    // Job 1: Rewired movement axes move the character controller; sprint, slow movement, crouch.
+    [Fact]
+    public void WalkSprintSlowCrouchAndFallWhileMovementIsOff()
+    {
+        Scene();
+        Player.ToggleMovement(true);
+        Hold(KeyCode.W, 1f);
+        Assert.Equal(15f, Player.transform.position.z, 1);
+
+        Engine.PressKey(KeyCode.LeftShift);
+        Hold(KeyCode.W, 1f);
+        Assert.Equal(15f + 26.25f, Player.transform.position.z, 1);
+        Player.ToggleSlowMovement(true);
+        Hold(KeyCode.D, 1f);
+        Engine.ReleaseKey(KeyCode.LeftShift);
+        Assert.Equal(5f, Player.transform.position.x, 1);
+
+        Hold(KeyCode.LeftControl, 0.5f);
+        Assert.Equal(-0.2f, Eye.transform.localPosition.y, 3);
+        Engine.Run(0.5f);
+        Assert.Equal(0.6f, Eye.transform.localPosition.y, 3);
+
+        // Movement off: keys do nothing, but SimpleMove still lets the player fall to the floor.
+        Player.ToggleMovement(false);
+        Player.transform.position = new Vector3(0f, 4f, 0f);
+        Hold(KeyCode.W, 1.5f);
+        Assert.Equal(0f, Player.transform.position.z);
+        Assert.InRange(Player.transform.position.y, 0f, 0.2f);
+    }
+
+    // Job 2 and B1: mouse look scaled by sensitivity / dampner, pitch clamp, invert, camera toggle, ending look.
+    [Fact]
+    public void LookTurnsBodyAndPitchesCameraWithinLimits()
+    {
+        Scene();
+        CursorManager.mouseSensitivity = 0.5f;
+        Player.ToggleMovement(true);
+        Engine.MoveMouse(100f, 40f);
+        Engine.Frame();
+        Assert.Equal(5f, Player.transform.eulerAngles.y, 2);
+        Assert.Equal(-2f, Player.xRotation, 3);
+
+        Player.InvertLook = true;
+        Engine.MoveMouse(0f, 4000f);
+        Engine.Frame();
+        Assert.Equal(90f, Player.xRotation);
+        Player.InvertLook = false;
+
+        // Looking 10 degrees up, the camera is handed back (as at the end of a cutscene) without a snap.
+        Engine.MoveMouse(0f, 2000f);
+        Engine.Frame();
+        Player.ToggleCamera(false);
+        Engine.MoveMouse(300f, 300f);
+        Engine.Frame();
+        Assert.Equal(5f, Player.transform.eulerAngles.y, 2);
+        Player.ToggleCamera(true);
+        Engine.Frame();
+        Assert.Equal(350f, Eye.transform.eulerAngles.x, 2);
+
+        // The ending's look stays within EndCamClamp of where it started.
+        Player.ToggleMovement(false);
+        Player.endingLookEnabled = true;
+        Engine.MoveMouse(-2000f, -2000f);
+        Engine.Frame();
+        Assert.Equal(35f, Eye.transform.localEulerAngles.x, 2);
+        Assert.Equal(315f, Eye.transform.localEulerAngles.y, 2);
+    }
+
+    // Job 3: hover enter/exit, press and release through Rewired action 4, the 0.1 s lockout, reach, CanClick.
+    [Fact]
+    public void ClickingAWorldObjectSendsDownAndUpOnce()
+    {
+        Scene();
+        var box = Clickable("Box", new Vector3(0f, 0.6f, 3f));
+        int downs = 0, ups = 0;
+        box.OnClickDownEvent += _ => downs++;
+        box.OnClickUpEvent += _ => ups++;
+        ClickableObject seen = null;
+        Player.onMouse1Up = c => seen = c;
+        Engine.Frame();
+        Assert.True(CursorIsClick());
+
+        Engine.PressMouse(0);
+        Engine.Frame();
+        Engine.ReleaseMouse(0);
+        Engine.Frame();
+        Engine.PressMouse(0);
+        Engine.Frame();
+        Engine.ReleaseMouse(0);
+        Engine.Frame();
+        Assert.Equal((1, 1), (downs, ups));
+        Assert.Same(box, seen);
+
+        // Out of reach straight ahead, but within the longer reach looking down.
+        box.transform.position = new Vector3(0f, 0.6f, 5.5f);
+        Engine.Run(0.2f);
+        Assert.False(CursorIsClick());
+        Floor.size = new Vector3(2f, 1f, 2f);
+        box.transform.position = new Vector3(0f, 0.6f - 2.75f, 4.76f);
+        box.transform.localScale = Vector3.one * 0.3f;
+        Player.ToggleMovement(true);
+        Engine.MoveMouse(0f, -600f);
+        Engine.Frame();
+        Centre();
+        Engine.Frame();
+        Assert.True(CursorIsClick());
+        Click();
+        Assert.Equal((2, 2), (downs, ups));
+
+        // A clickable that can't be clicked counts as nothing under the cursor.
+        box.CanClick = false;
+        Engine.Frame();
+        Assert.False(CursorIsClick());
+        Click();
+        Assert.Equal((2, 2), (downs, ups));
+    }
+}
