@@ -305,7 +305,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 		}
 
 		// Releasing over a clickable sends MouseUpInput instead of dropping. Releasing over a
-		// surface that is not clickable drops the item even when holdRelease is set.
+		// surface that is not clickable, or over nothing, drops the item unless holdRelease is set.
 		if (RewiredPlayer.GetButtonUp(4) && mouseIsDown)
 		{
 			mouseIsDown = false;
@@ -317,7 +317,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 				{
 					clickScript.MouseUpInput();
 				}
-				else if (HeldObject != null && CanDropObjects && HeldObject.canDrop && movementEnabled)
+				else if (HeldObject != null && CanDropObjects && HeldObject.canDrop && !HeldObject.holdRelease && movementEnabled)
 				{
                     DropHeldObject(true);
 				}

@@ -120,4 +120,112 @@ public class WorldPlayerJobs : WorldTest
         Click();
         Assert.Equal((2, 2), (downs, ups));
     }
+
+    // Job 4: a click on a holdable puts it in the hand.
+    [Fact]
+    public void ClickingAHoldablePutsItInTheHand()
+    {
+        Scene();
+        var cup = Holdable<HoldableObject>("Cup", new Vector3(0f, 0.6f, 2f), h => h.HoldPosition = new Vector3(0f, 0f, 0.1f));
+        var handle = Child<Transform>(cup.transform, "Handle");
+        int shots = 0;
+        cup.onPickUpOneShot = () => shots++;
+        HoldableObject changed = null;
+        Player.OnHeldItemChanged += h => changed = h;
+        Engine.Frame();
+        Click();
+        Assert.Same(cup, Player.HeldObject);
+        Assert.Same(cup, changed);
+        Assert.True(cup.HeldObjRigidbody.isKinematic);
+        Assert.False(cup.GetComponent<BoxCollider>().enabled);
+        Assert.Equal(LayerMask.NameToLayer("HeldObjectInHand"), handle.gameObject.layer);
+        Assert.Same(Player.HeldObjectHoldTransform, cup.transform.parent);
+        Assert.Equal(new Vector3(0f, 0f, 0.1f), cup.transform.localPosition);
+        Assert.Equal(1, Played("Hold"));
+        Assert.Equal(1, shots);
+        Assert.Null(cup.onPickUpOneShot);
+
+        // Hands full, pick-up turned off, holding turned off, or the camera zooming: the click is refused.
+        var book = Holdable<HoldableObject>("Book", new Vector3(1f, 0.6f, 2f));
+        book.Event_OnClick(book.gameObject);
+        Assert.Same(cup, Player.HeldObject);
+        Player.DropHeldObject(false, false);
+        book.canPickUp = false;
+        book.Event_OnClick(book.gameObject);
+        Assert.Null(Player.HeldObject);
+        Player.CanHoldObjects = false;
+        Assert.False(Player.PutHoldableObjectIntoPlayersHand(book));
+        Player.CanHoldObjects = true;
+        book.canPickUp = true;
+        Rig.ZoomIn(Child<Transform>(null, "Zoom", new Vector3(0f, 0.6f, 1f)));
+        book.Event_OnClick(book.gameObject);
+        Assert.Null(Player.HeldObject);
+        Assert.True(Logged("Cannot pick up item while zooming"));
+    }
+
+    // Job 5 and B2: releasing the click over a surface or over nothing drops the held item; holdRelease keeps it once.
+    [Fact]
+    public void ReleasingOverASurfaceOrNothingDropsTheItem()
+    {
+        Scene();
+        var shelf = Child<Transform>(null, "Shelf");
+        var cup = Holdable<HoldableObject>("Cup", new Vector3(0f, 0.6f, 2f), h => { h.transform.SetParent(shelf); h.ThrowPosOffset = Vector3.up * 0.1f; });
+        HoldableObject changed = cup;
+        Player.OnHeldItemChanged += h => changed = h;
+        Player.ToggleMovement(true);
+        Engine.Frame();
+        Click();
+        Assert.Same(cup, Player.HeldObject);
+
+        // Over nothing: dropped at the drop point with physics back on and thrown forward and up.
+        Click();
+        Assert.Null(Player.HeldObject);
+        Assert.Null(changed);
+        Assert.Same(shelf, cup.transform.parent);
+        Assert.Equal(LayerMask.NameToLayer("HeldObject"), cup.gameObject.layer);
+        Assert.False(cup.HeldObjRigidbody.isKinematic);
+        Assert.Equal(3f, cup.HeldObjRigidbody.velocity.z, 3);
+        Assert.True(cup.GetComponent<BoxCollider>().enabled);
+        Assert.Equal(1, Played("Drop"));
+
+        // Over a wall closer than the drop point: dropped one unit back out of the wall, even after a
+        // holdRelease pick-up has had its first release.
+        Player.PutHoldableObjectIntoPlayersHand(cup);
+        cup.holdRelease = true;
+        Make<BoxCollider>("Wall", w => w.transform.position = new Vector3(0f, 0.6f, 1.5f));
+        Click();
+        Assert.Same(cup, Player.HeldObject);
+        Assert.False(cup.holdRelease);
+        Engine.PressMouse(0);
+        Engine.Frame();
+        Engine.ReleaseMouse(0);
+        Engine.Frame();
+        Assert.Null(Player.HeldObject);
+        Assert.True(Logged("Wall was in the way of throw position"));
+        Near(new Vector3(0f, 0.7f, 0f), cup.transform.position);
+    }
+
+    // Job 6: releasing the right button uses the held item.
+    [Fact]
+    public void RightClickUsesTheHeldItem()
+    {
+        Scene();
+        var cup = Holdable<HoldableObject>("Cup", new Vector3(0f, 0.6f, 2f));
+        int uses = 0;
+        cup.onUse = () => uses++;
+        var used = new System.Collections.Generic.List<HoldableObject>();
+        Player.onMouse2Down = h => used.Add(h);
+        Engine.PressMouse(1);
+        Engine.Frame();
+        Engine.ReleaseMouse(1);
+        Engine.Frame();
+        Player.PutHoldableObjectIntoPlayersHand(cup);
+        Engine.Run(0.2f);
+        Engine.PressMouse(1);
+        Engine.Frame();
+        Engine.ReleaseMouse(1);
+        Engine.Frame();
+        Assert.Equal(1, uses);
+        Assert.Equal(new HoldableObject[] { null, cup }, used);
+    }
 }

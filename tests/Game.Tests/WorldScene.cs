@@ -32,6 +32,8 @@ public abstract class WorldTest : EngineTest
 
     protected static int Played(string name) => AudioManager.GetAllInstancesOfSfx(Sfx(name)).Count;
 
+    protected static void Near(Vector3 expected, Vector3 actual) => Xunit.Assert.True(Vector3.Distance(expected, actual) < 1e-3f, expected + " != " + actual);
+
     protected static bool Logged(string start) => Engine.Log.Exists(l => l.message.StartsWith(start));
 
     /// <summary>Builds the managers and the player, standing on the floor at the origin and looking along +z.</summary>
