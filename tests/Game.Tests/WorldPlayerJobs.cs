@@ -228,4 +228,62 @@ public class WorldPlayerJobs : WorldTest
         Assert.Equal(1, uses);
         Assert.Equal(new HoldableObject[] { null, cup }, used);
     }
+
+    // Job 7: a click on an interactable zooms the camera in; the Back button zooms it out again.
+    [Fact]
+    public void ClickingAnInteractableZoomsInAndBackZoomsOut()
+    {
+        Scene();
+        var side = Clickable("Side", new Vector3(1f, 0.6f, 3f));
+        var tv = Make<InteractableObject>("TV", i =>
+        {
+            i.InteractClickable = Clickable("Screen", new Vector3(0f, 0.6f, 3f));
+            i.AdditionalInteractClickables = new[] { side };
+            i.CameraZoomTransform = Child<Transform>(i.transform, "Zoom", new Vector3(0f, 0.6f, 2f));
+            i.CameraZoomTransform.rotation = Quaternion.Euler(20f, 0f, 0f);
+        });
+        Make<InteractableObject>("Shelf", i => { i.InteractClickable = Clickable("Books", new Vector3(5f, 0f, 5f)); i.AdditionalInteractClickables = new ClickableObject[1]; });
+        Make<ItemManager>();
+        Assert.True(Logged("AdditionalInteractClickable is null"));
+        var events = new System.Collections.Generic.List<string>();
+        tv.onZoomInStart = _ => events.Add("in");
+        tv.onZoomInEnd = _ => events.Add("in end");
+        tv.onZoomOutStart = _ => events.Add("out");
+        tv.onZoomOutEnd = _ => events.Add("out end");
+        Player.OnInteractableChanged += i => events.Add(i == null ? "none" : i.name);
+        Player.ToggleMovement(true);
+        Engine.MoveMouse(0f, 200f);
+        Engine.Frame();
+        Centre();
+        Click();
+
+        // While zooming: the view is taken, a click on the TV is ignored and another zoom's end action waits.
+        Assert.True(Rig.CameraIsZooming);
+        Assert.Null(Eye.transform.parent);
+        Assert.False(Player.movementEnabled || Player.CanHoldObjects || Player.CanDropObjects);
+        Assert.False(side.gameObject.activeSelf);
+        Assert.Same(tv, Player.CurrentInteractable);
+        tv.Event_OnClick(tv.gameObject);
+        Assert.False(Logged("Camera already doing a zoom"));
+        int queued = 0;
+        Assert.Null(Rig.ZoomIn(tv.CameraZoomTransform, () => queued++));
+        Engine.Run(2.1f);
+        Assert.True(Rig.CameraZoomedIn);
+        Near(new Vector3(0f, 0.6f, 2f), Eye.transform.position);
+        Assert.Equal(20f, Eye.transform.eulerAngles.x, 2);
+        Assert.Equal(1, queued);
+        Assert.True(Cursor.visible);
+        Assert.True(Rig.BackButton.gameObject.activeSelf);
+
+        Engine.ClickUI(Rig.BackButton.gameObject);
+        Engine.Run(2.1f);
+        Assert.False(Rig.CameraZoomedIn);
+        Assert.Same(Player.transform, Eye.transform.parent);
+        Near(new Vector3(0f, 0.6f, 0f), Eye.transform.localPosition);
+        Assert.Equal(-10f, Player.xRotation, 2);
+        Assert.True(Player.movementEnabled && Player.CanHoldObjects && Player.CanDropObjects);
+        Assert.True(side.gameObject.activeSelf && tv.InteractClickable.gameObject.activeSelf);
+        Assert.False(Cursor.visible || Rig.BackButton.gameObject.activeSelf);
+        Assert.Equal(new[] { "TV", "in", "in end", "none", "out", "out end" }, events);
+    }
 }

@@ -68,6 +68,9 @@ public abstract class WorldTest : EngineTest
             Rig.PauseButton = Child<Button>(p.transform, "Pause");
             Rig.SkipButton = Child<Button>(p.transform, "Skip");
             Rig.PauseButtonGlow = Child<Image>(p.transform, "Glow");
+            Rig.BackButton.onClick.AddListener(Rig.Button_BackButtonPressed);
+            Rig.PauseButton.onClick.AddListener(Rig.Button_PauseButtonPressed);
+            Rig.SkipButton.onClick.AddListener(Rig.Button_SkipButtonPressed);
         });
         Centre();
     }
