@@ -8,14 +8,19 @@ public class WorldZoneJobs : WorldTest
     static readonly Vector3 Zone = new Vector3(10f, 0f, 10f);
     readonly Material wood = new Material("Wood"), noise = new Material("Static");
 
-    /// <summary>A trigger box of side 3 around Zone with T on it.</summary>
-    static T ZoneOf<T>(System.Action<T> setup) where T : Component => Make<T>("Zone", z =>
+    /// <summary>A trigger box of the given side at a point, with T added after its collider as the scene holds it.</summary>
+    static T Trigger<T>(string name, Vector3 at, float side, System.Action<T> setup) where T : Component
     {
-        z.transform.position = Zone;
-        z.transform.localScale = Vector3.one * 3f;
-        z.gameObject.AddComponent<BoxCollider>().isTrigger = true;
-        setup(z);
-    });
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.position = at;
+        go.transform.localScale = Vector3.one * side;
+        go.AddComponent<BoxCollider>().isTrigger = true;
+        T t = go.AddComponent<T>();
+        setup(t);
+        go.SetActive(true);
+        return t;
+    }
 
     HoldableObject Item(string name, float x) =>
         Holdable<HoldableObject>(name, new Vector3(x, 0f, 5f), h => h.gameObject.AddComponent<MeshRenderer>().sharedMaterial = wood);
@@ -27,7 +32,7 @@ public class WorldZoneJobs : WorldTest
     public void BatchZoneRespawnsItsItemsBehindStatic()
     {
         Scene();
-        var zone = ZoneOf<RemoveHeldObjTrigger>(z => { z.StaticMaterial = noise; z.StaticAudioFmodEvent = Sfx("Static"); });
+        var zone = Trigger<RemoveHeldObjTrigger>("Zone", Zone, 3f, z => { z.StaticMaterial = noise; z.StaticAudioFmodEvent = Sfx("Static"); });
         var tv = Make<InteractableObject>("TV", i =>
         {
             i.InteractClickable = Clickable("Screen", new Vector3(0f, 0.6f, 3f));
@@ -75,7 +80,7 @@ public class WorldZoneJobs : WorldTest
     public void TimedZoneRespawnsAnItemLeftInIt()
     {
         Scene();
-        ZoneOf<RemoveHeldObjTimerTrigger>(z => { z.DelayBeforeReset = 2f; z.StaticMaterial = noise; });
+        Trigger<RemoveHeldObjTimerTrigger>("Zone", Zone, 3f, z => { z.DelayBeforeReset = 2f; z.StaticMaterial = noise; });
         HoldableObject cup = Item("Cup", 5f);
         var handle = Child<HoldableObjectTrigger>(cup.transform, "Handle");
         handle.holdableObject = cup;
@@ -105,5 +110,112 @@ public class WorldZoneJobs : WorldTest
         Engine.Run(0.3f);
         Assert.Same(wood, Look(cup));
         Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
+    }
+
+    // Job 15: ItemManager sets up every resettable at load, inactive ones too; later ones set up a frame after enabling.
+    [Fact]
+    public void ResettablesRecordTheirPoseAndRespawnThere()
+    {
+        Scene();
+        var shelf = Child<Transform>(null, "Shelf", new Vector3(1f, 0f, 5f));
+        var cup = Make<HoldableObject>("Cup", h =>
+        {
+            h.transform.SetParent(shelf, false);
+            h.gameObject.AddComponent<Rigidbody>();
+            h.gameObject.AddComponent<ClickableObject>();
+        });
+        cup.gameObject.SetActive(false);
+        var poster = Make<WallPoster>("Poster", w =>
+        {
+            w.clickableObject = Clickable("Sheet", new Vector3(0f, 0f, 9f));
+            w.firstPoster = Child<Transform>(w.transform, "First").gameObject;
+            w.secondPoster = Child<Transform>(w.transform, "Second").gameObject;
+        });
+        Make<ItemManager>();
+        Assert.Equal(LayerMask.NameToLayer("HeldObject"), cup.gameObject.layer);
+        Assert.False(cup.activeByDefault);
+        Assert.Same(shelf, cup.respawnPosition.parent);
+        Assert.False(cup.Initialize());
+
+        HoldableObject pen = Item("Pen", 2f);
+        var late = Make<HoldableObject>("Late", h => { h.gameObject.AddComponent<Rigidbody>(); h.gameObject.AddComponent<ClickableObject>(); });
+        Assert.Null(late.defaultRespawnPosition);
+        Engine.Frame();
+        Assert.NotNull(late.defaultRespawnPosition);
+
+        // Resettables follow the hand: the poster can't be torn while an item is held.
+        Player.PutHoldableObjectIntoPlayersHand(pen);
+        Assert.False(poster.clickableObject.CanClick);
+        Player.DropHeldObject();
+        Assert.True(poster.clickableObject.CanClick);
+
+        cup.gameObject.SetActive(true);
+        cup.transform.position = new Vector3(9f, 9f, 9f);
+        cup.Respawn();
+        Near(new Vector3(1f, 0f, 5f), cup.transform.position);
+        var desk = Child<Transform>(null, "Desk");
+        cup.SetOverrideRespawnPosition(desk, new Vector3(3f, 1f, 3f), Quaternion.identity);
+        cup.Respawn();
+        Assert.Same(desk, cup.transform.parent);
+        Near(new Vector3(3f, 1f, 3f), cup.transform.position);
+        cup.RemoveOverrideRespawnPosition();
+        cup.Respawn();
+        Assert.Same(shelf, cup.transform.parent);
+        Near(new Vector3(1f, 0f, 5f), cup.transform.position);
+        cup.EnableTrigger();
+        Assert.True(cup.isTriggered);
+        cup.DisableTrigger();
+        Assert.False(cup.isTriggered);
+    }
+
+    // Job 16: walking through a player trigger, an ambience zone and a doorway sets the ambience parameters.
+    [Fact]
+    public void WalkingThroughTriggersSetsAmbience()
+    {
+        Scene();
+        Make<VideoManager>(setup: v => { v.gameObject.AddComponent<VideoPlayer>(); v.gameObject.AddComponent<AudioSource>(); });
+        var head = Eye.gameObject.AddComponent<SphereCollider>();
+        head.radius = 0.1f;
+        Eye.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+        var room = Trigger<PlayerTrigger>("Room", new Vector3(0f, 0f, 5f), 2f, t => { });
+        Physics.IgnoreCollision(head, room.GetComponent<Collider>());
+        string seen = "";
+        room.onPlayerEnterTrigger = () => seen += "in ";
+        room.onPlayerExitTrigger = () => seen += "out ";
+        Trigger<AmbienceTrigger>("Hum", new Vector3(0f, 0.6f, 5f), 2f, a => { a.parameter = "Hum"; a.maxValue = 0.8f; });
+        Make<AmbienceTransitionTrigger>("Doorway", d =>
+        {
+            d.transform.position = new Vector3(0f, 0f, 10f);
+            var box = d.gameObject.AddComponent<BoxCollider>();
+            box.isTrigger = true;
+            box.center = new Vector3(0f, 0f, 2f);
+            box.size = Vector3.one * 4f;
+            d.parameter = "Blend";
+            d.maxValue = 1f;
+            d.doorwaySize = new Vector2(2f, 3f);
+            d.occlusionSourceDistance = 1f;
+            d.occlusionFadeDistance = 4f;
+        });
+        Assert.Equal(LayerMask.NameToLayer("PlayerOnly"), room.gameObject.layer);
+        Player.ToggleMovement(true);
+
+        Hold(KeyCode.W, 0.3f);
+        Engine.Frame();
+        Assert.True(room.IsPlayerInTrigger);
+        Assert.Equal(0.8f, Global("Hum"), 4);
+        AudioManager.SetVolume(0.5f);
+        Assert.Equal(0.4f, Global("Hum"), 4);
+        Hold(KeyCode.W, 0.4f);
+        AudioManager.SetVolume(1f);
+        Engine.Frame();
+        Assert.False(room.IsPlayerInTrigger);
+        Assert.Equal("in out ", seen);
+        Assert.Equal(0.4f, Global("Hum"), 4);
+
+        // 0.5 and 1.5 past the doorway, of a fade that ends 4 / |(-1, 1.5, 1)| = 1.94 past it.
+        Assert.Equal(0.7423f, Global("Blend"), 3);
+        Hold(KeyCode.W, 1f / 15f);
+        Engine.Frame();
+        Assert.Equal(0.2269f, Global("Blend"), 3);
     }
 }
