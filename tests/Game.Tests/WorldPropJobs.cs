@@ -21,6 +21,7 @@ public class WorldPropJobs : WorldTest
         if (p is OfficeChair chair) chair.chairCollider = c;
         if (p is RevolvingDisplay display) display.leftCollider = c;
         foreach (var f in typeof(T).GetFields().Where(f => f.FieldType == typeof(EventReference))) f.SetValue(p, Sfx(typeof(T).Name));
+        Engine.AddAudioEvent("event:/" + typeof(T).Name, 0, true);
     });
 
     static void ClickOn(LibraryProp prop)
