@@ -25,7 +25,7 @@ public class ConfirmationWindow : Singleton<ConfirmationWindow>
         denialAction = denyAction;
         if (ConfirmationText == null)
         {
-            ConfirmationText = GetComponentInChildren<TextMeshProUGUI>();
+            ConfirmationText = GetComponentInChildren<TextMeshProUGUI>(true);
         }
         ConfirmationText.text = displayText;
         gameObject.SetActive(true);

@@ -159,4 +159,53 @@ public class WorldHelperJobs : WorldTest
         Engine.Frame();
         Assert.True(fragment.gameObject.activeSelf && fragment.GetBool("SoulFloat"));
     }
+
+    // Job 20: billboard, removal out of view, impact sounds, disappearing, rotten tint, looking at.
+    [Fact]
+    public void SmallHelpersFaceHideSoundTintAndLook()
+    {
+        Scene();
+        var noise = new Material("Static");
+        Make<GameManager>(setup: g => { g.DebugMode = true; g.staticMaterial = noise; });
+        var sprite = Make<BillboardSprite>("Sprite", b => b.transform.position = new Vector3(3f, 0.6f, 3f));
+        var ghost = Make<RemoveWhenOutOfView>("Ghost", g => g.gameObject.AddComponent<MeshRenderer>());
+        PhysSounds Ball(string name, float speed, bool falls) => Make<PhysSounds>(name, p =>
+        {
+            p.transform.position = new Vector3(speed * 10f, 0f, 5f);
+            p.gameObject.AddComponent<BoxCollider>();
+            var body = p.gameObject.AddComponent<Rigidbody>();
+            body.useGravity = falls;
+            body.velocity = Vector3.down * speed;
+            p.PhysSoundFmodEvent = Sfx("Bounce");
+        });
+        Ball("Ball", 1f, true);
+        Ball("Pebble", 0.1f, false);
+        var apple = Holdable<RottenFood>("Apple", new Vector3(-5f, 0f, 5f), f =>
+        {
+            f.PhysSoundFmodEvent = Sfx("Thud");
+            f.visualColor = Color.green;
+            f.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material("Fruit");
+        });
+        var skin = apple.GetComponent<MeshRenderer>();
+        Assert.True(skin.sharedMaterial.color == Color.green);
+        Assert.Equal("Fruit (Instance)", skin.sharedMaterial.name);
+        apple.HeldObjRigidbody.velocity = Vector3.down;
+        ghost.GetComponent<MeshRenderer>().enabled = false;
+        Engine.Run(8f);
+        Near(new Vector3(-0.7071f, 0f, -0.7071f), sprite.transform.forward);
+        Assert.True(ghost == null);
+        Assert.Equal(1, Played("Bounce"));
+        Assert.Equal(1, Played("Thud"));
+
+        apple.Disappear(1f);
+        Assert.False(apple.canPickUp);
+        Engine.Run(1.1f);
+        Assert.Same(noise, skin.sharedMaterial);
+        Assert.True(apple.gameObject.activeSelf);
+        Engine.Run(0.5f);
+        Assert.False(apple.gameObject.activeSelf);
+
+        Assert.True(Player.IsLookingAt(new Vector3(1f, 0.6f, 5f), 0.9f));
+        Assert.False(Player.IsLookingAt(new Vector3(0f, 0.6f, -5f), 0.5f));
+    }
 }
