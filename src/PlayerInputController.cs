@@ -305,7 +305,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 		}
 
 		// Releasing over a clickable sends MouseUpInput instead of dropping. Releasing over a
-		// surface that is not clickable drops the item even when holdRelease is set.
+		// surface that is not clickable, or over nothing, drops the item unless holdRelease is set.
 		if (RewiredPlayer.GetButtonUp(4) && mouseIsDown)
 		{
 			mouseIsDown = false;
@@ -317,7 +317,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 				{
 					clickScript.MouseUpInput();
 				}
-				else if (HeldObject != null && CanDropObjects && HeldObject.canDrop && movementEnabled)
+				else if (HeldObject != null && CanDropObjects && HeldObject.canDrop && !HeldObject.holdRelease && movementEnabled)
 				{
                     DropHeldObject(true);
 				}
@@ -488,9 +488,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 		if (enabled)
 		{
             //Check if looking to far before enabling the camera as to not snap the cam direction
-            xRotation = mainCam.transform.eulerAngles.x;
-            // eulerAngles.x is in the range 0 to 360, so when looking up (for example 350) this
-            // clamps to 90 and does not give -10.
+            xRotation = Mathf.DeltaAngle(0f, mainCam.transform.eulerAngles.x);
             xRotation = Mathf.Clamp(xRotation, -90f, 90f);
         }
 	}
