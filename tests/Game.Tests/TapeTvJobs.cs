@@ -144,4 +144,162 @@ public class TapeTvJobs : TapeTest
         Assert.True(Logged("Failed scene, but current scene dosen't have any failure clips!: X"));
         Assert.Same(x.IntroVideo, Videos.currentVideo);
     }
+
+    [Fact]
+    public void TimeoutCountsUnpausedTimeOnceThenTakesTimeoutPrompt()
+    {
+        BuildTv();
+        SceneData s = Scene("S", InteractionMode.Click), t = Scene("T", InteractionMode.Click), u = Scene("U");
+        (s.UseInteractionTimeout, s.TimeoutTime, s.TimoutInputPrompt) = (true, 2, Prompt<InputPrompt>(t));
+        (t.UseInteractionTimeout, t.TimeoutTime, t.TimoutInputPrompt) = (true, 1, Prompt<InputPrompt>(u));
+        s.DefaultClickPrompt = ClickOption("Yes", 0);
+        t.DefaultClickPrompt = ClickOption("Yes", 0);
+        TapeComponent tape = Tape("Tape1", s);
+        int timeouts = 0;
+        tape.TapeSceneTimedOut += () => timeouts++;
+        Insert(tape);
+        Engine.Run(2.5f);
+        Assert.NotNull(Spawned("Yes"));
+
+        Engine.ClickUI(PlayerCam.PauseButton.gameObject);
+        Engine.Run(3);
+        Assert.Same(s, tape.CurrentScene);
+        Click(Tv.InteractClickable);
+        Engine.Run(1.5f);
+        Assert.Same(t, tape.CurrentScene);
+        Assert.Equal(1, timeouts);
+
+        Engine.Run(3);
+        Assert.Same(u, tape.CurrentScene);
+        Assert.Equal(1, timeouts);
+    }
+
+    [Fact]
+    public void ClickPromptsSpawnUnderCameraAndClickOneAcceptsIt()
+    {
+        BuildTv();
+        Make<PauseMenu>();
+        SceneData s = Scene("S", InteractionMode.Click), t = Scene("T");
+        s.DefaultClickPrompt = ClickOption("Yes", 0);
+        s.OtherClickPrompts = new[] { ClickOption("No", .3f, t) };
+        GameObject noPrefab = s.OtherClickPrompts[0].ClickPromptPrefab;
+        noPrefab.SetActive(false);
+        noPrefab.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { Clip("Wobble") } };
+        noPrefab.AddComponent<ClickInputObject>().animationClip = Clip("Wobble");
+        noPrefab.SetActive(true);
+        TapeComponent tape = Tape("Tape1", s);
+        Insert(tape);
+        var stray = new GameObject("Stray");
+        ClickInput.Instance.Event_ClickPromptSelected(stray);
+        Assert.True(Logged("Click input received for Stray while not initalized!"));
+
+        Engine.Run(1.5f);
+        Assert.True(Cursor.visible);
+        ClickableObject yes = Spawned("Yes"), no = Spawned("No");
+        Assert.Same(PlayerCam.Cam.transform, yes.transform.parent.parent);
+        Animator wobble = no.GetComponentInParent<Animator>();
+        foreach (float speed in new[] { 0f, 1f })
+        {
+            Engine.PressKey(KeyCode.Escape);
+            Engine.Frame();
+            Engine.ReleaseKey(KeyCode.Escape);
+            Engine.Frame();
+            Assert.Equal(speed, wobble.speed);
+        }
+
+        ClickInput.Instance.Event_ClickPromptSelected(stray);
+        ClickInput.Instance.Event_ClickPromptSelected(stray);
+        Assert.True(Logged("Click Prompt Stray was clicked but it dosen't corrospond to any of the click prompt prefabs"));
+        Assert.True(Logged("Clicked a clickable (Stray) that had already been clicked!"));
+        Click(no);
+        Assert.Null(Spawned("Yes"));
+        Assert.Null(Spawned("No"));
+        Assert.Same(t, tape.CurrentScene);
+    }
+
+    [Fact]
+    public void PauseButtonPausesTvAndClickingTvResumes()
+    {
+        BuildTv();
+        SceneData s = Scene("S", InteractionMode.Click, 4);
+        s.DefaultClickPrompt = ClickOption("Yes", 0);
+        TapeComponent tape = Tape("Tape1", s);
+        int paused = 0, resumed = 0;
+        Tv.onPauseTV += () => paused++;
+        Tv.onUnPauseTV += () => resumed++;
+        Insert(tape);
+        Engine.Run(3.5f);
+
+        Engine.ClickUI(PlayerCam.PauseButton.gameObject);
+        Engine.Run(.5f);
+        Assert.True(Tv.TVIsPaused);
+        Assert.True(Tv.PauseOverlay.gameObject.activeSelf);
+        Assert.True(Videos.VideoPlayer.isPaused);
+        Assert.Null(Spawned("Yes"));
+        Assert.Null(Player.CurrentInteractable);
+        Assert.Equal((1, 0), (paused, resumed));
+
+        Click(Tv.InteractClickable);
+        Engine.Run(.5f);
+        Assert.False(Tv.TVIsPaused);
+        Assert.False(Tv.PauseOverlay.gameObject.activeSelf);
+        Assert.True(Videos.VideoPlayer.isPlaying);
+        Assert.NotNull(Spawned("Yes"));
+        Assert.Equal((1, 1), (paused, resumed));
+
+        Tv.DisablePauseTapeEvent.Run();
+        Engine.ClickUI(PlayerCam.PauseButton.gameObject);
+        Assert.Equal("Fail", Tv.PauseOverlay.sharedMaterial.name);
+        Assert.True(Tv.PauseOverlay.gameObject.activeSelf);
+        Assert.False(Tv.TVIsPaused);
+        Assert.Same(Tv, Player.CurrentInteractable);
+        Engine.Run(.6f);
+        Assert.False(Tv.PauseOverlay.gameObject.activeSelf);
+        Assert.Equal("Paused", Tv.PauseOverlay.sharedMaterial.name);
+    }
+
+    [Fact]
+    public void CompletingTapeEjectsDropsAndRemembersIt()
+    {
+        BuildTv();
+        TapeManager manager = Make<TapeManager>(setup: m =>
+        {
+            (m.SecretTapes, m.Mixtapes) = (new HoldableObject[0], new HoldableObject[0]);
+            m.SetupEpisode1TapeEvent = Event("Episode1");
+            m.ContinueTapeTransform = Point("Continue", new Vector3(2, 1, 1));
+        });
+        SceneData a = Scene("A"), b = Scene("B");
+        a.AutoInputPrompt.EndTape = b.AutoInputPrompt.EndTape = true;
+        a.SceneEndEvents = new[] { Tracked("endA") };
+        TapeComponent tape = Tape("Tape1", a, t => t.unusableAfterEject = true);
+        Insert(tape);
+        Engine.Run(1.5f);
+        Assert.Equal(new[] { "endA" }, Ran);
+        Assert.Null(tape.CurrentScene);
+        Assert.Same(Tv.BlueScreenVideo, Videos.currentVideo);
+        Assert.Same(manager.ContinueTapeTransform, tape.GetComponent<HoldableObject>().overrideRespawnPosition.parent);
+        Assert.Contains("\"A_Intro\"", System.IO.File.ReadAllText(DataPath + "/save.sav"));
+
+        Engine.Run(1);
+        Assert.Null(Tv.CurrentTape);
+        Assert.Null(tape.transform.parent);
+        Assert.False(tape.GetComponent<ClickableObject>().CanClick);
+        Assert.Null(Player.CurrentInteractable);
+        Engine.Run(3.5f);
+        Assert.False(tape.gameObject.activeSelf);
+
+        TapeComponent stuck = Tape("Tape2", b, t => t.DisableEject = true);
+        manager.Mixtapes = new[] { stuck.GetComponent<HoldableObject>() };
+        Insert(stuck);
+        Engine.Run(1.5f);
+        Assert.Same(stuck, Tv.CurrentTape);
+        Assert.Same(Tv.CameraTapeAnimTransform, stuck.transform.parent);
+        Assert.True(Vcr.GetCurrentAnimatorStateInfo(0).IsName("FailEject"));
+        Assert.False(stuck.playFailEjectAnimation);
+        Assert.Null(stuck.GetComponent<HoldableObject>().overrideRespawnPosition);
+        Assert.Null(Player.CurrentInteractable);
+
+        Tape("Tape3", a).CompleteTape();
+        Assert.True(Logged("CurrentTV on tape Tape3 is null! Can't eject tape!"));
+    }
 }
