@@ -28,10 +28,9 @@ public class GetUpInput : Singleton<GetUpInput> {
         otherPrompts = tape.CurrentScene.OtherGetUpPrompts;
 
         AllowNullInput = false;
-        // A prompt with null data means presenting nothing counts as an answer. This cast assumes
-        // every applicable prompt is a GetUpPrompt.
+        // A prompt with null data means presenting nothing counts as an answer.
         foreach (InputPrompt prompt in tape.CurrentScene.GetAllApplicableInputPrompts()) {
-            if ((prompt as GetUpPrompt).data == null) {
+            if (prompt is GetUpPrompt g && g.data == null) {
                 AllowNullInput = true;
             }
         }

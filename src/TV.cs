@@ -236,11 +236,11 @@ public class TV : InteractableObject
     {
         if (GetUpInput.Instance.AwaitingInput)
         {
-            GetUpInput.Instance.AcceptInput(prop.promptData, prop);
+            GetUpInput.Instance.AcceptInput(prop ? prop.promptData : null, prop);
             // The prop is dropped before it may be hidden so the player is not left holding an
             // inactive object.
             PlayerInputController.Instance.DropHeldObject(true);
-            if (prop.hideOnPresent)
+            if (prop && prop.hideOnPresent)
             {
                 prop.gameObject.SetActive(false);
             }
@@ -353,7 +353,7 @@ public class TV : InteractableObject
         PauseOverlay.gameObject.SetActive(false);
         // The intro video is restarted only if it is not already the loaded clip, so an intro
         // already playing keeps its position.
-        if(VideoManager.Instance.VideoPlayer.clip != CurrentTape.CurrentScene.IntroVideo)
+        if(VideoManager.Instance.VideoPlayer.clip != CurrentTape.CurrentScene.IntroVideo.VideoClip)
         {
             VideoManager.Instance.PlayVideo(CurrentTape.CurrentScene.IntroVideo);
             // Jumps to EndLoopTime seconds before the clip's end, clamped at zero. For example, a

@@ -309,12 +309,17 @@ public class TapeComponent : MonoBehaviour
 
         if (CurrentScene.InteractMode == InteractionMode.GetUp)
         {
-            // Pauses the TV, which also freezes the timeout count, while the get-up interaction
-            // waits.
+            // Pauses the TV while the get-up interaction waits. PlayGetUpVideo clears the pause at
+            // once, so the timeout is stopped here rather than left counting while zoomed out.
             TV.Instance.Pause(true);
             TV.Instance.PlayGetUpVideo();
             GetUpInput.Instance.InitializeGetUpInput(this);
             interactionInitalized = true;
+            if (TimeoutCoroutine != null)
+            {
+                StopCoroutine(TimeoutCoroutine);
+                TimeoutCoroutine = null;
+            }
             barkCoroutine = StartCoroutine(PlayBarks());
             return;
         }
@@ -412,7 +417,8 @@ public class TapeComponent : MonoBehaviour
             }
             else if (acceptedPrompt is GetUpPrompt)
             {
-                strVal = (acceptedPrompt as GetUpPrompt).data.name;
+                GetUpPrompt g = acceptedPrompt as GetUpPrompt;
+                strVal = g.data != null ? g.data.name : stringValue;
             }
         }
         else

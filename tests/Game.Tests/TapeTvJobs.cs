@@ -302,4 +302,70 @@ public class TapeTvJobs : TapeTest
         Tape("Tape3", a).CompleteTape();
         Assert.True(Logged("CurrentTV on tape Tape3 is null! Can't eject tape!"));
     }
+
+    [Fact]
+    public void GetUpAnswersByPropEmptyHandsOrAnyHeldObject()
+    {
+        BuildTv();
+        GetUpPromptData key = ScriptableObject.CreateInstance<GetUpPromptData>(), cup = ScriptableObject.CreateInstance<GetUpPromptData>(), bell = ScriptableObject.CreateInstance<GetUpPromptData>();
+        SceneData g1 = Scene("G1", InteractionMode.GetUp), g2 = Scene("G2", InteractionMode.GetUp), e = Scene("E", InteractionMode.GetUp), f = Scene("F");
+        (g1.UseInteractionTimeout, g1.TimeoutTime, g1.TimoutInputPrompt) = (true, 2, Prompt<InputPrompt>(f));
+        g1.DefaultGetUpPrompt = new GetUpPrompt { data = key, NextScene = g2, EventsOnInput = new TapeEvent[0] };
+        g1.FailureVideos = new[] { Video("Fail", 1) };
+        g1.BarkVideos = new[] { Video("Bark1", 1), Video("Bark2", 1) };
+        g2.DefaultGetUpPrompt.NextScene = e;
+        g2.InputTapeEvent = Event("Input");
+        var values = new List<string>();
+        g2.InputTapeEvent.onReceiveSignal = (ev, signal) => values.Add(signal.values[0]);
+        e.allowAnyInput = true;
+        e.DefaultGetUpPrompt = new GetUpPrompt { data = bell, NextScene = f, EventsOnInput = new TapeEvent[0] };
+        GetUpAnswerOverride answer = Make<GetUpAnswerOverride>();
+        GetUpProp keyProp = null, cupProp = null;
+        Holdable("Key", new Vector3(.6f, 1.4f, 1.5f), go => (keyProp = go.AddComponent<GetUpProp>()).promptData = key);
+        Holdable("Cup", new Vector3(.9f, 1.4f, 1.5f), go => (cupProp = go.AddComponent<GetUpProp>()).promptData = cup);
+        keyProp.hideOnPresent = true;
+        HoldableObject book = Holdable("Book", new Vector3(1.2f, 1.4f, 1.5f)).AddComponent<HoldableObject>();
+        TapeComponent tape = Tape("Tape1", g1);
+        Insert(tape);
+
+        Engine.Run(1.5f);
+        Assert.True(GetUpInput.Instance.AwaitingInput);
+        Assert.Null(Player.CurrentInteractable);
+        Assert.Same(g1.BarkVideos[0], Videos.currentVideo);
+        Engine.Run(1.2f);
+        Assert.Same(g1.IntroVideo, Videos.currentVideo);
+        Engine.Run(10);
+        Assert.Same(g1.BarkVideos[1], Videos.currentVideo);
+        Assert.Same(g1, tape.CurrentScene);
+
+        Click(cupProp);
+        Click(Tv.InteractClickable);
+        Engine.Run(.5f);
+        Assert.Same(g1.FailureVideos[0], Videos.currentVideo);
+        Assert.Null(Player.HeldObject);
+        Engine.Run(1.5f);
+        Assert.True(GetUpInput.Instance.AwaitingInput);
+        Click(keyProp);
+        Click(Tv.InteractClickable);
+        Engine.Run(.5f);
+        Assert.Same(g2, tape.CurrentScene);
+        Assert.False(keyProp.gameObject.activeSelf);
+
+        while (!GetUpInput.Instance.AwaitingInput) Engine.Frame();
+        Assert.True(Videos.VideoPlayer.isPlaying);
+        Assert.True(GetUpInput.Instance.AllowNullInput);
+        Engine.Run(.5f);
+        Click(book);
+        Click(Tv.InteractClickable);
+        Engine.Run(.5f);
+        Assert.Same(e, tape.CurrentScene);
+        Assert.Equal(new[] { "" }, values);
+
+        answer.SetActive(true);
+        answer.SetPromptData(cup);
+        Engine.Run(2);
+        Click(Tv.InteractClickable);
+        Engine.Run(.5f);
+        Assert.Same(f, tape.CurrentScene);
+    }
 }
