@@ -415,9 +415,8 @@ public class TapeComponent : MonoBehaviour
                     strVal = (acceptedPrompt as TypingPrompt).AcceptedWord;
                 }
             }
-            else if (acceptedPrompt is GetUpPrompt)
+            else if (acceptedPrompt is GetUpPrompt g)
             {
-                GetUpPrompt g = acceptedPrompt as GetUpPrompt;
                 strVal = g.data != null ? g.data.name : stringValue;
             }
         }

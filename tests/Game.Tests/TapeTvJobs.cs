@@ -368,4 +368,98 @@ public class TapeTvJobs : TapeTest
         Engine.Run(.5f);
         Assert.Same(f, tape.CurrentScene);
     }
+
+    [Fact]
+    public void InsertingPauseButtonSavesItAndTvRestoresIt()
+    {
+        System.IO.File.WriteAllText(DataPath + "/save.sav", "{\"variables\":[{\"name\":\"UnlockedPause\",\"value\":\"False\"}]}");
+        PauseButton button = null;
+        GameObject wire = null;
+        void Room() => BuildTv(t =>
+        {
+            wire = t.WireObj = new GameObject("Wire");
+            t.PauseButtonHoldable = button = Holdable("PauseButton", new Vector3(.6f, 1.4f, 1.5f), go =>
+            {
+                var extra = new GameObject("Extra");
+                extra.transform.SetParent(go.transform, false);
+                extra.AddComponent<BoxCollider>();
+                go.AddComponent<PauseButton>().AdditionalClickable = extra.AddComponent<ClickableObject>();
+            }).GetComponent<PauseButton>();
+        });
+        Room();
+        Assert.False(button.InsertedInTV);
+
+        Click(button);
+        Click(Tv.InteractClickable);
+        Assert.Contains("{\"name\":\"UnlockedPause\",\"value\":\"True\"}", System.IO.File.ReadAllText(DataPath + "/save.sav"));
+        Assert.True(Tv.PauseUnlocked);
+        Assert.False(wire.activeSelf);
+        Assert.Null(Player.HeldObject);
+        Assert.Same(Tv.PauseButtonAnimTransform, button.transform.parent);
+        Assert.Equal(Vector3.zero, button.transform.localPosition);
+        Assert.False(button.AdditionalClickable.gameObject.activeSelf);
+        Assert.True(Vcr.GetCurrentAnimatorStateInfo(0).IsName("PauseAdded"));
+
+        Engine.Reset();
+        Engine.PersistentDataPath = DataPath;
+        Room();
+        Assert.True(button.InsertedInTV);
+        Assert.False(wire.activeSelf);
+        Assert.Same(Tv.PauseButtonAnimTransform, button.transform.parent);
+        Assert.False(button.AdditionalClickable.gameObject.activeSelf);
+        Assert.True(Vcr.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1);
+    }
+
+    [Fact]
+    public void TapeMarksItselfWatchedSwapsScenesAndHidesOnEvent()
+    {
+        BuildTv();
+        TapeEvent watched = Event("Watched"), gone = Event("Gone");
+        SceneData a = Scene("A", seconds: 6), b = Scene("B"), c = Scene("C"), d = Scene("D", seconds: 6);
+        TapeComponent tape = Tape("Tape1", a, t => { t.addWatchedTapeEvents.Add(watched); t.DisableOnEvents = new[] { gone }; });
+        watched.Run();
+        Assert.Contains("Tape1", Save.Data.WatchedTapes);
+
+        tape.AddReplacementScene(b, c);
+        tape.AddReplacementScene(b, c);
+        Assert.True(Logged("Scene replacement already exists B with C"));
+        tape.AddReplacementScene(b, d);
+        Insert(tape);
+        Engine.Run(2);
+        double at = Videos.VideoPlayer.time;
+        tape.ReplaceCurrentScene(b, true);
+        Assert.Same(a, tape.CurrentScene);
+        Engine.Frame();
+        Engine.Frame();
+        Assert.Same(d, tape.CurrentScene);
+        Assert.Same(d.IntroVideo, Videos.currentVideo);
+        Assert.InRange(Videos.VideoPlayer.time, at - .05, at + .1);
+
+        gone.Run();
+        Assert.False(tape.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CenteringTvMovesItSwapsWiresAndSaves()
+    {
+        GameObject centerWire = new GameObject("CenterWire"), offsetWire = new GameObject("OffsetWire");
+        BuildTv(t =>
+        {
+            t.centerPosition = Point("Center", new Vector3(0, 1.6f, 3));
+            t.offsetPosition = Point("Offset", new Vector3(1, 1.6f, 3.5f));
+            (t.centerWires, t.offsetWires) = (new List<GameObject> { centerWire }, new List<GameObject> { offsetWire });
+        });
+
+        Tv.SetPositionCentered(true);
+        Assert.Equal(new Vector3(0, 1.6f, 3), Tv.transform.position);
+        Assert.True(centerWire.activeSelf);
+        Assert.False(offsetWire.activeSelf);
+        Assert.True(Save.Data.GetBool(TalmeRa.Dorvodor.SecondGame.SaveVariables.TVCentered));
+
+        Tv.SetPositionCentered(false, false);
+        Assert.Equal(new Vector3(1, 1.6f, 3.5f), Tv.transform.position);
+        Assert.False(centerWire.activeSelf);
+        Assert.True(offsetWire.activeSelf);
+        Assert.True(Save.Data.GetBool(TalmeRa.Dorvodor.SecondGame.SaveVariables.TVCentered));
+    }
 }
