@@ -301,10 +301,10 @@ public class VideoManager : Singleton<VideoManager>
 
         // The end loop is done by seeking by hand, not by the player's own looping.
         VideoPlayer.isLooping = false;
-        videoCoroutine = StartCoroutine(VideoRoutine(video, onVideoEndAction, keepVideoPlayerState));
+        videoCoroutine = StartCoroutine(VideoRoutine(video, loopInFull, onVideoEndAction, keepVideoPlayerState));
     }
 
-    private IEnumerator VideoRoutine(TapeVideo videoData, Action videoEndAction, bool keepVideoPlayerState)
+    private IEnumerator VideoRoutine(TapeVideo videoData, bool loopInFull, Action videoEndAction, bool keepVideoPlayerState)
     {
         videoFinished = false;
 
@@ -413,7 +413,7 @@ public class VideoManager : Singleton<VideoManager>
         }
 
         //waits to jump to end loop frame relative to time, as the clip must be played out to the end for the frame count to be accurate at all times
-        double endLoopTime = VideoPlayer.clip.length - videoData.EndLoopTime;
+        double endLoopTime = loopInFull ? 0 : VideoPlayer.clip.length - videoData.EndLoopTime;
         // An EndLoopTime longer than the clip loops from the start.
         if (endLoopTime < 0) endLoopTime = 0;
         VideoPlayer.time = endLoopTime;

@@ -240,5 +240,14 @@ public abstract class TapeTest : EngineTest, IDisposable
         Engine.Run(1);
     }
 
+    /// <summary>Presses the pause key (Escape) for one frame: MenuManager opens or closes the pause menu.</summary>
+    protected static void PressPause()
+    {
+        Engine.PressKey(KeyCode.Escape);
+        Engine.Frame();
+        Engine.ReleaseKey(KeyCode.Escape);
+        Engine.Frame();
+    }
+
     protected static bool Logged(string start) => Engine.Log.Any(l => l.message.StartsWith(start));
 }

@@ -200,10 +200,7 @@ public class TapeTvJobs : TapeTest
         Animator wobble = no.GetComponentInParent<Animator>();
         foreach (float speed in new[] { 0f, 1f })
         {
-            Engine.PressKey(KeyCode.Escape);
-            Engine.Frame();
-            Engine.ReleaseKey(KeyCode.Escape);
-            Engine.Frame();
+            PressPause();
             Assert.Equal(speed, wobble.speed);
         }
 
