@@ -51,4 +51,79 @@ public class TapeVideoJobs : TapeTest
         for (int i = 0; i < 60; i++) { Engine.Frame(); lowest = System.Math.Min(lowest, Videos.VideoPlayer.time); }
         Assert.True(lowest < .5);
     }
+
+    [Fact]
+    public void SkipButtonOnWatchedTapeJumpsToEndWithStatic()
+    {
+        System.IO.File.WriteAllText(DataPath + "/save.sav", "{\"WatchedTapes\":[\"Tape1\"],\"WatchedVideos\":[]}");
+        BuildTv();
+        Videos.SkipStatic = RuntimeManager.PathToEventReference("event:/SFX/SkipStatic");
+        SceneData a = Scene("A", seconds: 10);
+        Insert(Tape("Tape1", a));
+        Assert.True(Tv.CurrentTape.CurrentScene == a && Videos.currentVideo == a.IntroVideo);
+        Assert.False(PlayerCam.SkipButton.gameObject.activeSelf);
+        Engine.Run(.6f);
+        Assert.True(PlayerCam.SkipButton.gameObject.activeSelf);
+
+        Engine.ClickUI(PlayerCam.SkipButton.gameObject);
+        Assert.Equal(9, Videos.VideoPlayer.time, 3);
+        Assert.False(PlayerCam.SkipButton.gameObject.activeSelf);
+        Assert.False(Subtitles.GetComponent<TextMeshProUGUI>().enabled);
+        Assert.True(Tv.StaticOverlay.activeSelf);
+        Assert.True(AudioManager.IsPlaying(Videos.SkipStatic));
+        Videos.SkipToEnd();
+        Assert.True(Logged("New skip started while another skip was occuring! A_Intro"));
+        Engine.Run(.6f);
+        Assert.False(Tv.StaticOverlay.activeSelf);
+        Assert.True(Videos.VideoPlayer.time >= 9);
+    }
+
+    [Fact]
+    public void SaveWatchedVideosMergesSessionVideosIntoSave()
+    {
+        BuildTv();
+        TapeVideo one = Video("One", 1), two = Video("Two", 1);
+        Videos.PlayVideo(one);
+        Videos.PlayVideo(two);
+        Videos.PlayVideo(one);
+        Assert.Null(Save.Data.WatchedVideos);
+
+        Videos.SaveWatchedVideos();
+        Assert.Equal(new[] { "ATA2_BlueScreen", "One", "Two" }, Save.Data.WatchedVideos);
+        Assert.Contains("\"WatchedVideos\":[\"ATA2_BlueScreen\",\"One\",\"Two\"]", System.IO.File.ReadAllText(DataPath + "/save.sav"));
+        Assert.True(Save.AutoSaveIcon.gameObject.activeSelf);
+
+        Save.Data.WatchedVideos = new[] { "Old", "Two" };
+        Videos.SaveWatchedVideos();
+        Assert.Equal(new[] { "Old", "Two", "ATA2_BlueScreen", "One" }, Save.Data.WatchedVideos);
+    }
+
+    [Fact]
+    public void SubtitleManagerSetsTextVisibilityColourAndSize()
+    {
+        Make<SubtitleManager>("Bad", s => { s.gameObject.AddComponent<TextMeshProUGUI>(); s.MinSubtitleSize = 90; });
+        Assert.True(Logged("Max subtitle size is smaller than min subtitle size!"));
+        Object.Destroy(SubtitleManager.Instance.gameObject);
+        Engine.Frame();
+
+        SubtitleManager subtitles = Make<SubtitleManager>("Subtitles", s => s.gameObject.AddComponent<TextMeshProUGUI>());
+        var text = subtitles.GetComponent<TextMeshProUGUI>();
+        subtitles.SetSubtitleText("Hello");
+        Assert.True(text.enabled);
+        Assert.Equal("Hello", text.text);
+        subtitles.HideSubtitles();
+        Assert.False(text.enabled);
+        subtitles.SubtitlesEnabledSetting = false;
+        subtitles.SetSubtitleText("Bye");
+        Assert.False(text.enabled);
+        Assert.Equal("Bye", text.text);
+
+        subtitles.SetSubtitleColor(Color.black);
+        Assert.Equal(Color.black, text.color);
+        Assert.Equal(Color.white, text.fontSharedMaterial.GetColor("_OutlineColor"));
+        subtitles.SetSubtitleColor(Color.yellow);
+        Assert.Equal(Color.black, text.fontSharedMaterial.GetColor("_OutlineColor"));
+        subtitles.SetSubtitleSize(.5f);
+        Assert.Equal(50, text.fontSizeMax);
+    }
 }
