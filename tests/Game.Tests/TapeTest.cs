@@ -106,6 +106,19 @@ public abstract class TapeTest : EngineTest, IDisposable
         Engine.Frame();
     }
 
+    protected static SceneLoadManager Loader(float delay) => Make<SceneLoadManager>(setup: l =>
+    {
+        (l.LoadingText, l.AutoSaveText, l.LoadDelay) = (Make<TextMeshProUGUI>("Loading"), Make<TextMeshProUGUI>("AutoSaveText"), delay);
+        l.LoadingText.gameObject.SetActive(false);
+        l.AutoSaveWarning = new GameObject("AutoSaveWarning");
+        l.AutoSaveWarning.SetActive(false);
+    });
+
+    protected static FMODUnity.EventReference Ref(string path) => FMODUnity.RuntimeManager.PathToEventReference(path);
+
+    /// <summary>A subtitle file of one line shown from the start for the given seconds.</summary>
+    protected static TextAsset Srt(string name, int seconds, string text) => new TextAsset($"1\n00:00:00,000 --> 00:00:0{seconds},000\n{text}\n") { name = name };
+
     protected static Transform Point(string name, Vector3 position, Transform parent = null)
     {
         var t = new GameObject(name).transform;
