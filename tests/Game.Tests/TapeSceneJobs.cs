@@ -95,4 +95,81 @@ public class TapeSceneJobs : TapeTest
         Assert.NotNull(GameObject.Find("Library"));
         Assert.Null(GameObject.Find("TV"));
     }
+
+    [Fact]
+    public void AnimatedCutsceneMovesCameraPlaysClipsSoundAndSubtitles()
+    {
+        AnimationClip main = Clip("Meet", 2), extra = Clip("Wave", 2);
+        Animator prop = new GameObject("Prop").AddComponent<Animator>();
+        prop.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { extra } };
+        BuildPlayer(main);
+        Make<CutsceneManager>();
+        LocalizationManager.Sources[0].AddTerm("Subs/Meet_1").SetTranslation(0, "Hello");
+        GameObject show = new GameObject("Show"), hide = new GameObject("Hide"), end = new GameObject("End");
+        show.SetActive(false);
+        Transform shot = Point("Shot", new Vector3(3, 2, 3));
+        var data = new CutsceneData
+        {
+            clip = main, additionalClips = { extra }, cameraTransform = shot, cameraLerpInDuration = .5f,
+            sfx = Ref("event:/Cutscenes/Meet"), sfxOnEnd = Ref("event:/Cutscenes/MeetEnd"),
+            showOnStart = show, hideOnStart = hide, hideOnEnd = end, SubtitleFile = Srt("Meet", 1, "Hi"), SubtitleCategory = "Subs",
+        };
+        Vector3 start = PlayerCam.Cam.transform.position;
+
+        CutsceneManager.Instance.PlayAnimatedCutscene(data);
+        Engine.Run(.6f);
+        Assert.True(show.activeSelf && !hide.activeSelf && end.activeSelf);
+        Assert.False(Player.movementEnabled || Player.cameraEnabled);
+        Assert.True(Vcr.GetCurrentAnimatorStateInfo(0).IsName("Meet") && prop.GetCurrentAnimatorStateInfo(0).IsName("Wave"));
+        Assert.True(AudioManager.IsPlaying(data.sfx));
+        Assert.Equal(shot.position, PlayerCam.Cam.transform.position);
+        Assert.Equal("Hello", Subtitles.GetComponent<TextMeshProUGUI>().text);
+        Engine.Run(1.6f);
+        Assert.Equal(start, PlayerCam.Cam.transform.position);
+        Assert.True(Player.movementEnabled && Player.cameraEnabled);
+        Assert.False(end.activeSelf);
+        Assert.True(AudioManager.IsPlaying(data.sfxOnEnd));
+        Assert.Equal("", Subtitles.GetComponent<TextMeshProUGUI>().text);
+
+        data.movePlayerOnEnd = true;
+        CutsceneManager.Instance.PlayAnimatedCutscene(data);
+        Engine.Run(2.2f);
+        Assert.Equal(new Vector3(3, 0, 3), Player.transform.position);
+        Assert.Equal(new Vector3(3, 1.6f, 3), PlayerCam.Cam.transform.position);
+    }
+
+    [Fact]
+    public void AudioCutsceneLocksControlsTurnsToTargetAndGivesThemBack()
+    {
+        AnimationClip open = Clip("WalkieOpen"), close = Clip("WalkieClose");
+        BuildPlayer(open, close);
+        Make<CutsceneManager>(setup: c => (c.container, c.walkieTalkieOpen, c.walkieTalkieClose) = (new GameObject("Container"), open, close));
+        Engine.AddAudioEvent("event:/Radio", 2000, true);
+        LocalizationManager.Sources[0].AddTerm("Subs/Radio_1").SetTranslation(0, "Come in");
+        var data = new AudioCutseneData
+        {
+            walkieTalkie = true, disableMovement = true, enableMovementAfter = true, cameraTarget = Point("Window", new Vector3(5, 1.6f, 0)),
+            sfxSourceIsPlayer = true, sfx = Ref("event:/Radio"), SubtitleFile = Srt("Radio", 1, "Over"), SubtitleCategory = "Subs",
+        };
+        Player.ToggleMovement(true);
+
+        CutsceneManager.Instance.PlayAudioCutscene(data);
+        Engine.Run(.5f);
+        Assert.False(Player.interactEnabled || Player.movementEnabled || Player.cameraEnabled);
+        Assert.True(Vcr.GetCurrentAnimatorStateInfo(0).IsName("WalkieOpen"));
+        Assert.True(AudioManager.IsPlaying(data.sfx));
+        Assert.Equal("Come in", Subtitles.GetComponent<TextMeshProUGUI>().text);
+        Engine.Run(1.6f);
+        Assert.True(Player.interactEnabled && Player.movementEnabled && Player.cameraEnabled);
+        Assert.True(Vcr.GetCurrentAnimatorStateInfo(0).IsName("WalkieClose"));
+        Assert.True(Vector3.Angle(Vector3.right, PlayerCam.Cam.transform.forward) < 30);
+        Assert.False(AudioManager.IsPlaying(data.sfx));
+
+        (data.walkieTalkie, data.disableMovement, data.allowCrawlMovement, data.cameraTarget) = (false, false, true, null);
+        CutsceneManager.Instance.PlayAudioCutscene(data);
+        Engine.Run(.5f);
+        Assert.True(Player.SlowMovement && Player.movementEnabled && Player.cameraEnabled);
+        Engine.Run(1.6f);
+        Assert.False(Player.SlowMovement);
+    }
 }
