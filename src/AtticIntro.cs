@@ -13,8 +13,8 @@ public class AtticIntro : MonoBehaviour
 
 	private IEnumerator IntroCoroutine() {
         Singleton<PlayerInputController>.Instance.ToggleMovement(false);
-        // Starts the fade to black before the cutscene; the two yields let it take hold for two
-        // frames.
+        // Starts the fade in from black before the cutscene; the two yields let it take hold for
+        // two frames.
         Singleton<PlayerCamera>.Instance.Fade(true, 1f, Color.black);
         yield return null;
         yield return null;

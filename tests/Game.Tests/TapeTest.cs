@@ -11,10 +11,8 @@ using UnityEngine.Video;
 /// The TV room as a scene holds it: managers, the player rig (camera ahead along +z), the VCR's
 /// animator, the video and subtitle managers, the input singletons, the TV, and tape assets.
 /// </summary>
-public abstract class TapeTest : EngineTest, IDisposable
+public abstract class TapeTest : EngineTest
 {
-    void IDisposable.Dispose() { System.IO.File.WriteAllLines("/tmp/t8/" + GetType().Name + "-" + Guid.NewGuid().ToString("N").Substring(0,4), Engine.Log.Select(l => l.type + " " + l.message)); Dispose(); } // DEBUG
-
     protected SaveManager Save;
     protected PlayerInputController Player;
     protected PlayerCamera PlayerCam;
@@ -64,10 +62,10 @@ public abstract class TapeTest : EngineTest, IDisposable
     }
 
     /// <summary>The TV three units ahead, its clickable screen, the video manager and the input singletons.</summary>
-    protected void BuildTv(Action<TV> setup = null)
+    protected void BuildTv(Action<TV> setup = null, params AnimationClip[] more)
     {
         AnimationClip[] clips = { Clip("TapeInsert"), Clip("TapeRemove"), Clip("TapeShoot"), Clip("FailEject"), Clip("PauseAdded") };
-        BuildPlayer(clips);
+        BuildPlayer(clips.Concat(more).ToArray());
         Videos = Make<VideoManager>("VideoManager", v =>
         {
             v.gameObject.AddComponent<VideoPlayer>();
@@ -191,7 +189,7 @@ public abstract class TapeTest : EngineTest, IDisposable
         return s;
     }
 
-    /// <summary>A holdable on the table left of the TV; T is TapeComponent, GetUpProp's holdable, or another part.</summary>
+    /// <summary>A prop that can be held (collider, kinematic rigidbody, clickable); setup adds its scripts before it wakes.</summary>
     protected static GameObject Holdable(string name, Vector3 position, Action<GameObject> setup = null)
     {
         var go = new GameObject(name);

@@ -285,6 +285,13 @@ public class TapeTvJobs : TapeTest
         Engine.Run(3.5f);
         Assert.False(tape.gameObject.activeSelf);
 
+        TapeComponent shot = Tape("Tape3", Scene("C", seconds: 10));
+        Insert(shot);
+        Tv.EjectTape(true);
+        Engine.Run(.6f);
+        Assert.Null(Tv.CurrentTape);
+        Assert.True(shot.GetComponent<Rigidbody>().velocity.z < -5);
+
         TapeComponent stuck = Tape("Tape2", b, t => t.DisableEject = true);
         manager.Mixtapes = new[] { stuck.GetComponent<HoldableObject>() };
         Insert(stuck);
@@ -296,8 +303,8 @@ public class TapeTvJobs : TapeTest
         Assert.Null(stuck.GetComponent<HoldableObject>().overrideRespawnPosition);
         Assert.Null(Player.CurrentInteractable);
 
-        Tape("Tape3", a).CompleteTape();
-        Assert.True(Logged("CurrentTV on tape Tape3 is null! Can't eject tape!"));
+        Tape("Loose", a).CompleteTape();
+        Assert.True(Logged("CurrentTV on tape Loose is null! Can't eject tape!"));
     }
 
     [Fact]
