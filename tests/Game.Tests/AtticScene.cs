@@ -1,0 +1,121 @@
+using System;
+using FMODUnity;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+
+/// <summary>
+/// Builds the attic's objects as its scene holds them: the player (camera at the origin looking
+/// along +z), the managers, clickables and holdables, clips with their animators; and clicks as the
+/// player does, aiming the mouse through the camera.
+/// </summary>
+static class AtticScene
+{
+    public static PlayerInputController Player => PlayerInputController.Instance;
+    public static SaveData Save => SaveManager.Instance.Data;
+
+    /// <summary>A component on a new object, its fields set before it wakes.</summary>
+    public static T Add<T>(string name, Vector3 pos = default, Action<T> setup = null, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.transform.parent = parent;
+        go.transform.position = pos;
+        T c = go.AddComponent<T>();
+        setup?.Invoke(c);
+        go.SetActive(true);
+        return c;
+    }
+
+    /// <summary>The player, camera, menu, cursor, save (at the given puzzle), audio and Steam.</summary>
+    public static void Common(string puzzle = "", bool solved = false)
+    {
+        GraphicsScreen.cachedResolutions ??= new();
+        Add<MenuManager>("Menu");
+        Add<CursorManager>("Cursor");
+        Add<DorvodorSteamworks>("Steam");
+        Add<SaveManager>("Save", setup: s => s.AutoSaveIcon = Add<Image>("AutoSave"));
+        if (puzzle != null) (Save.CurrentPuzzle, Save.CurrentPuzzleSolved) = (puzzle, solved);
+        var pool = new GameObject("PooledAudio");
+        pool.SetActive(false);
+        Add<AudioManager>("Audio", setup: a => { a.PooledAudioObject = pool; a.DefaultPoolSize = 0; });
+        var player = new GameObject("Player");
+        player.SetActive(false);
+        player.AddComponent<CharacterController>().enabled = false;
+        var cam = new GameObject("Camera") { tag = "MainCamera" };
+        cam.transform.parent = player.transform;
+        cam.AddComponent<Camera>();
+        Button Btn(string n) => Add<Button>(n);
+        var pc = player.AddComponent<PlayerCamera>();
+        (pc.BlackoutImage, pc.PauseButtonGlow, pc.CameraLerpInTime, pc.CameraLerpOutTime) = (Add<Image>("Blackout"), Add<Image>("Glow"), 0.2f, 0.2f);
+        (pc.PauseButton, pc.BackButton, pc.SkipButton) = (Btn("Pause"), Btn("Back"), Btn("Skip"));
+        var pic = player.AddComponent<PlayerInputController>();
+        pic.CrosshairImage = Add<Image>("Crosshair");
+        pic.ClickableLayerMask = LayerMask.GetMask("Default", "HeldObject");
+        pic.CameraTransform = pic.CameraCrouchTransform = cam.transform;
+        pic.HeldObjectHoldTransform = Point("Hold", new Vector3(0, -0.3f, 0.5f), cam.transform);
+        pic.HeldObjectDropTransform = Point("Drop", new Vector3(0, -1, 1), cam.transform);
+        player.SetActive(true);
+    }
+
+    /// <summary>The managers that gather the scene's animators and resettables when they wake: made last.</summary>
+    public static void Managers()
+    {
+        Add<AnimationManager>("Animation");
+        Add<ItemManager>("Items");
+        Engine.Frame();
+    }
+
+    public static Transform Point(string name, Vector3 pos, Transform parent = null)
+    {
+        var t = new GameObject(name).transform;
+        t.parent = parent;
+        t.position = pos;
+        return t;
+    }
+
+    public static EventReference Ev(string path) => new EventReference { Path = "event:/" + path };
+
+    public static bool Playing(string path) => AudioManager.IsPlaying(Ev(path));
+
+    public static bool Achieved(string name) => new Steamworks.Data.Achievement(name).State;
+
+    /// <summary>A clickable box (0.2 wide) at pos.</summary>
+    public static ClickableObject Clickable(string name, Vector3 pos, Transform parent = null)
+        => Add<ClickableObject>(name, pos, c => c.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f, parent);
+
+    /// <summary>A holdable of type T with its box, body and clickable.</summary>
+    public static T Holdable<T>(string name, Vector3 pos, Action<T> setup = null, Transform parent = null) where T : HoldableObject
+        => Add<T>(name, pos, h =>
+        {
+            h.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+            h.gameObject.AddComponent<Rigidbody>();
+            h.gameObject.AddComponent<ClickableObject>();
+            setup?.Invoke(h);
+        }, parent);
+
+    /// <summary>A clip placeholder; events as (function, time) pairs.</summary>
+    public static AnimationClip Clip(string name, float length = 0.5f, params (string fn, float t)[] events)
+        => new AnimationClip { name = name, length = length, events = Array.ConvertAll(events, e => new AnimationEvent { functionName = e.fn, time = e.t }) };
+
+    /// <summary>An animator on go that holds these clips.</summary>
+    public static Animator Animate(GameObject go, params AnimationClip[] clips)
+    {
+        Animator a = go.AddComponent<Animator>();
+        a.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
+        return a;
+    }
+
+    public static bool IsPlaying(AnimationClip clip) => AnimationManager.Instance.GetClipAnimator(clip).GetCurrentAnimatorStateInfo(0).IsName(clip.name);
+
+    /// <summary>Aims the mouse at the object through the camera and clicks with the interact button, then lets the click lockout pass.</summary>
+    public static void Click(Component target)
+    {
+        Engine.SetMousePosition(PlayerCamera.Instance.Cam.WorldToScreenPoint(target.transform.position));
+        Engine.PressMouse(0);
+        Engine.Frame();
+        Engine.ReleaseMouse(0);
+        Engine.Frame();
+        Engine.Run(0.1f);
+    }
+}
