@@ -3,6 +3,7 @@ using FMODUnity;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
+using UnityEngine.Video;
 
 /// <summary>
 /// Builds the attic's objects as its scene holds them: the player (camera at the origin looking
@@ -72,6 +73,45 @@ static class AtticScene
         t.parent = parent;
         t.position = pos;
         return t;
+    }
+
+    public static TapeEvent Event(string name)
+    {
+        var e = ScriptableObject.CreateInstance<TapeEvent>();
+        (e.name, e.signals) = (name, new TapeEventSignal[0]);
+        return e;
+    }
+
+    public static TapeVideo Video(string name, double seconds = 60)
+    {
+        var v = ScriptableObject.CreateInstance<TapeVideo>();
+        (v.name, v.VideoClip) = (name, new VideoClip(name, seconds));
+        return v;
+    }
+
+    /// <summary>A tape scene whose start runs these events.</summary>
+    public static SceneData Scene(string name, params TapeEvent[] start)
+    {
+        var s = ScriptableObject.CreateInstance<SceneData>();
+        (s.name, s.IntroVideo, s.SceneStartEvents, s.SceneEndEvents) = (name, Video(name), start, new TapeEvent[0]);
+        return s;
+    }
+
+    /// <summary>The video manager, get-up input and the TV with a tape in it.</summary>
+    public static TV Tv()
+    {
+        Add<GetUpInput>("GetUp");
+        Add<VideoManager>("Video", setup: v => { v.gameObject.AddComponent<VideoPlayer>(); v.gameObject.AddComponent<AudioSource>(); });
+        var tape = Add<TapeComponent>("Tape", setup: t => t.DisableOnEvents = new TapeEvent[0]);
+        return Add<TV>("TV", new Vector3(-3, 0, 3), tv =>
+        {
+            tv.InteractClickable = Clickable("TVBox", tv.transform.position, tv.transform);
+            (tv.AdditionalInteractClickables, tv.CameraZoomTransform, tv.CurrentTape) = (new ClickableObject[0], Point("TVZoom", new Vector3(-3, 0, 2)), tape);
+            (tv.BlueScreenVideo, tv.DisablePauseTapeEvent, tv.StaticOverlay) = (Video("BlueScreen"), Event("DisablePause"), new GameObject("Static"));
+            tv.PauseOverlay = Add<MeshRenderer>("PauseOverlay");
+            tv.MainTVMesh = Add<MeshRenderer>("TVMesh", setup: m => m.sharedMaterials = new Material[2]);
+            tv.PauseButtonAnimTransform = Point("PauseButtonSpot", Vector3.zero);
+        });
     }
 
     public static EventReference Ev(string path) => new EventReference { Path = "event:/" + path };

@@ -49,6 +49,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 		public TapeEvent OvenBranchDisableEvent;
 		private bool canBranch;
 		public PieIngredient Peach;
+		public HoldableObject SecretTape;
 		private bool vomitSecretTape;
 		/// <summary>
 		/// Starts true so an animation event before any bake does not run the eject path.
@@ -487,7 +488,8 @@ namespace TalmeRa.Dorvodor.FirstGame
 				{
 					Singleton<DorvodorSteamworks>.Instance.UnlockAchievement("PIE_SECRET_ACHIEVEMENT_1_8");
 				}
-				HoldableObject holdableObject = null;
+				HoldableObject holdableObject = SecretTape;
+				SecretTape.gameObject.SetActive(true);
 				holdableObject.transform.parent = null;
 				holdableObject.transform.position = ejectedPie.transform.position;
 				holdableObject.TogglePhysics(true, true);
