@@ -109,4 +109,69 @@ public class AtticKitchenJobs : EngineTest
         Assert.True(k.Oven.OvenDoor.CanClick);
         Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
     }
+
+    [Fact]
+    public void CandleSettingsBakeTheCakeAndTheBranchPlaysTheBurningScene()
+    {
+        bool burning = false;
+        TapeEvent burningStart = Event("BurningStart");
+        burningStart.AddListener(() => burning = true);
+        Kitchen k = Build(burningStart);
+        Click(k.Tin);
+        BakeHeldTin(k.Oven); // an empty tin: a failed bake first
+        Engine.Run(2.2f);
+        Assert.True(Playing("Spit"));
+
+        k.Oven.CandleRecepieEnableEvent.Run();
+        Click(k.Oven.OvenTempratureDial);
+        Click(k.Oven.OvenTempratureDial);
+        Click(k.Oven.OvenTimeDial); // 400 degrees, 30 minutes, with the door still open
+        Assert.False(k.Cake.gameObject.activeSelf);
+        Click(k.Oven.OvenDoor);
+        Engine.Run(0.4f);
+        Assert.True(Playing("BakeCake"));
+        Engine.Run(1.2f);
+        Assert.True(k.Cake.gameObject.activeSelf);
+        Assert.Same(k.Oven.PieInOvenTransform, k.Cake.transform.parent);
+        Assert.False(Save.CurrentPuzzleSolved);
+        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
+
+        k.Oven.OvenBranchEnableEvent.Run();
+        Assert.Equal(("OFF", "00"), (k.Oven.OvenTempratureUI.text, k.Oven.OvenTimeUI.text));
+        Click(k.Oven.OvenTempratureDial);
+        Assert.True(burning);
+        Assert.Same(k.Oven.OvenBurningScene, k.Tv.CurrentTape.CurrentScene);
+
+        Click(k.Oven.OvenTimeDial);
+        k.Oven.OvenResetEvents[0].Run();
+        Assert.Equal(("OFF", "00"), (k.Oven.OvenTempratureUI.text, k.Oven.OvenTimeUI.text));
+    }
+
+    [Fact]
+    public void IngredientsFillTheTinSlotBySlotUntilFull()
+    {
+        Kitchen k = Build();
+        bool full = false;
+        k.Tin.PieFullEvent += () => full = true;
+        PieIngredient herb = Holdable<PieIngredient>("Herb", new Vector3(2.2f, -0.5f, 2), h => h.CanAddToPie = false);
+        Engine.Frame();
+        Click(k.Apple);
+        Click(k.Tin); // the apple goes into the tin on the counter
+        Assert.Same(k.Tin.PieTinIngredientTransforms[0], k.Apple.transform.parent);
+        Assert.True(Playing("Plate"));
+        Click(herb);
+        Click(k.Tin); // an ungrown plant stays an ordinary holdable: dropped
+        Assert.DoesNotContain(herb, k.Tin.pieIngredients);
+        Assert.Null(Player.HeldObject);
+
+        Click(k.Tin);
+        Click(k.Crust);
+        Assert.Same(k.Tin.PieTinIngredientTransforms[1], k.Crust.transform.parent);
+        Assert.True(full && k.Tin.IsPieFull);
+        Click(k.Peach); // a full tin takes no more: the click drops the tin
+        Assert.Equal(new[] { k.Apple, k.Crust }, k.Tin.pieIngredients);
+        Assert.Null(Player.HeldObject);
+        Click(k.Peach);
+        Assert.Same(k.Peach, Player.HeldObject);
+    }
 }

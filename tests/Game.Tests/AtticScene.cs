@@ -28,7 +28,7 @@ static class AtticScene
         return c;
     }
 
-    /// <summary>The player, camera, menu, cursor, save (at the given puzzle), audio and Steam.</summary>
+    /// <summary>The player (free to move), camera, floor, menu, cursor, save (at the given puzzle), audio and Steam.</summary>
     public static void Common(string puzzle = "", bool solved = false)
     {
         GraphicsScreen.cachedResolutions ??= new();
@@ -57,6 +57,8 @@ static class AtticScene
         pic.HeldObjectHoldTransform = Point("Hold", new Vector3(0, -0.3f, 0.5f), cam.transform);
         pic.HeldObjectDropTransform = Point("Drop", new Vector3(0, -1, 1), cam.transform);
         player.SetActive(true);
+        pic.ToggleMovement(true);
+        Add<BoxCollider>("Floor", new Vector3(0, -2, 0), f => f.size = new Vector3(40, 1, 40));
     }
 
     /// <summary>The managers that gather the scene's animators and resettables when they wake: made last.</summary>

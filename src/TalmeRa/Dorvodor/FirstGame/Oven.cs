@@ -52,7 +52,8 @@ namespace TalmeRa.Dorvodor.FirstGame
 		public HoldableObject SecretTape;
 		private bool vomitSecretTape;
 		/// <summary>
-		/// Starts true so an animation event before any bake does not run the eject path.
+		/// Set by each bake's recipe check, the candle recipe's included; starts true so an
+		/// animation event before any bake does not run the eject path.
 		/// </summary>
 		private bool recepieIsCorrect = true;
 		private HoldableObject itemInOven;
@@ -246,6 +247,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 				successfulRecepie = CakeCandleRecepie;
 				AudioManager.PlaySFX(successfulRecepie.RecepieBakeFmodEvent, null, transform);
 				CanUseCandleRecepie = false;
+				recepieIsCorrect = true;
 				Singleton<AnimationManager>.Instance.PlayAnimation(BakeAnim, BakeComplete, null);
 				return true;
 			}
