@@ -13,6 +13,16 @@ namespace UnityEngine
         /// <summary>The first enabled Camera on an active object tagged "MainCamera".</summary>
         public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); } }
 
+        /// <summary>Whether an enabled camera on an active object has the point in front of it, on its screen, between its clip planes.</summary>
+        internal static bool InView(Vector3 point)
+        {
+            return FindObjectsOfType<Camera>().Any(c =>
+            {
+                Vector3 s = c.WorldToScreenPoint(point);
+                return c.enabled && s.z > c.nearClipPlane && s.z < c.farClipPlane && s.x >= 0f && s.x <= Screen.width && s.y >= 0f && s.y <= Screen.height;
+            });
+        }
+
         /// <summary>The camera-space direction (z = 1) through a screen point.</summary>
         Vector3 Through(Vector3 screen)
         {

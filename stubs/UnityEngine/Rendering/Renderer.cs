@@ -21,8 +21,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Every camera sees everything here: visible while enabled on an active object.</summary>
-        public bool isVisible { get { return _enabled && !destroyed && gameObject.activeInHierarchy; } }
+        /// <summary>Visible while enabled on an active object whose position an enabled camera has in view.</summary>
+        public bool isVisible { get { return _enabled && !destroyed && gameObject.activeInHierarchy && Camera.InView(transform.position); } }
 
         public Material sharedMaterial
         {

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using TalmeRa.Dorvodor.FirstGame;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static AtticScene;
+
+public class AtticRatJobs : EngineTest
+{
+    /// <summary>The rat seen scurrying now and then, until the save says it is dead.</summary>
+    static RatScurryController Scurry(out AnimationClip clip)
+    {
+        AnimationClip c = clip = Clip("Scurry", 0.3f);
+        return Add<RatScurryController>("RatScurry", setup: r =>
+        {
+            (r.RatScurryAnimDelayRange, r.RatScurryClips) = (new Vector2(0.2f, 0.4f), new List<AnimationClip> { c });
+            r.RatObject = new GameObject("ScurryingRat");
+            Animate(r.RatObject, c);
+        });
+    }
+
+    [Fact]
+    public void CheeseOnTheTrapKillsTheRatOnceThePlayerLooksAway()
+    {
+        Common("Episode 2a - Rat");
+        RatScurryController scurry = Scurry(out _);
+        HoldableObject cheese = Holdable<HoldableObject>("Cheese", new Vector3(0.5f, -0.5f, 2));
+        Rat rat = Holdable<Rat>("Rat", new Vector3(-0.3f, -0.5f, 2), r => (r.RatMeshFilter, r.HeldRatMesh) = (r.gameObject.AddComponent<MeshFilter>(), new Mesh()));
+        Mousetrap trap = Add<Mousetrap>("Mousetrap", new Vector3(0, -0.5f, 2), m =>
+        {
+            (m.MousetrapMeshFilter, m.TriggeredMousetrapMesh) = (m.gameObject.AddComponent<MeshFilter>(), new Mesh());
+            m.gameObject.AddComponent<MeshRenderer>();
+            (m.MousetrapClickable, m.CheesePosition) = (Clickable("TrapBox", m.transform.position, m.transform), Point("CheeseSpot", m.transform.position, m.transform));
+            (m.Rat, m.Cheese, m.TrapSetFmodEvent, m.TrapSpringFmodEvent) = (rat, cheese, Ev("TrapSet"), Ev("TrapSpring"));
+        });
+        rat.gameObject.SetActive(false);
+        Managers();
+
+        Click(cheese);
+        Click(trap.MousetrapClickable);
+        Assert.Same(trap.CheesePosition, cheese.transform.parent);
+        Assert.True(Playing("TrapSet"));
+        Engine.Run(0.5f);
+        Assert.False(Save.GetBool(SaveVariables.RatIsDead)); // still in view
+
+        Engine.MoveMouse(3600, 0); // the player turns around
+        Engine.Run(0.1f);
+        Assert.True(Save.GetBool(SaveVariables.RatIsDead));
+        Assert.True(Playing("TrapSpring"));
+        Assert.Same(trap.TriggeredMousetrapMesh, trap.MousetrapMeshFilter.sharedMesh);
+        Assert.True(rat.gameObject.activeSelf);
+        Assert.False(cheese.gameObject.activeSelf);
+        Engine.Frame();
+        Assert.False(scurry.enabled);
+
+        Engine.MoveMouse(3600, 0);
+        Engine.Run(0.1f);
+        Click(rat);
+        Assert.Same(rat, Player.HeldObject);
+        Assert.Same(rat.HeldRatMesh, rat.RatMeshFilter.sharedMesh);
+        Assert.NotNull(rat.GetComponent<MeshCollider>());
+    }
+}
