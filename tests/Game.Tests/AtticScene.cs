@@ -151,9 +151,11 @@ static class AtticScene
     public static bool IsPlaying(AnimationClip clip) => AnimationManager.Instance.GetClipAnimator(clip).GetCurrentAnimatorStateInfo(0).IsName(clip.name);
 
     /// <summary>Aims the mouse at the object through the camera and clicks with the interact button, then lets the click lockout pass.</summary>
-    public static void Click(Component target)
+    public static void Click(Component target) => ClickAt(target.transform.position);
+
+    public static void ClickAt(Vector3 point)
     {
-        Engine.SetMousePosition(PlayerCamera.Instance.Cam.WorldToScreenPoint(target.transform.position));
+        Engine.SetMousePosition(PlayerCamera.Instance.Cam.WorldToScreenPoint(point));
         Engine.PressMouse(0);
         Engine.Frame();
         Engine.ReleaseMouse(0);

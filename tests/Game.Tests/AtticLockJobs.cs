@@ -1,0 +1,71 @@
+using System.Linq;
+using TalmeRa.Dorvodor.FirstGame;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static AtticScene;
+
+public class AtticLockJobs : EngineTest
+{
+    [Fact]
+    public void PlayingTheActiveCodeOnThePianoGivesItsTape()
+    {
+        Common("Episode 2b - Piano");
+        Engine.AddAudioEvent("event:/PianoNote", 0, false, "piano tune");
+        HoldableObject tape = Holdable<HoldableObject>("PianoTape", new Vector3(0, -3, 3)), secret = Holdable<HoldableObject>("SecretTape", new Vector3(0, -3, 3));
+        Piano piano = Add<Piano>("Piano", new Vector3(0, 0, 3), p =>
+        {
+            p.InteractClickable = Clickable("PianoBox", p.transform.position, p.transform);
+            (p.AdditionalInteractClickables, p.CameraZoomTransform, p.FreeplayMode) = (new ClickableObject[0], Point("PianoZoom", new Vector3(0, 0, 1.5f)), true);
+            Key[] keys = { Key.C, Key.D, Key.E, Key.G };
+            for (int i = 0; i < keys.Length; i++)
+                Clickable("Key" + keys[i], new Vector3(-0.45f + 0.3f * i, -0.3f, 2.5f), p.transform).gameObject.AddComponent<PianoKey>().Key = keys[i];
+            foreach (PianoKey k in p.GetComponentsInChildren<PianoKey>()) k.KeyNoteFmodEvent = Ev("PianoNote");
+            (p.DefaultTapeGrabClickable, p.SecretTapeGrabClickable) = (Clickable("Drawer", new Vector3(0.6f, 0.3f, 2.5f), p.transform), Clickable("Lid", new Vector3(-0.6f, 0.3f, 2.5f), p.transform));
+            p.DefaultTapeGrabClickable.gameObject.SetActive(false);
+            p.SecretTapeGrabClickable.gameObject.SetActive(false);
+            (p.DefaultTapeTransform, p.SecretTapeTransform) = (Point("DrawerSpot", new Vector3(0.6f, 0.3f, 2.6f)), Point("LidSpot", new Vector3(-0.6f, 0.3f, 2.6f)));
+            (p.DefaultPianoSuccessAnim, p.SecretPianoSuccessAnim) = (Clip("DrawerOpen", 0.3f), Clip("LidOpen", 0.3f));
+            Animate(p.gameObject, p.DefaultPianoSuccessAnim, p.SecretPianoSuccessAnim);
+            p.PianoSkinnedMesh = Add<SkinnedMeshRenderer>("PianoMesh");
+            (p.PianoDrawerFMODEvent, p.PianoLidFmodEvent) = (Ev("Drawer"), Ev("Lid"));
+            (p.DefaultCodeEnableEvent, p.DefaultCodeDisableEvent, p.CandleCodeEnableEvent, p.CandleCodeDisableEvent, p.SecretCodeEnableEvent, p.SecretCodeDisableEvent)
+                = (Event("DefaultOn"), Event("DefaultOff"), Event("CandleOn"), Event("CandleOff"), Event("SecretOn"), Event("SecretOff"));
+            p.DefaultPianoCode = new PianoCode { Code = new[] { Key.C, Key.E, Key.G }, CodeCorrectHoldable = tape };
+            p.SecretPianoCode = new PianoCode { Code = new[] { Key.G, Key.E, Key.C }, CodeCorrectHoldable = secret, UseSecretItemSpot = true };
+        });
+        Managers();
+        PianoKey[] keys = piano.GetComponentsInChildren<PianoKey>();
+        void Play(params Key[] code) { foreach (Key k in code) Click(keys.First(p => p.Key == k)); }
+
+        piano.DefaultCodeEnableEvent.Run();
+        Click(piano.InteractClickable);
+        Engine.Run(0.3f);
+        Play(Key.C, Key.E, Key.D); // the last key is wrong
+        Assert.Contains(Engine.Log, l => l.message == "Input is wrong! Clearing...");
+        Assert.False(Save.CurrentPuzzleSolved);
+        Play(Key.C, Key.E, Key.G);
+        Assert.True(Achieved("PIANO_ACHIEVEMENT_1_1"));
+        Assert.True(Save.CurrentPuzzleSolved);
+        Assert.Same(piano.DefaultTapeTransform, tape.transform.parent);
+        Assert.True(Playing("Drawer"));
+        Engine.Run(0.4f);
+        Click(piano.DefaultTapeGrabClickable);
+        Assert.Same(tape, Player.HeldObject);
+        Engine.Run(0.3f);
+        Assert.Null(Player.CurrentInteractable);
+
+        ClickAt(new Vector3(0.5f, -1.5f, 1.5f)); // puts the tape down on the floor
+        piano.SecretCodeEnableEvent.Run();
+        Click(piano.InteractClickable);
+        Engine.Run(0.3f);
+        Play(Key.G, Key.E, Key.C);
+        Assert.Same(piano.SecretTapeTransform, secret.transform.parent);
+        Assert.True(secret.gameObject.activeSelf && Playing("Lid"));
+        Engine.Run(0.4f);
+        Click(piano.SecretTapeGrabClickable);
+        Assert.Same(secret, Player.HeldObject);
+        piano.SecretCodeDisableEvent.Run();
+        Assert.True(piano.FreeplayMode);
+    }
+}
