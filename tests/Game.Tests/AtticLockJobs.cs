@@ -68,4 +68,72 @@ public class AtticLockJobs : EngineTest
         piano.SecretCodeDisableEvent.Run();
         Assert.True(piano.FreeplayMode);
     }
+
+    /// <summary>A lock at (0,0,3) seen from (0,0,1.5), with two wheels whose sides are clickables.</summary>
+    static T Lock<T>(float[] code, System.Action<T> setup) where T : CombinationLock
+        => Add<T>(typeof(T).Name, new Vector3(0, 0, 3), l =>
+        {
+            CombinationWheel Wheel(string n, float x) => new CombinationWheel
+            {
+                DialVisual = new GameObject(n),
+                LeftSideClickable = Clickable(n + "Left", new Vector3(x - 0.12f, 0, 2.5f), l.transform),
+                RightSideClickable = Clickable(n + "Right", new Vector3(x + 0.12f, 0, 2.5f), l.transform),
+            };
+            l.InteractClickable = Clickable("LockBox", l.transform.position, l.transform);
+            (l.AdditionalInteractClickables, l.CameraZoomTransform) = (new ClickableObject[0], Point("LockZoom", new Vector3(0, 0, 1.5f)));
+            (l.CombinationWheels, l.CorrectCombination, l.DialTurnSpeed, l.DelayBeforeCorrectCheck) = (new[] { Wheel("Wheel1", -0.3f), Wheel("Wheel2", 0.3f) }, code, 10f, 0.2f);
+            setup(l);
+        });
+
+    static Safe BuildSafe() => Lock<Safe>(new[] { 1f, 9f }, s =>
+    {
+        s.SubmitCombinationClickable = Clickable("Submit", new Vector3(0, -0.3f, 2.5f), s.transform);
+        (s.SafeOpenAnimation, s.CodeSuccessAnim, s.CodeFailureAnim) = (Clip("SafeDoor"), Clip("CodeRight", 0.3f), Clip("CodeWrong", 0.3f));
+        Animate(s.gameObject, s.SafeOpenAnimation, s.CodeSuccessAnim, s.CodeFailureAnim);
+        (s.SafeLockedFmodEvent, s.SafeOpenFmodEvent, s.SafeReplaceBox) = (Ev("SafeLocked"), Ev("SafeOpen"), new GameObject("SafeBox"));
+        s.SafeReplaceBox.SetActive(false);
+        (s.GreenLightMat, s.RedLightMat, s.GreenLightOnColor, s.RedLightOnColor) = (new Material("Green"), new Material("Red"), Color.green, Color.red);
+    });
+
+    [Fact]
+    public void SafeOpensOnTheRightCombination()
+    {
+        Common("Episode 2c - Safe");
+        Safe safe = BuildSafe();
+        Managers();
+        Engine.Run(0.6f);
+        Assert.Equal(Color.red, safe.RedLightMat.GetColor("_EmissionColor")); // blinking until the cipher is pinned
+        Click(safe.InteractClickable);
+        Engine.Run(0.3f);
+        Click(safe.SubmitCombinationClickable);
+        Assert.False(safe.LockIsOpen);
+        Assert.True(Playing("SafeLocked"));
+        Assert.True(IsPlaying(safe.CodeFailureAnim));
+
+        Click(safe.CombinationWheels[0].RightSideClickable);
+        Click(safe.CombinationWheels[1].LeftSideClickable); // 1, 9
+        Click(safe.SubmitCombinationClickable);
+        Assert.True(safe.LockIsOpen && Playing("SafeOpen"));
+        Assert.Equal((Color.green, safe.RedLightOffColor), (safe.GreenLightMat.GetColor("_EmissionColor"), safe.RedLightMat.GetColor("_EmissionColor")));
+        bool zoomedOut = false;
+        safe.onZoomOutEnd += _ => zoomedOut = true;
+        Engine.Run(0.8f);
+        Assert.True(IsPlaying(safe.SafeOpenAnimation));
+        Assert.True(zoomedOut);
+        Assert.True(Player.CanDropObjects);
+
+        Engine.Reset();
+        Common(null);
+        Save.SetVariable(SaveVariables.UnlockedCipher, true);
+        safe = BuildSafe();
+        Managers();
+        Assert.Equal(Color.green, safe.GreenLightMat.GetColor("_EmissionColor"));
+
+        Engine.Reset();
+        Common("Episode 3a - Clocks", solved: true);
+        safe = BuildSafe();
+        Managers();
+        Assert.False(safe.gameObject.activeSelf);
+        Assert.True(safe.SafeReplaceBox.activeSelf);
+    }
 }

@@ -109,13 +109,16 @@ namespace TalmeRa.Dorvodor.FirstGame
         }
 
         /// <summary>
-        /// An open safe plays its door animation on zoom-out in place of the base behaviour.
+        /// An open safe plays its door animation on zoom-out and stays unclickable; dropping is
+        /// allowed again and the zoom-out end is raised, as in the base behaviour.
         /// </summary>
         public override void ZoomOutFinished()
         {
             if (LockIsOpen)
             {
                 AnimationManager.Instance.PlayAnimation(SafeOpenAnimation);
+                PlayerInputController.Instance.CanDropObjects = true;
+                TriggerOnZoomOutEnd();
             }
             else
             {
