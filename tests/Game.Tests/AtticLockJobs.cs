@@ -136,4 +136,32 @@ public class AtticLockJobs : EngineTest
         Assert.False(safe.gameObject.activeSelf);
         Assert.True(safe.SafeReplaceBox.activeSelf);
     }
+
+    [Fact]
+    public void ToolboxOpenedWhileItsEventIsOnSolvesThePuzzle()
+    {
+        Common("Episode 2b - Jumbo Coloring Book");
+        Toolbox box = Lock<Toolbox>(new[] { 0f, 1f }, t =>
+        {
+            (t.CompletePuzzleEnabledEvent, t.CompletePuzzleDisabledEvent) = (Event("ToolboxOn"), Event("ToolboxOff"));
+            (t.PadlockOpenAnim, t.WardrobeOpenAnim, t.PadlockObj, t.doorCollider) = (Clip("PadlockOpen", 0.3f), Clip("LidOpen"), new GameObject("Padlock"), new GameObject("LidBlocker"));
+            Animate(t.gameObject, t.PadlockOpenAnim, t.WardrobeOpenAnim);
+            t.DoorOpenFmodEvent = Ev("LidOpen");
+        });
+        Managers();
+        box.CompletePuzzleDisabledEvent.Run();
+        box.CompletePuzzleEnabledEvent.Run();
+        Click(box.InteractClickable);
+        Engine.Run(0.3f);
+        Click(box.CombinationWheels[1].RightSideClickable); // 0, 1: checked once the wheels rest
+        Engine.Run(0.4f);
+        Assert.True(box.LockIsOpen);
+        Assert.True(Achieved("COLORING_ACHIEVEMENT_1_4"));
+        Assert.True(Save.CurrentPuzzleSolved);
+        Engine.Run(0.8f);
+        Assert.False(box.PadlockObj.activeSelf);
+        Assert.True(Playing("LidOpen") && IsPlaying(box.WardrobeOpenAnim));
+        Assert.False(box.InteractClickable.gameObject.activeSelf || box.doorCollider.activeSelf);
+        Assert.Null(Player.CurrentInteractable);
+    }
 }
