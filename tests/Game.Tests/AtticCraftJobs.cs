@@ -76,4 +76,79 @@ public class AtticCraftJobs : EngineTest
         Assert.True(board.CipherBottom.activeSelf);
         Assert.False(board.CipherBottomHoldable.gameObject.activeSelf);
     }
+
+    /// <summary>The doll at (0,0,3) wanting the rose, and a grown plant with the given flower.</summary>
+    static Doll BuildDoll(Material flower, Material rose, out HoldableObject plant)
+    {
+        plant = Holdable<HoldableObject>("Plant", new Vector3(0.6f, -0.5f, 2), h =>
+        {
+            Add<Animator>("PlantAnim", parent: h.transform);
+            var p = h.gameObject.AddComponent<PottedPlant>();
+            (p.FlowerMaterial, p.StartGrown) = (flower, true);
+        });
+        return Add<Doll>("Doll", new Vector3(0, 0, 3), d =>
+        {
+            (d.DollClickable, d.DollBodyMeshFilter, d.DollHoldingMesh) = (Clickable("DollBox", d.transform.position, d.transform), d.gameObject.AddComponent<MeshFilter>(), new Mesh());
+            d.AddedFlowerMesh = Add<MeshRenderer>("Flower", d.transform.position, parent: d.transform);
+            d.AddedFlowerMesh.gameObject.SetActive(false);
+            (d.CorrectFlowerMaterial, d.CorrectFlowerVoiceline, d.IncorrectFlowerVoiceline, d.DecapitationVoiceline) = (rose, Ev("Thanks"), Ev("Yuck"), Ev("Ouch"));
+            (d.AnimatedScissorObj, d.SecretTapeTransform) = (new GameObject("CuttingScissors"), Point("TapeSpot", new Vector3(0, 0.3f, 3)));
+            d.AnimatedScissorObj.SetActive(false);
+            d.DollHeadHoldable = Holdable<HoldableObject>("Head", new Vector3(0, 0.2f, 3));
+            d.DollHeadRigidbody = d.DollHeadHoldable.HeldObjRigidbody;
+            d.DollHeadRigidbody.isKinematic = true;
+            d.Battery = Holdable<Battery>("Battery", new Vector3(0, 0, 3.5f));
+            d.Battery.gameObject.SetActive(false);
+            d.SecretTape = Holdable<HoldableObject>("DollTape", new Vector3(0, 0, 3.5f));
+            d.ScissorCutClip = Clip("Snip", 0.5f, ("AnimEvent_HeadSnipped", 0.2f));
+            Animate(d.gameObject, d.ScissorCutClip);
+        });
+    }
+
+    [Fact]
+    public void DollTakesTheRightFlowerForTheTapeAndScissorsFreeTheBattery()
+    {
+        Common("Episode 2a - Doll");
+        var rose = new Material("Rose");
+        Doll doll = BuildDoll(new Material("Tulip"), rose, out HoldableObject plant);
+        Managers();
+        Click(plant);
+        Click(doll.DollClickable);
+        Assert.False(plant.gameObject.activeSelf);
+        Assert.True(Playing("Yuck"));
+        Engine.MoveMouse(3600, 0);
+        Engine.Run(0.1f);
+        Assert.False(Save.GetBool(SaveVariables.PlantUsed));
+
+        Engine.Reset();
+        Common("Episode 2a - Doll");
+        doll = BuildDoll(rose, rose, out plant);
+        Scissors scissors = Holdable<Scissors>("Scissors", new Vector3(-0.6f, -0.5f, 2));
+        Managers();
+        Click(plant);
+        Click(doll.DollClickable);
+        Assert.False(plant.gameObject.activeSelf);
+        Assert.Same(doll.CorrectFlowerMaterial, doll.AddedFlowerMesh.sharedMaterial);
+        Assert.True(Playing("Thanks"));
+        Engine.MoveMouse(3600, 0); // looks away
+        Engine.Run(0.1f);
+        Assert.True(Save.GetBool(SaveVariables.PlantUsed));
+        Assert.Same(doll.DollHoldingMesh, doll.DollBodyMeshFilter.sharedMesh);
+        Assert.Equal(doll.SecretTapeTransform.position, doll.SecretTape.transform.position);
+
+        Engine.MoveMouse(3600, 0);
+        Engine.Run(0.1f);
+        Click(scissors);
+        Click(doll.DollClickable);
+        Assert.False(scissors.gameObject.activeSelf || Player.CanDropObjects);
+        Assert.True(doll.AnimatedScissorObj.activeSelf && doll.Battery.gameObject.activeSelf);
+        Engine.Run(0.6f);
+        Assert.False(doll.DollHeadRigidbody.isKinematic);
+        Assert.True(Playing("Ouch"));
+        Assert.False(Save.GetBool(SaveVariables.DollHasHead));
+        Assert.True(scissors.gameObject.activeSelf && Player.CanDropObjects);
+        ClickAt(new Vector3(0.5f, -1.5f, 1.5f));
+        Click(doll.DollClickable);
+        Assert.Same(doll.Battery, Player.HeldObject);
+    }
 }

@@ -29,6 +29,7 @@ namespace TalmeRa.Dorvodor.FirstGame
         public EventReference CorrectFlowerVoiceline;
         public EventReference IncorrectFlowerVoiceline;
         public MeshRenderer AddedFlowerMesh;
+        public HoldableObject SecretTape;
 
         private bool hasHead = true;
         private bool batsTaken = false;
@@ -215,11 +216,9 @@ namespace TalmeRa.Dorvodor.FirstGame
             SaveManager.Instance.Data.SetVariable(SaveVariables.PlantUsed, true);
 
             DollBodyMeshFilter.sharedMesh = DollHoldingMesh;
-            // Uses whatever is held once the player looks away; the plant was already dropped, so
-            // this moves the player's current item to the tape spot.
-            PlayerInputController.Instance.HeldObject.transform.position = SecretTapeTransform.position;
-            PlayerInputController.Instance.HeldObject.transform.rotation = SecretTapeTransform.rotation;
-            PlayerInputController.Instance.HeldObject.TogglePhysics(false);
+            SecretTape.transform.position = SecretTapeTransform.position;
+            SecretTape.transform.rotation = SecretTapeTransform.rotation;
+            SecretTape.TogglePhysics(false);
         }
     }
 }
