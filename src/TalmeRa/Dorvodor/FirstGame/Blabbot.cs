@@ -377,7 +377,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 
             if (backDoorOpen)
             { 
-                AudioManager.PlaySFX(BackDoorOpenFmodEvent, null, transform);
+                AudioManager.PlaySFX(BackDoorCloseFmodEvent, null, transform);
                 this.BatteryCompartmentClickable.gameObject.SetActive(false);
                 // The compartment is hidden before closing starts. Opening reveals it only after
                 // the animation, in BackDoorAnimFinished.
@@ -385,7 +385,7 @@ namespace TalmeRa.Dorvodor.FirstGame
             }
             else
             {
-                AudioManager.PlaySFX(BackDoorCloseFmodEvent, null, transform);
+                AudioManager.PlaySFX(BackDoorOpenFmodEvent, null, transform);
                 Singleton<AnimationManager>.Instance.PlayAnimation(BackDoorOpenClip, BackDoorAnimFinished, base.gameObject);
             }
 
