@@ -101,6 +101,65 @@ public class AtticToyJobs : EngineTest
         Assert.Same(blab.Key, Player.HeldObject);
     }
 
+    [Fact]
+    public void KeyUnlocksTheChestAndSolvesTheSpliceMixtape()
+    {
+        Common("Episode 3b - Splice Mixtape");
+        HoldableObject key = Holdable<HoldableObject>("ChestKey", new Vector3(0.6f, -0.5f, 2));
+        Chest chest = Add<Chest>("Chest", new Vector3(0, 0, 3), c =>
+        {
+            (c.ClickableColliders, c.Key) = (new[] { Clickable("Lid", c.transform.position, c.transform) }, key);
+            c.ClickableColliders[0].CanClick = false; // until the key is held
+            (c.UnlockAnimation, c.OpenAnimation, c.LockOpenFmodEvent, c.ChestOpenFmodEvent) = (Clip("Unlock", 0.3f), Clip("ChestOpen"), Ev("Unlock"), Ev("ChestOpen"));
+            Animate(c.gameObject, c.OpenAnimation);
+            c.LockRB = Add<Rigidbody>("Lock", new Vector3(0, 0.3f, 2.9f), l => c.LockAnimator = Animate(l.gameObject, c.UnlockAnimation), c.transform);
+            c.LockRB.isKinematic = true;
+        });
+        Managers();
+        Click(key);
+        Click(chest.ClickableColliders[0]);
+        Assert.False(key.gameObject.activeSelf || chest.ClickableColliders[0].gameObject.activeSelf);
+        Assert.True(Playing("Unlock") && IsPlaying(chest.UnlockAnimation));
+        Assert.True(Achieved("BLABBOT_ACHIEVEMENT_1_7"));
+        Assert.True(Save.CurrentPuzzleSolved);
+        Engine.Run(0.4f);
+        Assert.False(chest.LockRB.isKinematic || chest.LockAnimator.enabled);
+        Assert.True(Playing("ChestOpen") && IsPlaying(chest.OpenAnimation));
+    }
+
+    [Fact]
+    public void CandlesOnTheCakeMeltItForTheBirthdayTape()
+    {
+        Common("Episode 4 - Birthday");
+        Candle[] candles = { Holdable<Candle>("Candle1", new Vector3(0.5f, -0.5f, 2)), Holdable<Candle>("Candle2", new Vector3(0.8f, -0.5f, 2)) };
+        Cake cake = Add<Cake>("Cake", new Vector3(0, 0, 3), c =>
+        {
+            Transform t = c.transform;
+            (c.CakeClickable, c.MeltedCakeClickable) = (Clickable("CakeBox", t.position, t), Clickable("MeltedCake", new Vector3(0, 0, 2.8f), t));
+            c.MeltedCakeClickable.gameObject.SetActive(false);
+            (c.TapeClickable, c.CakeSkinnedMesh) = (Holdable<HoldableObject>("BirthdayTape", new Vector3(0, 0, 3.3f), parent: t).Clickable, Add<SkinnedMeshRenderer>("MeltingCake", parent: t));
+            (c.CandlePositions, c.CakeNoCandles, c.StartingCandle) = (new[] { Point("Spot1", t.position, t), Point("Spot2", t.position, t) }, new GameObject("Cake"), new GameObject("FirstCandle"));
+            (c.CakeMeltFmodEvent, c.CakeMeltTime) = (Ev("Melt"), 0.3f);
+            c.Singers = new[] { new BirthdaySingers { SingerPosition = t, SingerFmodEvent = Ev("Singer") } };
+        });
+        Managers();
+        Click(candles[0]);
+        Click(cake.CakeClickable);
+        Assert.Same(cake.CandlePositions[0], candles[0].transform.parent);
+        Click(candles[1]);
+        Click(cake.CakeClickable);
+        Assert.Same(cake.CandlePositions[1], candles[1].transform.parent);
+        Assert.True(Playing("Melt") && Playing("Singer"));
+        Assert.True(cake.CakeSkinnedMesh.gameObject.activeSelf);
+        Assert.False(cake.CakeNoCandles.activeSelf || cake.CandlePositions[1].gameObject.activeSelf);
+        Engine.Run(0.4f);
+        Assert.Equal(100f, cake.CakeSkinnedMesh.GetBlendShapeWeight(0), 0);
+        Assert.True(Achieved("BIRTHDAY_ACHIEVEMENT_1_6"));
+        Assert.True(Save.CurrentPuzzleSolved);
+        Click(cake.MeltedCakeClickable);
+        Assert.Same(cake.TapeClickable.gameObject, Player.HeldObject.gameObject);
+    }
+
     /// <summary>A bucket with its splash prefab and fish.</summary>
     static Bucket Bucket(Vector3 pos)
     {
