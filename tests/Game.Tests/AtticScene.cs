@@ -1,5 +1,6 @@
 using System;
 using FMODUnity;
+using TalmeRa.Dorvodor.FirstGame;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -135,6 +136,23 @@ static class AtticScene
             h.gameObject.AddComponent<ClickableObject>();
             setup?.Invoke(h);
         }, parent);
+
+    /// <summary>A bucket with its splash prefab and fish.</summary>
+    public static Bucket Bucket(Vector3 pos)
+    {
+        var splash = new GameObject("SplashPrefab");
+        splash.SetActive(false);
+        splash.AddComponent<WaterSplash>();
+        Add<ParticleSystem>("SplashDrops", setup: p => p.duration = 0.3f, parent: splash.transform);
+        Bucket bucket = Holdable<Bucket>("Bucket", pos, b =>
+        {
+            (b.BucketSkinnedMesh, b.bucketMeshRenderer) = (b.gameObject.AddComponent<SkinnedMeshRenderer>(), b.GetComponent<SkinnedMeshRenderer>());
+            (b.WaterSplash, b.WaterEffectPos, b.Fish, b.FishSplash) = (splash, b.transform, new GameObject("Fish"), Clip("FishJump", 0.3f));
+            b.Fish.SetActive(false);
+            Animate(b.Fish, b.FishSplash);
+        });
+        return bucket;
+    }
 
     /// <summary>A clip placeholder; events as (function, time) pairs.</summary>
     public static AnimationClip Clip(string name, float length = 0.5f, params (string fn, float t)[] events)

@@ -160,23 +160,6 @@ public class AtticToyJobs : EngineTest
         Assert.Same(cake.TapeClickable.gameObject, Player.HeldObject.gameObject);
     }
 
-    /// <summary>A bucket with its splash prefab and fish.</summary>
-    static Bucket Bucket(Vector3 pos)
-    {
-        var splash = new GameObject("SplashPrefab");
-        splash.SetActive(false);
-        splash.AddComponent<WaterSplash>();
-        new GameObject("SplashDrops").transform.parent = splash.transform;
-        Bucket bucket = Holdable<Bucket>("Bucket", pos, b =>
-        {
-            (b.BucketSkinnedMesh, b.bucketMeshRenderer) = (b.gameObject.AddComponent<SkinnedMeshRenderer>(), b.GetComponent<SkinnedMeshRenderer>());
-            (b.WaterSplash, b.WaterEffectPos, b.Fish, b.FishSplash) = (splash, b.transform, new GameObject("Fish"), Clip("FishJump", 0.3f));
-            b.Fish.SetActive(false);
-            Animate(b.Fish, b.FishSplash);
-        });
-        return bucket;
-    }
-
     /// <summary>A drop of water falling from just above pos.</summary>
     static void Drip(Vector3 pos) => Add<WaterDrop>("Drop", pos + Vector3.up * 0.3f, d =>
     {

@@ -82,7 +82,8 @@ namespace TalmeRa.Dorvodor.FirstGame
         public void OnTriggerEnter(Collider other)
         {
             // One drop at a time. CanWater stays false until the grow routine ends, and for the
-            // secret plant until EnableSecretFlowerWatering is called.
+            // secret plant until a drop arrives on a puzzle it was not yet watered on.
+            if (IsSecretPlant) EnableSecretFlowerWatering();
             if (!CanWater || IsGrown)
                 return;
             
