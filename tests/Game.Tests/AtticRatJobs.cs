@@ -60,4 +60,29 @@ public class AtticRatJobs : EngineTest
         Assert.Same(rat.HeldRatMesh, rat.RatMeshFilter.sharedMesh);
         Assert.NotNull(rat.GetComponent<MeshCollider>());
     }
+
+    [Fact]
+    public void RatScurriesMeatSwingsAndDropsAreReused()
+    {
+        Common("Episode 3a - Clocks");
+        RatScurryController scurry = Scurry(out AnimationClip clip);
+        SkinnedMeshRenderer meat = Add<SwingingMeat>("Meat", setup: m =>
+        {
+            m.gameObject.AddComponent<SkinnedMeshRenderer>();
+            (m.SwingSpeed, m.SwingPause) = (2f, 0.5f);
+        }).GetComponent<SkinnedMeshRenderer>();
+        WaterSource leak = Leak();
+        Managers();
+        Assert.False(scurry.RatObject.activeSelf);
+        Engine.Run(0.45f);
+        Assert.True(scurry.RatObject.activeSelf && IsPlaying(clip));
+        Engine.Run(0.3f);
+        Assert.False(scurry.RatObject.activeSelf);
+        Assert.Equal(100f, meat.GetBlendShapeWeight(0));
+        Engine.Run(1f);
+        Assert.Equal(0f, meat.GetBlendShapeWeight(0));
+        Assert.True(meat.GetBlendShapeWeight(1) > 0f);
+        Engine.Run(4f);
+        Assert.Equal(1, leak.transform.childCount); // one drop, pooled on the floor and dripped again
+    }
 }

@@ -154,6 +154,18 @@ static class AtticScene
         return bucket;
     }
 
+    /// <summary>The leak at (0,1,3) dripping every 2 s; its drop prefab lies asleep far below, out of raycasts' way.</summary>
+    public static WaterSource Leak() => Add<WaterSource>("Leak", new Vector3(0, 1, 3), w =>
+    {
+        w.WaterDropObject = Add<WaterDrop>("DropPrefab", Vector3.down * 100, d =>
+        {
+            d.gameObject.layer = 2;
+            d.gameObject.AddComponent<Rigidbody>();
+            SphereCollider c = d.gameObject.AddComponent<SphereCollider>();
+            (c.radius, c.isTrigger) = (0.05f, true);
+        }).gameObject;
+    });
+
     /// <summary>A clip placeholder; events as (function, time) pairs.</summary>
     public static AnimationClip Clip(string name, float length = 0.5f, params (string fn, float t)[] events)
         => new AnimationClip { name = name, length = length, events = Array.ConvertAll(events, e => new AnimationEvent { functionName = e.fn, time = e.t }) };

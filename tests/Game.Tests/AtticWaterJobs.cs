@@ -6,18 +6,6 @@ using static AtticScene;
 
 public class AtticWaterJobs : EngineTest
 {
-    /// <summary>The leak at (0,1,3) dripping every 2 s; its drop prefab lies asleep far below, out of raycasts' way.</summary>
-    static WaterSource Leak() => Add<WaterSource>("Leak", new Vector3(0, 1, 3), w =>
-    {
-        w.WaterDropObject = Add<WaterDrop>("DropPrefab", Vector3.down * 100, d =>
-        {
-            d.gameObject.layer = 2;
-            d.gameObject.AddComponent<Rigidbody>();
-            SphereCollider c = d.gameObject.AddComponent<SphereCollider>();
-            (c.radius, c.isTrigger) = (0.05f, true);
-        }).gameObject;
-    });
-
     [Fact]
     public void DripsGrowThePlantAndFillTheBucketUnderTheLeak()
     {
