@@ -64,6 +64,7 @@ namespace UnityEngine.StandIn
                 StepPhysics();
                 Resume(y => y is WaitForFixedUpdate);
             }
+            SendMouseDown();
             Broadcast("Update");
             Resume(null);
             RunInvokes();
@@ -75,6 +76,14 @@ namespace UnityEngine.StandIn
             foreach (var l in loads.ToArray())
                 if (l.op == null || l.op.allowSceneActivation) { loads.Remove(l); LoadNow(l.scene, l.op); }
             Input.EndFrame();
+        }
+
+        /// <summary>The engine's mouse event: a left press over a collider, seen through the main camera, sends OnMouseDown to its object's scripts.</summary>
+        static void SendMouseDown()
+        {
+            Camera cam = Camera.main;
+            if (cam == null || !Input.GetMouseButtonDown(0) || !Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, cam.farClipPlane)) return;
+            foreach (MonoBehaviour m in hit.collider.gameObject.GetComponents<MonoBehaviour>()) SendMessageTo(m, "OnMouseDown");
         }
 
         public static void Run(float seconds)
