@@ -7,34 +7,26 @@ using static AtticScene;
 
 public class AtticClockJobs : EngineTest
 {
-    const string Puzzle = "Episode 3a - Clocks";
-
-    /// <summary>A clock under the manager at x: its click box at (x,0,2), zoom point at (x,0,1), four controls around the box.</summary>
-    static Clock MakeClock(string name, float x, Transform manager, System.Action<Clock> setup)
-        => Add<Clock>(name, new Vector3(x, 0, 2), c =>
+    /// <summary>A clock at (x,0,2) under the manager, with four arrows (or digits) around it.</summary>
+    static Clock MakeClock(string name, float x, Transform manager, System.Action<Clock> setup) => Add<Clock>(name, new Vector3(x, 0, 2), c =>
+    {
+        ClickableObject Ctl(string n, float dx, float dy)
         {
-            ClickableObject Ctl(string n, float dx, float dy)
-            {
-                ClickableObject k = Clickable(n, new Vector3(x + dx, dy, 2), c.transform);
-                Add<SpriteRenderer>(n + "Arrow", parent: k.transform);
-                return k;
-            }
-            c.InteractClickable = Clickable(name + "Box", new Vector3(x, 0, 2), c.transform);
-            c.AdditionalInteractClickables = new ClickableObject[0];
-            c.CameraZoomTransform = Point(name + "Zoom", new Vector3(x, 0, 1));
-            (c.HourHandObj, c.MinuteHandObj) = (new GameObject("Hour"), new GameObject("Minute"));
-            (c.HourForwardClickable, c.HourBackwardClickable) = (Ctl("H+", 0.3f, 0.3f), Ctl("H-", -0.3f, 0.3f));
-            (c.MinuteForwardClickable, c.MinuteBackwardClickable) = (Ctl("M+", 0.3f, -0.3f), Ctl("M-", -0.3f, -0.3f));
-            (c.ClockHandTurnSpeed, c.DelayBeforeCorrectCheck) = (5f, 0.3f);
-            (c.CorrectTimeLoopFmodEvent, c.GrampsCorrectFmodEvent, c.PlaceHourHandFmodEvent) = (Ev("ClockLoop"), Ev("Gramps"), Ev("PlaceHand"));
-            setup(c);
-        }, manager);
+            ClickableObject k = Clickable(n, new Vector3(x + dx, dy, 2), c.transform);
+            Add<SpriteRenderer>(n + "Arrow", parent: k.transform);
+            return k;
+        }
+        Zoomable(c);
+        (c.HourHandObj, c.MinuteHandObj, c.ClockHandTurnSpeed, c.DelayBeforeCorrectCheck) = (Go("Hour"), Go("Minute"), 5f, 0.3f);
+        (c.HourForwardClickable, c.HourBackwardClickable, c.MinuteForwardClickable, c.MinuteBackwardClickable) = (Ctl("H+", 0.3f, 0.3f), Ctl("H-", -0.3f, 0.3f), Ctl("M+", 0.3f, -0.3f), Ctl("M-", -0.3f, -0.3f));
+        setup(c);
+    }, manager);
 
-    /// <summary>The manager with the grandfather clock (3:30 → 4:30) and a PM radio (01:00 AM → 01:05 PM).</summary>
+    /// <summary>The manager with the grandfather clock (3:30, to be 4:30) and a PM radio (01:00 AM, to be 01:05 PM).</summary>
     static (Clock gramps, Clock radio, AnimationClip door) BuildClocks(bool missingHand = false)
     {
         AnimationClip door = Clip("GrandfatherOpen");
-        Animate(new GameObject("GrandfatherDoor"), door);
+        Animate(Go("GrandfatherDoor"), door);
         Clock gramps = null, radio = null;
         Add<ClockManager>("Clocks", setup: m =>
         {
@@ -54,27 +46,22 @@ public class AtticClockJobs : EngineTest
     [Fact]
     public void SettingEachClockLocksItAndTheGrandfatherSolvesThePuzzle()
     {
-        Common(Puzzle);
+        Common("Episode 3a - Clocks");
         var (gramps, radio, door) = BuildClocks();
-
-        Click(gramps.InteractClickable);
-        Engine.Run(0.3f);
+        ZoomIn(gramps);
         Click(gramps.MinuteForwardClickable); // 3:35: wrong
         Engine.Run(0.6f);
         Assert.False(gramps.IsLocked);
         Click(gramps.MinuteBackwardClickable);
-        Click(gramps.HourForwardClickable); // 4:30
+        Click(gramps.HourForwardClickable);
         Engine.Run(0.6f);
-        Assert.True(gramps.IsLocked);
-        Assert.True(Playing("ClockLoop"));
-        Assert.True(Achieved("CLOCK_ACHIEVEMENT_1_2"));
-        Assert.True(Save.CurrentPuzzleSolved);
+        Assert.True(gramps.IsLocked && Playing("CorrectTimeLoopFmodEvent"));
+        Assert.True(Achieved("CLOCK_ACHIEVEMENT_1_2") && Save.CurrentPuzzleSolved);
         Engine.Run(0.5f);
         Assert.True(IsPlaying(door));
         Assert.Null(Player.CurrentInteractable);
 
-        Click(radio.InteractClickable);
-        Engine.Run(0.3f);
+        ZoomIn(radio);
         for (int i = 0; i < 5; i++) Click(radio.MinuteDigit2Clickable);
         Engine.Run(0.5f);
         Assert.Equal("01:05", radio.AlarmTimeUI.text);
@@ -82,42 +69,33 @@ public class AtticClockJobs : EngineTest
         Click(radio.HourDigit1Clickable);
         Click(radio.HourDigit1Clickable); // 11, then 01 PM
         Engine.Run(0.5f);
-        Assert.True(radio.PMUI.gameObject.activeSelf);
-        Assert.True(radio.IsLocked);
+        Assert.True(radio.IsLocked && radio.PMUI.gameObject.activeSelf);
         Assert.True(gramps.StopSpinning && radio.StopSpinning);
 
         Engine.Reset();
-        Engine.PersistentDataPath = DataPath;
         Common(null);
         door = BuildClocks().door;
         Engine.Frame();
-        Assert.True(IsPlaying(door));
+        Assert.True(IsPlaying(door)); // the solved save opens the door again
     }
 
     [Fact]
     public void HourHandFreesTheClippingAndGoesOnTheClockClickedWithIt()
     {
-        Common(Puzzle);
-        HoldableObject clipping = null;
-        ClockHand hand = Holdable<ClockHand>("HourHand", new Vector3(-1, 0, 2), h =>
-        {
-            h.NewspaperClipping = clipping = Holdable<HoldableObject>("Clipping", new Vector3(-1, -0.5f, 2));
-            h.AdditionalClickable = Clickable("UnderHand", new Vector3(-1.3f, 0, 2));
-        });
+        Common("Episode 3a - Clocks");
+        HoldableObject clipping = Holdable<HoldableObject>("Clipping", new Vector3(-1, -0.5f, 2));
+        ClockHand hand = Holdable<ClockHand>("HourHand", new Vector3(-1, 0, 2), h => (h.NewspaperClipping, h.AdditionalClickable) = (clipping, Clickable("UnderHand", new Vector3(-1.3f, 0, 2))));
         Clock gramps = BuildClocks(missingHand: true).gramps;
         Assert.False(gramps.HourHandObj.activeSelf);
         Assert.True(clipping.HeldObjRigidbody.isKinematic);
 
         Click(hand.AdditionalClickable);
         Assert.Same(hand, Player.HeldObject);
-        Assert.False(clipping.HeldObjRigidbody.isKinematic);
-        Assert.False(hand.AdditionalClickable.gameObject.activeSelf);
-
+        Assert.False(clipping.HeldObjRigidbody.isKinematic || hand.AdditionalClickable.gameObject.activeSelf);
         Click(gramps.InteractClickable);
         Assert.Null(Player.HeldObject);
         Assert.False(hand.gameObject.activeSelf);
-        Assert.True(gramps.HourHandObj.activeSelf);
-        Assert.True(Playing("PlaceHand"));
+        Assert.True(gramps.HourHandObj.activeSelf && Playing("PlaceHourHandFmodEvent"));
         Assert.Null(Player.CurrentInteractable);
     }
 }

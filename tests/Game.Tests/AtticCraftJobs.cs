@@ -25,7 +25,7 @@ public class AtticCraftJobs : EngineTest
             b.Pages = new[] { Page("Page1", 0, b.transform), Page("Page2", -0.3f, b.transform, Picture("Decoy", 0, 0.3f, b.transform)) };
             (b.AnimatedPageRenderer, b.StaticPageRenderer) = (Add<SkinnedMeshRenderer>("AnimatedPage"), Add<SkinnedMeshRenderer>("StaticPage"));
             (b.AnimatedPageRenderer.sharedMaterials, b.StaticPageRenderer.sharedMaterials) = (Mats("Animated"), Mats("Static"));
-            (b.PageTurnAnim, b.PageTurnFmodEvent) = (Clip("PageTurn", 0.3f), Ev("PageTurn"));
+            b.PageTurnAnim = Clip("PageTurn", 0.3f);
             Animate(b.gameObject, b.PageTurnAnim);
         });
         Managers();
@@ -37,7 +37,7 @@ public class AtticCraftJobs : EngineTest
         Assert.Same(first.BookClickables[0].ColoredMaterial, book.AnimatedPageRenderer.sharedMaterials[2]);
         Click(first.BookClickables[1].Clickable);
         Assert.Same(second.TopRightPageMaterial, book.StaticPageRenderer.sharedMaterials[1]);
-        Assert.True(Playing("PageTurn"));
+        Assert.True(Playing("PageTurnFmodEvent"));
         Engine.Run(0.4f);
         Assert.True(second.BookClickables[0].Clickable.gameObject.activeSelf && second.OtherClickables[0].Clickable.CanClick);
 
@@ -51,7 +51,7 @@ public class AtticCraftJobs : EngineTest
 
     static Corkboard BuildCorkboard() => Add<Corkboard>("Corkboard", new Vector3(0, 0, 3), c =>
     {
-        (c.CorkboardClickable, c.CipherBottom, c.CipherPinFmodEvent) = (Clickable("Board", c.transform.position, c.transform), new GameObject("PinnedCipher"), Ev("Pin"));
+        (c.CorkboardClickable, c.CipherBottom) = (Clickable("Board", c.transform.position, c.transform), Go("PinnedCipher", false));
         c.CipherBottom.SetActive(false);
         c.CipherBottomHoldable = Holdable<HoldableObject>("CipherBottom", new Vector3(0.5f, -0.5f, 2));
     });
@@ -66,7 +66,7 @@ public class AtticCraftJobs : EngineTest
         Click(board.CorkboardClickable);
         Assert.Null(Player.HeldObject);
         Assert.False(board.CipherBottomHoldable.gameObject.activeSelf);
-        Assert.True(board.CipherBottom.activeSelf && Playing("Pin"));
+        Assert.True(board.CipherBottom.activeSelf && Playing("CipherPinFmodEvent"));
         Assert.True(Save.GetBool(SaveVariables.UnlockedCipher));
 
         Engine.Reset();
@@ -91,7 +91,7 @@ public class AtticCraftJobs : EngineTest
             (d.DollClickable, d.DollBodyMeshFilter, d.DollHoldingMesh) = (Clickable("DollBox", d.transform.position, d.transform), d.gameObject.AddComponent<MeshFilter>(), new Mesh());
             d.AddedFlowerMesh = Add<MeshRenderer>("Flower", d.transform.position, parent: d.transform);
             d.AddedFlowerMesh.gameObject.SetActive(false);
-            (d.CorrectFlowerMaterial, d.CorrectFlowerVoiceline, d.IncorrectFlowerVoiceline, d.DecapitationVoiceline) = (rose, Ev("Thanks"), Ev("Yuck"), Ev("Ouch"));
+            d.CorrectFlowerMaterial = rose;
             (d.AnimatedScissorObj, d.SecretTapeTransform) = (new GameObject("CuttingScissors"), Point("TapeSpot", new Vector3(0, 0.3f, 3)));
             d.AnimatedScissorObj.SetActive(false);
             d.DollHeadHoldable = Holdable<HoldableObject>("Head", new Vector3(0, 0.2f, 3));
@@ -115,7 +115,7 @@ public class AtticCraftJobs : EngineTest
         Click(plant);
         Click(doll.DollClickable);
         Assert.False(plant.gameObject.activeSelf);
-        Assert.True(Playing("Yuck"));
+        Assert.True(Playing("IncorrectFlowerVoiceline"));
         Engine.MoveMouse(3600, 0);
         Engine.Run(0.1f);
         Assert.False(Save.GetBool(SaveVariables.PlantUsed));
@@ -129,7 +129,7 @@ public class AtticCraftJobs : EngineTest
         Click(doll.DollClickable);
         Assert.False(plant.gameObject.activeSelf);
         Assert.Same(doll.CorrectFlowerMaterial, doll.AddedFlowerMesh.sharedMaterial);
-        Assert.True(Playing("Thanks"));
+        Assert.True(Playing("CorrectFlowerVoiceline"));
         Engine.MoveMouse(3600, 0); // looks away
         Engine.Run(0.1f);
         Assert.True(Save.GetBool(SaveVariables.PlantUsed));
@@ -144,7 +144,7 @@ public class AtticCraftJobs : EngineTest
         Assert.True(doll.AnimatedScissorObj.activeSelf && doll.Battery.gameObject.activeSelf);
         Engine.Run(0.6f);
         Assert.False(doll.DollHeadRigidbody.isKinematic);
-        Assert.True(Playing("Ouch"));
+        Assert.True(Playing("DecapitationVoiceline"));
         Assert.False(Save.GetBool(SaveVariables.DollHasHead));
         Assert.True(scissors.gameObject.activeSelf && Player.CanDropObjects);
         ClickAt(new Vector3(0.5f, -1.5f, 1.5f));

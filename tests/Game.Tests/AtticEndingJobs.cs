@@ -21,24 +21,21 @@ public class AtticEndingJobs : EngineTest
         TV tv = Tv();
         Add<PuzzleManager>("Puzzles", setup: p => p.Puzzles = new Puzzle[0]);
         Add<GameManager>("Game", setup: g => g.DebugMode = true);
-        Add<SceneLoadManager>("Loader", setup: l => (l.LoadingText, l.AutoSaveText, l.AutoSaveWarning, l.LoadDelay) = (Add<TextMeshProUGUI>("Loading"), Add<TextMeshProUGUI>("AutoSave"), new GameObject("Warning"), 0.1f));
+        Add<SceneLoadManager>("Loader", setup: l => (l.LoadingText, l.AutoSaveText, l.AutoSaveWarning, l.LoadDelay) = (Add<TextMeshProUGUI>("Loading"), Add<TextMeshProUGUI>("AutoSave"), Go("Warning"), 0.1f));
         Add<CreditsMenu>("Credits", setup: c => (c.CreditsRectTransform, c.CreditsDelay) = ((RectTransform)new GameObject("Roll", typeof(RectTransform)).transform, 0.1f));
         var rig = Add<AnimationEventHandler>("Rig", setup: h => h.Brick = Holdable<Brick>("Brick", new Vector3(0, -3, 0)));
-        GameObject Go(string n, bool on = true) { var g = new GameObject(n); g.SetActive(on); return g; }
         EndingManager e = Add<EndingManager>("Endings", setup: m =>
         {
-            (m.MainTVRef, m.TVRef, m.Puzzles, m.AtticProps, m.Trapdoor, m.LeaveNote, m.MeatMan) = (tv, tv, Go("PuzzleProps"), Go("AtticProps"), Go("Trapdoor"), Go("Note", false), Go("MeatMan", false));
-            (m.TrapdoorMoonlight, m.MainLight, m.DeskLight) = (Add<Light>("Moon"), Add<Light>("Main"), Add<Light>("Desk"));
-            (m.MonsterRenderer, m.LightMesh, m.LightOutParticle, m.TrapdoorWhiteout) = (Add<SkinnedMeshRenderer>("Monster"), Add<MeshRenderer>("Bulb"), Go("Sparks", false), Go("Whiteout", false));
-            m.MonsterRenderer.enabled = false;
-            m.PlayerEndingTrigger = Add<PlayerTrigger>("Exit", new Vector3(0, -0.5f, 1.5f), t => t.GetComponent<Collider>().isTrigger = true);
-            (m.TrappedEndCameraTransform, m.Meats, m.TurnOffVideo, m.EndingTime) = (Point("Butcher", Vector3.zero), new[] { Add<SwingingMeat>("Meat", setup: s => { s.gameObject.AddComponent<SkinnedMeshRenderer>(); s.enabled = false; }) }, Video("TurnOff"), 0.1f);
-            (m.TVFreakoutVideo, m.BrokenTV, m.ExplosionParticle, m.CameraLerpToDirTime) = (Video("Freakout"), Go("BrokenTV", false), Add<ParticleSystem>("Boom"), 0.1f);
-            (m.WindowVideoPlayers, m.RainToSunVideo, m.MysteryFigure, m.MysteryRimLight) = (new[] { Add<VideoPlayer>("Window") }, new VideoClip("RainToSun", 5), Go("Figure", false), Go("RimLight", false));
-            m.TVSmashClickable = Clickable("Smash", new Vector3(0, -0.5f, 2));
-            m.TVSmashClickable.gameObject.SetActive(false);
             foreach (var f in typeof(EndingManager).GetFields())
-                f.SetValue(m, f.FieldType == typeof(AnimationClip) ? Clip(f.Name, 0.1f) : f.FieldType == typeof(TapeEvent) ? Event(f.Name) : f.GetValue(m));
+            {
+                System.Type t = f.FieldType;
+                f.SetValue(m, t == typeof(AnimationClip) ? Clip(f.Name, 0.1f) : t == typeof(GameObject) ? Go(f.Name, false) : t == typeof(TapeVideo) ? Video(f.Name) : t == typeof(Transform) ? Point(f.Name, default)
+                    : typeof(Component).IsAssignableFrom(t) && !typeof(MonoBehaviour).IsAssignableFrom(t) ? Go(f.Name).AddComponent(t) : f.GetValue(m));
+            }
+            (m.MainTVRef, m.TVRef, m.EndingTime, m.CameraLerpToDirTime, m.MonsterRenderer.enabled) = (tv, tv, 0.1f, 0.1f, false);
+            m.PlayerEndingTrigger = Add<PlayerTrigger>("Exit", new Vector3(0, -0.5f, 1.5f), t => t.GetComponent<Collider>().isTrigger = true);
+            (m.TVSmashClickable, m.WindowVideoPlayers) = (Hide(Clickable("Smash", new Vector3(0, -0.5f, 2))), new[] { Add<VideoPlayer>("Window") });
+            m.Meats = new[] { Add<SwingingMeat>("Meat", setup: s => { s.gameObject.AddComponent<SkinnedMeshRenderer>(); s.enabled = false; }) };
             m.TVFreakoutPlayerAnim.events = new[] { new AnimationEvent { functionName = "PutBrickInHand", time = 0.05f } };
             Animate(rig.gameObject, typeof(EndingManager).GetFields().Select(f => f.GetValue(m)).OfType<AnimationClip>().ToArray());
         });

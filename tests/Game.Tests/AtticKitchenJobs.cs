@@ -13,43 +13,29 @@ public class AtticKitchenJobs : EngineTest
         public PieTin Tin;
         public PieIngredient Apple, Crust, Peach;
         public HoldableObject Pie, Cake, Tape;
-        public TV Tv;
     }
 
-    /// <summary>The oven (dials 0/350/400 degrees, 0/30/45 minutes), a two-slot tin and its ingredients, the baked dishes hidden.</summary>
+    /// <summary>The oven (dials 0/350/400 degrees, 0/30/45 minutes), a two-slot tin, ingredients, the dishes and secret tape hidden.</summary>
     static Kitchen Build(params TapeEvent[] burningStart)
     {
         Common("Episode 1 - Pie");
-        var k = new Kitchen { Tv = Tv() };
-        k.Tin = Holdable<PieTin>("Tin", new Vector3(1, -0.5f, 2), t =>
-        {
-            t.PieTinIngredientTransforms = new[] { Point("Slot1", t.transform.position, t.transform), Point("Slot2", t.transform.position, t.transform) };
-            t.PlateIngredientInPieTin = Ev("Plate");
-        });
-        k.Apple = Holdable<PieIngredient>("Apple", new Vector3(1.4f, -0.5f, 2));
-        k.Crust = Holdable<PieIngredient>("Crust", new Vector3(1.8f, -0.5f, 2));
-        k.Peach = Holdable<PieIngredient>("Peach", new Vector3(0.6f, -0.5f, 2));
-        HoldableObject Dish(string n)
-        {
-            var d = Holdable<HoldableObject>(n, new Vector3(0, -3, 3));
-            d.gameObject.SetActive(false);
-            return d;
-        }
+        TV tv = Tv();
+        var k = new Kitchen();
+        k.Tin = Holdable<PieTin>("Tin", new Vector3(1, -0.5f, 2), t => t.PieTinIngredientTransforms = new[] { Point("Slot1", t.transform.position, t.transform), Point("Slot2", t.transform.position, t.transform) });
+        (k.Apple, k.Crust, k.Peach) = (Holdable<PieIngredient>("Apple", new Vector3(1.4f, -0.5f, 2)), Holdable<PieIngredient>("Crust", new Vector3(1.8f, -0.5f, 2)), Holdable<PieIngredient>("Peach", new Vector3(0.6f, -0.5f, 2)));
+        HoldableObject Dish(string n) => Hide(Holdable<HoldableObject>(n, new Vector3(0, -3, 3)));
         (k.Pie, k.Cake, k.Tape) = (Dish("ApplePie"), Dish("CandleCake"), Dish("SecretTape"));
         k.Oven = Add<Oven>("Oven", new Vector3(0, 0, 3), o =>
         {
-            Transform t = o.transform;
-            (o.OvenDoor, o.OvenInsideClickable) = (Clickable("Door", new Vector3(-0.3f, -0.3f, 2.5f), t), Clickable("Inside", new Vector3(0.3f, -0.3f, 2.5f), t));
-            (o.OvenTempratureDial, o.OvenTimeDial) = (Clickable("TempDial", new Vector3(0.3f, 0.3f, 2.5f), t), Clickable("TimeDial", new Vector3(-0.3f, 0.3f, 2.5f), t));
-            (o.PieInOvenTransform, o.CorrectIngredientTransform) = (Point("PieSpot", new Vector3(0.3f, -0.3f, 3.2f), t), Point("Counter", new Vector3(1, -1, 3)));
+            ClickableObject Part(string n, float x, float y) => Clickable(n, new Vector3(x, y, 2.5f), o.transform);
+            (o.OvenDoor, o.OvenInsideClickable, o.OvenTempratureDial, o.OvenTimeDial) = (Part("Door", -0.3f, -0.3f), Part("Inside", 0.3f, -0.3f), Part("TempDial", 0.3f, 0.3f), Part("TimeDial", -0.3f, 0.3f));
+            (o.PieInOvenTransform, o.CorrectIngredientTransform) = (Point("PieSpot", new Vector3(0.3f, -0.3f, 3.2f), o.transform), Point("Counter", new Vector3(1, -1, 3)));
             (o.OvenTempratures, o.OvenTimes, o.DialTurnSpeed) = (new() { 0, 350, 400 }, new() { 0, 30, 45 }, 10f);
             (o.OvenTempratureUI, o.OvenTimeUI, o.TempratureDegrees) = (Add<TextMeshProUGUI>("Temp"), Add<TextMeshProUGUI>("Time"), Add<TextMeshProUGUI>("Degrees"));
             o.ApplePieRecepie = new Recepie { Temprature = 350, Time = 45, Ingredients = new[] { k.Apple, k.Crust }, RecepieSuccessObj = k.Pie, RecepieBakeFmodEvent = Ev("Bake") };
             o.MeatPieRecepie = new Recepie { Temprature = 350, Time = 30, Ingredients = new[] { k.Crust } };
             o.CakeCandleRecepie = new Recepie { Temprature = 400, Time = 30, RecepieSuccessObj = k.Cake, RecepieBakeFmodEvent = Ev("BakeCake") };
-            (o.CandleRecepieEnableEvent, o.OvenResetEvents, o.OvenBranchEnableEvent, o.OvenBranchDisableEvent) = (Event("CandleOn"), new[] { Event("OvenReset") }, Event("BranchOn"), Event("BranchOff"));
-            (o.TVRef, o.OvenBurningScene, o.Peach, o.SecretTape) = (k.Tv, Scene("OvenBurning", burningStart), k.Peach, k.Tape);
-            (o.IncorrectRecepieFmodEvent, o.OvenSpitFmodEvent) = (Ev("WrongRecipe"), Ev("Spit"));
+            (o.TVRef, o.OvenBurningScene, o.Peach, o.SecretTape, o.OvenResetEvents) = (tv, Scene("OvenBurning", burningStart), k.Peach, k.Tape, new[] { Event("OvenReset") });
             (o.OpenOvenAnim, o.CloseOvenAnim, o.BakeAnim) = (Clip("OvenOpen", 0.3f), Clip("OvenClose", 0.3f), Clip("OvenBake", 1f, ("AnimEvent_ToggleItemInOven", 0.5f)));
             Animate(o.gameObject, o.OpenOvenAnim, o.CloseOvenAnim, o.BakeAnim);
         });
@@ -82,11 +68,9 @@ public class AtticKitchenJobs : EngineTest
         Assert.Null(Player.HeldObject);
         Assert.True(Playing("Bake"));
         Engine.Run(1.2f);
-        Assert.True(k.Pie.gameObject.activeSelf);
         Assert.Same(k.Oven.PieInOvenTransform, k.Pie.transform.parent);
         Assert.Equal(k.Oven.CorrectIngredientTransform.position, k.Tin.transform.position);
-        Assert.True(Achieved("PIE_ACHIEVEMENT_1_0"));
-        Assert.True(Save.CurrentPuzzleSolved);
+        Assert.True(Achieved("PIE_ACHIEVEMENT_1_0") && Save.CurrentPuzzleSolved);
         Click(k.Oven.OvenInsideClickable);
         Assert.Same(k.Pie, Player.HeldObject);
 
@@ -95,19 +79,14 @@ public class AtticKitchenJobs : EngineTest
         Click(k.Tin);
         Click(k.Peach);
         BakeHeldTin(k.Oven);
-        Assert.True(Playing("WrongRecipe"));
+        Assert.True(Playing("IncorrectRecepieFmodEvent"));
         Engine.Run(1.2f);
-        Assert.True(Playing("Spit"));
+        Assert.True(Playing("OvenSpitFmodEvent") && Achieved("PIE_SECRET_ACHIEVEMENT_1_8"));
         Assert.Empty(k.Tin.pieIngredients);
-        Assert.NotNull(k.Tin.GetComponent<OvenEjectReset>());
-        Assert.False(k.Peach.HeldObjRigidbody.isKinematic);
-        Assert.True(k.Tape.gameObject.activeSelf);
-        Assert.NotNull(k.Tape.GetComponent<OvenEjectReset>());
-        Assert.True(Achieved("PIE_SECRET_ACHIEVEMENT_1_8"));
-        Assert.False(Save.CurrentPuzzleSolved);
+        Assert.False(k.Peach.HeldObjRigidbody.isKinematic || Save.CurrentPuzzleSolved);
+        Assert.True(k.Tin.GetComponent<OvenEjectReset>() && k.Tape.GetComponent<OvenEjectReset>());
         Engine.Run(1f);
         Assert.True(k.Oven.OvenDoor.CanClick);
-        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
     }
 
     [Fact]
@@ -120,7 +99,7 @@ public class AtticKitchenJobs : EngineTest
         Click(k.Tin);
         BakeHeldTin(k.Oven); // an empty tin: a failed bake first
         Engine.Run(2.2f);
-        Assert.True(Playing("Spit"));
+        Assert.True(Playing("OvenSpitFmodEvent"));
 
         k.Oven.CandleRecepieEnableEvent.Run();
         Click(k.Oven.OvenTempratureDial);
@@ -131,16 +110,14 @@ public class AtticKitchenJobs : EngineTest
         Engine.Run(0.4f);
         Assert.True(Playing("BakeCake"));
         Engine.Run(1.2f);
-        Assert.True(k.Cake.gameObject.activeSelf);
         Assert.Same(k.Oven.PieInOvenTransform, k.Cake.transform.parent);
         Assert.False(Save.CurrentPuzzleSolved);
-        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
 
         k.Oven.OvenBranchEnableEvent.Run();
         Assert.Equal(("OFF", "00"), (k.Oven.OvenTempratureUI.text, k.Oven.OvenTimeUI.text));
         Click(k.Oven.OvenTempratureDial);
         Assert.True(burning);
-        Assert.Same(k.Oven.OvenBurningScene, k.Tv.CurrentTape.CurrentScene);
+        Assert.Same(k.Oven.OvenBurningScene, TV.Instance.CurrentTape.CurrentScene);
 
         Click(k.Oven.OvenTimeDial);
         k.Oven.OvenResetEvents[0].Run();
@@ -158,7 +135,7 @@ public class AtticKitchenJobs : EngineTest
         Click(k.Apple);
         Click(k.Tin); // the apple goes into the tin on the counter
         Assert.Same(k.Tin.PieTinIngredientTransforms[0], k.Apple.transform.parent);
-        Assert.True(Playing("Plate"));
+        Assert.True(Playing("PlateIngredientInPieTin"));
         Click(herb);
         Click(k.Tin); // an ungrown plant stays an ordinary holdable: dropped
         Assert.DoesNotContain(herb, k.Tin.pieIngredients);

@@ -11,7 +11,6 @@ public class AtticLockJobs : EngineTest
     public void PlayingTheActiveCodeOnThePianoGivesItsTape()
     {
         Common("Episode 2b - Piano");
-        Engine.AddAudioEvent("event:/PianoNote", 0, false, "piano tune");
         HoldableObject tape = Holdable<HoldableObject>("PianoTape", new Vector3(0, -3, 3)), secret = Holdable<HoldableObject>("SecretTape", new Vector3(0, -3, 3));
         Piano piano = Add<Piano>("Piano", new Vector3(0, 0, 3), p =>
         {
@@ -20,7 +19,6 @@ public class AtticLockJobs : EngineTest
             Key[] keys = { Key.C, Key.D, Key.E, Key.G };
             for (int i = 0; i < keys.Length; i++)
                 Clickable("Key" + keys[i], new Vector3(-0.45f + 0.3f * i, -0.3f, 2.5f), p.transform).gameObject.AddComponent<PianoKey>().Key = keys[i];
-            foreach (PianoKey k in p.GetComponentsInChildren<PianoKey>()) k.KeyNoteFmodEvent = Ev("PianoNote");
             (p.DefaultTapeGrabClickable, p.SecretTapeGrabClickable) = (Clickable("Drawer", new Vector3(0.6f, 0.3f, 2.5f), p.transform), Clickable("Lid", new Vector3(-0.6f, 0.3f, 2.5f), p.transform));
             p.DefaultTapeGrabClickable.gameObject.SetActive(false);
             p.SecretTapeGrabClickable.gameObject.SetActive(false);
@@ -28,9 +26,6 @@ public class AtticLockJobs : EngineTest
             (p.DefaultPianoSuccessAnim, p.SecretPianoSuccessAnim) = (Clip("DrawerOpen", 0.3f), Clip("LidOpen", 0.3f));
             Animate(p.gameObject, p.DefaultPianoSuccessAnim, p.SecretPianoSuccessAnim);
             p.PianoSkinnedMesh = Add<SkinnedMeshRenderer>("PianoMesh");
-            (p.PianoDrawerFMODEvent, p.PianoLidFmodEvent) = (Ev("Drawer"), Ev("Lid"));
-            (p.DefaultCodeEnableEvent, p.DefaultCodeDisableEvent, p.CandleCodeEnableEvent, p.CandleCodeDisableEvent, p.SecretCodeEnableEvent, p.SecretCodeDisableEvent)
-                = (Event("DefaultOn"), Event("DefaultOff"), Event("CandleOn"), Event("CandleOff"), Event("SecretOn"), Event("SecretOff"));
             p.DefaultPianoCode = new PianoCode { Code = new[] { Key.C, Key.E, Key.G }, CodeCorrectHoldable = tape };
             p.SecretPianoCode = new PianoCode { Code = new[] { Key.G, Key.E, Key.C }, CodeCorrectHoldable = secret, UseSecretItemSpot = true };
         });
@@ -48,7 +43,7 @@ public class AtticLockJobs : EngineTest
         Assert.True(Achieved("PIANO_ACHIEVEMENT_1_1"));
         Assert.True(Save.CurrentPuzzleSolved);
         Assert.Same(piano.DefaultTapeTransform, tape.transform.parent);
-        Assert.True(Playing("Drawer"));
+        Assert.True(Playing("PianoDrawerFMODEvent"));
         Engine.Run(0.4f);
         Click(piano.DefaultTapeGrabClickable);
         Assert.Same(tape, Player.HeldObject);
@@ -61,7 +56,7 @@ public class AtticLockJobs : EngineTest
         Engine.Run(0.3f);
         Play(Key.G, Key.E, Key.C);
         Assert.Same(piano.SecretTapeTransform, secret.transform.parent);
-        Assert.True(secret.gameObject.activeSelf && Playing("Lid"));
+        Assert.True(secret.gameObject.activeSelf && Playing("PianoLidFmodEvent"));
         Engine.Run(0.4f);
         Click(piano.SecretTapeGrabClickable);
         Assert.Same(secret, Player.HeldObject);
@@ -90,7 +85,7 @@ public class AtticLockJobs : EngineTest
         s.SubmitCombinationClickable = Clickable("Submit", new Vector3(0, -0.3f, 2.5f), s.transform);
         (s.SafeOpenAnimation, s.CodeSuccessAnim, s.CodeFailureAnim) = (Clip("SafeDoor"), Clip("CodeRight", 0.3f), Clip("CodeWrong", 0.3f));
         Animate(s.gameObject, s.SafeOpenAnimation, s.CodeSuccessAnim, s.CodeFailureAnim);
-        (s.SafeLockedFmodEvent, s.SafeOpenFmodEvent, s.SafeReplaceBox) = (Ev("SafeLocked"), Ev("SafeOpen"), new GameObject("SafeBox"));
+        s.SafeReplaceBox = Go("SafeBox");
         s.SafeReplaceBox.SetActive(false);
         (s.GreenLightMat, s.RedLightMat, s.GreenLightOnColor, s.RedLightOnColor) = (new Material("Green"), new Material("Red"), Color.green, Color.red);
     });
@@ -107,13 +102,13 @@ public class AtticLockJobs : EngineTest
         Engine.Run(0.3f);
         Click(safe.SubmitCombinationClickable);
         Assert.False(safe.LockIsOpen);
-        Assert.True(Playing("SafeLocked"));
+        Assert.True(Playing("SafeLockedFmodEvent"));
         Assert.True(IsPlaying(safe.CodeFailureAnim));
 
         Click(safe.CombinationWheels[0].RightSideClickable);
         Click(safe.CombinationWheels[1].LeftSideClickable); // 1, 9
         Click(safe.SubmitCombinationClickable);
-        Assert.True(safe.LockIsOpen && Playing("SafeOpen"));
+        Assert.True(safe.LockIsOpen && Playing("SafeOpenFmodEvent"));
         Assert.Equal((Color.green, safe.RedLightOffColor), (safe.GreenLightMat.GetColor("_EmissionColor"), safe.RedLightMat.GetColor("_EmissionColor")));
         bool zoomedOut = false;
         safe.onZoomOutEnd += _ => zoomedOut = true;
@@ -143,10 +138,8 @@ public class AtticLockJobs : EngineTest
         Common("Episode 2b - Jumbo Coloring Book");
         Toolbox box = Lock<Toolbox>(new[] { 0f, 1f }, t =>
         {
-            (t.CompletePuzzleEnabledEvent, t.CompletePuzzleDisabledEvent) = (Event("ToolboxOn"), Event("ToolboxOff"));
             (t.PadlockOpenAnim, t.WardrobeOpenAnim, t.PadlockObj, t.doorCollider) = (Clip("PadlockOpen", 0.3f), Clip("LidOpen"), new GameObject("Padlock"), new GameObject("LidBlocker"));
             Animate(t.gameObject, t.PadlockOpenAnim, t.WardrobeOpenAnim);
-            t.DoorOpenFmodEvent = Ev("LidOpen");
         });
         Managers();
         box.CompletePuzzleDisabledEvent.Run();
@@ -160,7 +153,7 @@ public class AtticLockJobs : EngineTest
         Assert.True(Save.CurrentPuzzleSolved);
         Engine.Run(0.8f);
         Assert.False(box.PadlockObj.activeSelf);
-        Assert.True(Playing("LidOpen") && IsPlaying(box.WardrobeOpenAnim));
+        Assert.True(Playing("DoorOpenFmodEvent") && IsPlaying(box.WardrobeOpenAnim));
         Assert.False(box.InteractClickable.gameObject.activeSelf || box.doorCollider.activeSelf);
         Assert.Null(Player.CurrentInteractable);
     }

@@ -31,7 +31,7 @@ public class AtticRatJobs : EngineTest
             (m.MousetrapMeshFilter, m.TriggeredMousetrapMesh) = (m.gameObject.AddComponent<MeshFilter>(), new Mesh());
             m.gameObject.AddComponent<MeshRenderer>();
             (m.MousetrapClickable, m.CheesePosition) = (Clickable("TrapBox", m.transform.position, m.transform), Point("CheeseSpot", m.transform.position, m.transform));
-            (m.Rat, m.Cheese, m.TrapSetFmodEvent, m.TrapSpringFmodEvent) = (rat, cheese, Ev("TrapSet"), Ev("TrapSpring"));
+            (m.Rat, m.Cheese) = (rat, cheese);
         });
         rat.gameObject.SetActive(false);
         Managers();
@@ -39,14 +39,14 @@ public class AtticRatJobs : EngineTest
         Click(cheese);
         Click(trap.MousetrapClickable);
         Assert.Same(trap.CheesePosition, cheese.transform.parent);
-        Assert.True(Playing("TrapSet"));
+        Assert.True(Playing("TrapSetFmodEvent"));
         Engine.Run(0.5f);
         Assert.False(Save.GetBool(SaveVariables.RatIsDead)); // still in view
 
         Engine.MoveMouse(3600, 0); // the player turns around
         Engine.Run(0.1f);
         Assert.True(Save.GetBool(SaveVariables.RatIsDead));
-        Assert.True(Playing("TrapSpring"));
+        Assert.True(Playing("TrapSpringFmodEvent"));
         Assert.Same(trap.TriggeredMousetrapMesh, trap.MousetrapMeshFilter.sharedMesh);
         Assert.True(rat.gameObject.activeSelf);
         Assert.False(cheese.gameObject.activeSelf);

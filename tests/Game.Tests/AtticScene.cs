@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using FMODUnity;
 using TalmeRa.Dorvodor.FirstGame;
 using UnityEngine;
@@ -7,29 +8,57 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 
 /// <summary>
-/// Builds the attic's objects as its scene holds them: the player (camera at the origin looking
-/// along +z), the managers, clickables and holdables, clips with their animators; and clicks as the
-/// player does, aiming the mouse through the camera.
+/// Builds the attic's objects as its scene holds them (the player's camera at the origin looking
+/// along +z) and clicks as the player does, aiming the mouse through the camera.
 /// </summary>
 static class AtticScene
 {
     public static PlayerInputController Player => PlayerInputController.Instance;
     public static SaveData Save => SaveManager.Instance.Data;
 
-    /// <summary>A component on a new object, its fields set before it wakes.</summary>
+    /// <summary>Gives each tape event and sound field of a script one named after the field, as the scene's assets do.</summary>
+    public static T Wire<T>(T o)
+    {
+        foreach (FieldInfo f in o.GetType().GetFields())
+            if (f.FieldType == typeof(TapeEvent)) f.SetValue(o, Event(f.Name));
+            else if (f.FieldType == typeof(EventReference)) f.SetValue(o, Ev(f.Name));
+        return o;
+    }
+
+    /// <summary>A component on a new object, wired, its fields set before it wakes.</summary>
     public static T Add<T>(string name, Vector3 pos = default, Action<T> setup = null, Transform parent = null) where T : Component
     {
-        var go = new GameObject(name);
-        go.SetActive(false);
+        var go = Go(name, false);
         go.transform.parent = parent;
         go.transform.position = pos;
         T c = go.AddComponent<T>();
+        Wire(c);
         setup?.Invoke(c);
         go.SetActive(true);
         return c;
     }
 
-    /// <summary>The player (free to move), camera, floor, menu, cursor, save (at the given puzzle), audio and Steam.</summary>
+    public static GameObject Go(string name, bool active = true)
+    {
+        var go = new GameObject(name);
+        go.SetActive(active);
+        return go;
+    }
+
+    public static T Hide<T>(T c) where T : Component
+    {
+        c.gameObject.SetActive(false);
+        return c;
+    }
+
+    public static Transform Point(string name, Vector3 pos, Transform parent = null)
+    {
+        var t = new GameObject(name).transform;
+        (t.parent, t.position) = (parent, pos);
+        return t;
+    }
+
+    /// <summary>The player (free to move), camera, floor, menu, cursor, save (at the given puzzle, or as loaded), audio and Steam.</summary>
     public static void Common(string puzzle = "", bool solved = false)
     {
         GraphicsScreen.cachedResolutions ??= new();
@@ -38,25 +67,18 @@ static class AtticScene
         Add<DorvodorSteamworks>("Steam");
         Add<SaveManager>("Save", setup: s => s.AutoSaveIcon = Add<Image>("AutoSave"));
         if (puzzle != null) (Save.CurrentPuzzle, Save.CurrentPuzzleSolved) = (puzzle, solved);
-        var pool = new GameObject("PooledAudio");
-        pool.SetActive(false);
-        Add<AudioManager>("Audio", setup: a => { a.PooledAudioObject = pool; a.DefaultPoolSize = 0; });
-        var player = new GameObject("Player");
-        player.SetActive(false);
+        Add<AudioManager>("Audio", setup: a => (a.PooledAudioObject, a.DefaultPoolSize) = (Go("PooledAudio", false), 0));
+        var player = Go("Player", false);
         player.AddComponent<CharacterController>().enabled = false;
         var cam = new GameObject("Camera") { tag = "MainCamera" };
         cam.transform.parent = player.transform;
         cam.AddComponent<Camera>();
-        Button Btn(string n) => Add<Button>(n);
         var pc = player.AddComponent<PlayerCamera>();
         (pc.BlackoutImage, pc.PauseButtonGlow, pc.CameraLerpInTime, pc.CameraLerpOutTime) = (Add<Image>("Blackout"), Add<Image>("Glow"), 0.2f, 0.2f);
-        (pc.PauseButton, pc.BackButton, pc.SkipButton) = (Btn("Pause"), Btn("Back"), Btn("Skip"));
+        (pc.PauseButton, pc.BackButton, pc.SkipButton) = (Add<Button>("Pause"), Add<Button>("Back"), Add<Button>("Skip"));
         var pic = player.AddComponent<PlayerInputController>();
-        pic.CrosshairImage = Add<Image>("Crosshair");
-        pic.ClickableLayerMask = LayerMask.GetMask("Default", "HeldObject");
-        pic.CameraTransform = pic.CameraCrouchTransform = cam.transform;
-        pic.HeldObjectHoldTransform = Point("Hold", new Vector3(0, -0.3f, 0.5f), cam.transform);
-        pic.HeldObjectDropTransform = Point("Drop", new Vector3(0, -1, 1), cam.transform);
+        (pic.CrosshairImage, pic.ClickableLayerMask, pic.CameraTransform, pic.CameraCrouchTransform) = (Add<Image>("Crosshair"), LayerMask.GetMask("Default", "HeldObject"), cam.transform, cam.transform);
+        (pic.HeldObjectHoldTransform, pic.HeldObjectDropTransform) = (Point("Hold", new Vector3(0, -0.3f, 0.5f), cam.transform), Point("Drop", new Vector3(0, -1, 1), cam.transform));
         player.SetActive(true);
         pic.ToggleMovement(true);
         Add<BoxCollider>("Floor", new Vector3(0, -2, 0), f => f.size = new Vector3(40, 1, 40));
@@ -70,12 +92,17 @@ static class AtticScene
         Engine.Frame();
     }
 
-    public static Transform Point(string name, Vector3 pos, Transform parent = null)
+    /// <summary>An interactable clicked at its own position and seen from 1.5 nearer the player.</summary>
+    public static void Zoomable(InteractableObject i)
     {
-        var t = new GameObject(name).transform;
-        t.parent = parent;
-        t.position = pos;
-        return t;
+        i.InteractClickable = Clickable(i.name + "Box", i.transform.position, i.transform);
+        (i.AdditionalInteractClickables, i.CameraZoomTransform) = (new ClickableObject[0], Point(i.name + "Zoom", i.transform.position + Vector3.back * 1.5f));
+    }
+
+    public static void ZoomIn(InteractableObject i)
+    {
+        Click(i.InteractClickable);
+        Engine.Run(0.3f);
     }
 
     public static TapeEvent Event(string name)
@@ -85,10 +112,10 @@ static class AtticScene
         return e;
     }
 
-    public static TapeVideo Video(string name, double seconds = 60)
+    public static TapeVideo Video(string name)
     {
         var v = ScriptableObject.CreateInstance<TapeVideo>();
-        (v.name, v.VideoClip) = (name, new VideoClip(name, seconds));
+        (v.name, v.VideoClip) = (name, new VideoClip(name, 60));
         return v;
     }
 
@@ -104,16 +131,14 @@ static class AtticScene
     public static TV Tv()
     {
         Add<GetUpInput>("GetUp");
-        Add<VideoManager>("Video", setup: v => { v.gameObject.AddComponent<VideoPlayer>(); v.gameObject.AddComponent<AudioSource>(); });
+        Add<AudioSource>("Video", setup: a => a.gameObject.AddComponent<VideoPlayer>().gameObject.AddComponent<VideoManager>());
         var tape = Add<TapeComponent>("Tape", setup: t => t.DisableOnEvents = new TapeEvent[0]);
         return Add<TV>("TV", new Vector3(-3, 0, 3), tv =>
         {
-            tv.InteractClickable = Clickable("TVBox", tv.transform.position, tv.transform);
-            (tv.AdditionalInteractClickables, tv.CameraZoomTransform, tv.CurrentTape) = (new ClickableObject[0], Point("TVZoom", new Vector3(-3, 0, 2)), tape);
-            (tv.BlueScreenVideo, tv.DisablePauseTapeEvent, tv.StaticOverlay) = (Video("BlueScreen"), Event("DisablePause"), new GameObject("Static"));
-            tv.PauseOverlay = Add<MeshRenderer>("PauseOverlay");
+            Zoomable(tv);
+            (tv.CurrentTape, tv.BlueScreenVideo, tv.DisablePauseTapeEvent, tv.StaticOverlay) = (tape, Video("BlueScreen"), Event("DisablePause"), Go("Static"));
+            (tv.PauseOverlay, tv.PauseButtonAnimTransform) = (Add<MeshRenderer>("PauseOverlay"), Point("PauseButtonSpot", Vector3.zero));
             tv.MainTVMesh = Add<MeshRenderer>("TVMesh", setup: m => m.sharedMaterials = new Material[2]);
-            tv.PauseButtonAnimTransform = Point("PauseButtonSpot", Vector3.zero);
         });
     }
 
@@ -140,31 +165,25 @@ static class AtticScene
     /// <summary>A bucket with its splash prefab and fish.</summary>
     public static Bucket Bucket(Vector3 pos)
     {
-        var splash = new GameObject("SplashPrefab");
-        splash.SetActive(false);
+        var splash = Go("SplashPrefab", false);
         splash.AddComponent<WaterSplash>();
         Add<ParticleSystem>("SplashDrops", setup: p => p.duration = 0.3f, parent: splash.transform);
-        Bucket bucket = Holdable<Bucket>("Bucket", pos, b =>
+        return Holdable<Bucket>("Bucket", pos, b =>
         {
-            (b.BucketSkinnedMesh, b.bucketMeshRenderer) = (b.gameObject.AddComponent<SkinnedMeshRenderer>(), b.GetComponent<SkinnedMeshRenderer>());
-            (b.WaterSplash, b.WaterEffectPos, b.Fish, b.FishSplash) = (splash, b.transform, new GameObject("Fish"), Clip("FishJump", 0.3f));
-            b.Fish.SetActive(false);
+            (b.BucketSkinnedMesh, b.WaterSplash, b.WaterEffectPos, b.Fish, b.FishSplash) = (b.gameObject.AddComponent<SkinnedMeshRenderer>(), splash, b.transform, Go("Fish", false), Clip("FishJump", 0.3f));
+            b.bucketMeshRenderer = b.BucketSkinnedMesh;
             Animate(b.Fish, b.FishSplash);
         });
-        return bucket;
     }
 
     /// <summary>The leak at (0,1,3) dripping every 2 s; its drop prefab lies asleep far below, out of raycasts' way.</summary>
-    public static WaterSource Leak() => Add<WaterSource>("Leak", new Vector3(0, 1, 3), w =>
+    public static WaterSource Leak() => Add<WaterSource>("Leak", new Vector3(0, 1, 3), w => w.WaterDropObject = Add<WaterDrop>("DropPrefab", Vector3.down * 100, d =>
     {
-        w.WaterDropObject = Add<WaterDrop>("DropPrefab", Vector3.down * 100, d =>
-        {
-            d.gameObject.layer = 2;
-            d.gameObject.AddComponent<Rigidbody>();
-            SphereCollider c = d.gameObject.AddComponent<SphereCollider>();
-            (c.radius, c.isTrigger) = (0.05f, true);
-        }).gameObject;
-    });
+        d.gameObject.layer = 2;
+        d.gameObject.AddComponent<Rigidbody>();
+        SphereCollider c = d.gameObject.AddComponent<SphereCollider>();
+        (c.radius, c.isTrigger) = (0.05f, true);
+    }).gameObject);
 
     /// <summary>A clip placeholder; events as (function, time) pairs.</summary>
     public static AnimationClip Clip(string name, float length = 0.5f, params (string fn, float t)[] events)
@@ -180,9 +199,7 @@ static class AtticScene
 
     public static bool IsPlaying(AnimationClip clip) => AnimationManager.Instance.GetClipAnimator(clip).GetCurrentAnimatorStateInfo(0).IsName(clip.name);
 
-    /// <summary>Aims the mouse at the object through the camera and clicks with the interact button, then lets the click lockout pass.</summary>
-    public static void Click(Component target) => ClickAt(target.transform.position);
-
+    /// <summary>Aims the mouse at the point through the camera and clicks with the interact button, then lets the click lockout pass.</summary>
     public static void ClickAt(Vector3 point)
     {
         Engine.SetMousePosition(PlayerCamera.Instance.Cam.WorldToScreenPoint(point));
@@ -192,4 +209,9 @@ static class AtticScene
         Engine.Frame();
         Engine.Run(0.1f);
     }
+
+    public static void Click(Component target) => ClickAt(target.transform.position);
+
+    /// <summary>Clicks the floor: what is held is dropped.</summary>
+    public static void Drop() => ClickAt(new Vector3(0.5f, -1.5f, 1.5f));
 }

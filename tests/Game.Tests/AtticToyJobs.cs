@@ -12,9 +12,9 @@ public class AtticToyJobs : EngineTest
     public void BlabbotTakesTheBatteryAnswersCodesAndDrownsForTheKey()
     {
         Common("Episode 3b - Splice Mixtape");
-        Engine.AddAudioEvent("event:/BlabButton", 100, false, "batteries");
-        Engine.AddAudioEvent("event:/Invalid", 200);
-        Engine.AddAudioEvent("event:/BlabDie", 2000);
+        Engine.AddAudioEvent("event:/ButtonPressedFmodEvent", 100, false, "batteries");
+        Engine.AddAudioEvent("event:/InvalidInputFmodEvent", 200);
+        Engine.AddAudioEvent("event:/BlabbotDieFmodEvent", 2000);
         TV tv = Tv();
         Battery battery = Holdable<Battery>("Battery", new Vector3(1, -0.5f, 2));
         Bucket bucket = Bucket(new Vector3(-1, -0.5f, 2));
@@ -22,30 +22,22 @@ public class AtticToyJobs : EngineTest
         Blabbot blab = Add<Blabbot>("Blabbot", new Vector3(0, 0, 3), b =>
         {
             Transform t = b.transform;
-            ClickableObject Hidden(ClickableObject c) { c.gameObject.SetActive(false); return c; }
             (b.BackDoorClickable, b.BatteryCompartmentClickable) = (Clickable("BackDoor", new Vector3(0.5f, 0.3f, 2.8f), t), Clickable("Compartment", new Vector3(0.5f, -0.3f, 2.8f), t));
-            (b.SplashBlabbotClickable, b.BlabbotBodyClickable, b.BlabbotHeadClickable) = (Hidden(Clickable("Splash", new Vector3(0, 0, 2.6f), t)), Clickable("Body", new Vector3(0, -0.3f, 2.6f), t), Hidden(Clickable("Head", new Vector3(0, 0.6f, 3), t)));
-            b.BlabbotBodyClickable.CanClick = false;
-            (b.BlabbotHeadRB, b.BlabbotHeadVisual) = (b.BlabbotHeadClickable.gameObject.AddComponent<Rigidbody>(), new GameObject("HeadVisual"));
+            (b.SplashBlabbotClickable, b.BlabbotBodyClickable, b.BlabbotHeadClickable) = (Hide(Clickable("Splash", new Vector3(0, 0, 2.6f), t)), Clickable("Body", new Vector3(0, -0.3f, 2.6f), t), Hide(Clickable("Head", new Vector3(0, 0.6f, 3), t)));
+            (b.BlabbotBodyClickable.CanClick, b.BlabbotHeadVisual, b.BlabbotHeadRB) = (false, Go("HeadVisual"), b.BlabbotHeadClickable.gameObject.AddComponent<Rigidbody>());
             b.BlabbotHeadRB.isKinematic = true;
             b.Key = Holdable<HoldableObject>("ChestKey", new Vector3(0, -0.3f, 3.2f), parent: t);
             BlabButtonType[] types = { BlabButtonType.One, BlabButtonType.Two, BlabButtonType.Three, BlabButtonType.Enter };
             for (int i = 0; i < types.Length; i++)
-            {
-                BlabbotButton button = Clickable(types[i].ToString(), new Vector3(-0.4f + 0.2f * i, 0.3f, 2.6f), t).gameObject.AddComponent<BlabbotButton>();
-                (button.ButtonType, button.ButtonPressedFmodEvent) = (types[i], Ev("BlabButton"));
-            }
+                Wire(Clickable(types[i].ToString(), new Vector3(-0.4f + 0.2f * i, 0.3f, 2.6f), t).gameObject.AddComponent<BlabbotButton>()).ButtonType = types[i];
             var scroll = new GameObject("Scroll", typeof(RectTransform));
             scroll.transform.parent = Add<Canvas>("Screen", parent: t).transform;
             scroll.AddComponent<TextMeshProUGUI>();
             scroll.AddComponent<BlabbotTextScroll>();
             Add<SkinnedMeshRenderer>("BlabMesh", parent: t);
-            (b.InputTextUI, b.DummyBatteries, b.HeadOnMat) = (Add<TextMeshProUGUI>("Input"), new[] { new GameObject("Dummy") }, new Material("HeadOn"));
-            b.MeshRend = Add<MeshRenderer>("BlabBody", setup: m => m.sharedMaterials = new Material[3]);
-            (b.BackDoorOpenFmodEvent, b.BackDoorCloseFmodEvent, b.InvalidInputFmodEvent, b.BlabbotDieFmodEvent, b.BlabbotPleadFmodLoopFmodEvent) = (Ev("DoorOpen"), Ev("DoorClose"), Ev("Invalid"), Ev("BlabDie"), Ev("Plead"));
-            (b.BackDoorOpenClip, b.BackDoorCloseClip, b.BlabbotDieAnim, b.PleadDistance) = (Clip("BackOpen", 0.3f), Clip("BackClose", 0.3f), Clip("BlabDie"), 5);
+            (b.InputTextUI, b.DummyBatteries, b.HeadOnMat, b.MeshRend) = (Add<TextMeshProUGUI>("Input"), new[] { Go("Dummy", false) }, new Material("HeadOn"), Add<MeshRenderer>("BlabBody", setup: m => m.sharedMaterials = new Material[3]));
+            (b.BackDoorOpenClip, b.BackDoorCloseClip, b.BlabbotDieAnim, b.PleadDistance, b.TVRef, b.CondolencesScene) = (Clip("BackOpen", 0.3f), Clip("BackClose", 0.3f), Clip("BlabDie"), 5, tv, Scene("Condolences"));
             Animate(b.gameObject, b.BackDoorOpenClip, b.BackDoorCloseClip, b.BlabbotDieAnim);
-            (b.TVRef, b.CondolencesScene, b.CondolencesEvent, b.CondolencesEnableEvent, b.CondolencesDisableEvent) = (tv, Scene("Condolences"), Event("Condolences"), Event("CondolencesOn"), Event("CondolencesOff"));
             TapeEvent helloEvent = Event("Hello");
             helloEvent.AddListener(() => hello = true);
             b.BlabbotCodes = new[]
@@ -58,16 +50,15 @@ public class AtticToyJobs : EngineTest
         ClickableObject Button(BlabButtonType type) => blab.GetComponentsInChildren<BlabbotButton>().First(b => b.ButtonType == type).Clickable;
 
         Click(blab.BackDoorClickable);
-        Assert.True(Playing("DoorOpen"));
+        Assert.True(Playing("BackDoorOpenFmodEvent"));
         Engine.Run(0.5f);
         Click(battery);
         Click(blab.BatteryCompartmentClickable);
-        Assert.False(battery.gameObject.activeSelf);
-        Assert.True(blab.DummyBatteries[0].activeSelf);
+        Assert.True(blab.DummyBatteries[0].activeSelf && !battery.gameObject.activeSelf);
         Assert.Same(blab.HeadOnMat, blab.MeshRend.sharedMaterials[2]);
         Assert.True(Save.GetBool(SaveVariables.BlabbotTurnedOn));
         Click(blab.BackDoorClickable);
-        Assert.True(Playing("DoorClose"));
+        Assert.True(Playing("BackDoorCloseFmodEvent"));
 
         Click(Button(BlabButtonType.One));
         Click(Button(BlabButtonType.Two));
@@ -78,7 +69,7 @@ public class AtticToyJobs : EngineTest
         Assert.Equal("Hello", blab.GetComponentInChildren<TextMeshProUGUI>().text);
         Click(Button(BlabButtonType.Three));
         Click(Button(BlabButtonType.Enter)); // condolences is not on: no code matches
-        Assert.True(Playing("Invalid"));
+        Assert.True(Playing("InvalidInputFmodEvent"));
         Engine.Run(0.3f);
         blab.CondolencesEnableEvent.Run();
         Click(Button(BlabButtonType.Three));
@@ -89,11 +80,9 @@ public class AtticToyJobs : EngineTest
         Drip(bucket.transform.position);
         Engine.Run(0.2f);
         Click(bucket);
-        Assert.True(blab.SplashBlabbotClickable.gameObject.activeSelf);
-        Assert.True(Playing("Plead"));
+        Assert.True(blab.SplashBlabbotClickable.gameObject.activeSelf && Playing("BlabbotPleadFmodLoopFmodEvent"));
         Click(blab.SplashBlabbotClickable);
-        Assert.True(Playing("BlabDie"));
-        Assert.False(Playing("Plead"));
+        Assert.True(Playing("BlabbotDieFmodEvent") && !Playing("BlabbotPleadFmodLoopFmodEvent"));
         Engine.Run(0.6f);
         Assert.True(blab.BlabbotHeadClickable.gameObject.activeSelf);
         Assert.False(blab.BlabbotHeadVisual.activeSelf || blab.BlabbotHeadRB.isKinematic);
@@ -108,9 +97,8 @@ public class AtticToyJobs : EngineTest
         HoldableObject key = Holdable<HoldableObject>("ChestKey", new Vector3(0.6f, -0.5f, 2));
         Chest chest = Add<Chest>("Chest", new Vector3(0, 0, 3), c =>
         {
-            (c.ClickableColliders, c.Key) = (new[] { Clickable("Lid", c.transform.position, c.transform) }, key);
+            (c.ClickableColliders, c.Key, c.UnlockAnimation, c.OpenAnimation) = (new[] { Clickable("Lid", c.transform.position, c.transform) }, key, Clip("Unlock", 0.3f), Clip("ChestOpen"));
             c.ClickableColliders[0].CanClick = false; // until the key is held
-            (c.UnlockAnimation, c.OpenAnimation, c.LockOpenFmodEvent, c.ChestOpenFmodEvent) = (Clip("Unlock", 0.3f), Clip("ChestOpen"), Ev("Unlock"), Ev("ChestOpen"));
             Animate(c.gameObject, c.OpenAnimation);
             c.LockRB = Add<Rigidbody>("Lock", new Vector3(0, 0.3f, 2.9f), l => c.LockAnimator = Animate(l.gameObject, c.UnlockAnimation), c.transform);
             c.LockRB.isKinematic = true;
@@ -119,12 +107,11 @@ public class AtticToyJobs : EngineTest
         Click(key);
         Click(chest.ClickableColliders[0]);
         Assert.False(key.gameObject.activeSelf || chest.ClickableColliders[0].gameObject.activeSelf);
-        Assert.True(Playing("Unlock") && IsPlaying(chest.UnlockAnimation));
-        Assert.True(Achieved("BLABBOT_ACHIEVEMENT_1_7"));
-        Assert.True(Save.CurrentPuzzleSolved);
+        Assert.True(Playing("LockOpenFmodEvent") && IsPlaying(chest.UnlockAnimation));
+        Assert.True(Achieved("BLABBOT_ACHIEVEMENT_1_7") && Save.CurrentPuzzleSolved);
         Engine.Run(0.4f);
         Assert.False(chest.LockRB.isKinematic || chest.LockAnimator.enabled);
-        Assert.True(Playing("ChestOpen") && IsPlaying(chest.OpenAnimation));
+        Assert.True(Playing("ChestOpenFmodEvent") && IsPlaying(chest.OpenAnimation));
     }
 
     [Fact]
@@ -135,11 +122,9 @@ public class AtticToyJobs : EngineTest
         Cake cake = Add<Cake>("Cake", new Vector3(0, 0, 3), c =>
         {
             Transform t = c.transform;
-            (c.CakeClickable, c.MeltedCakeClickable) = (Clickable("CakeBox", t.position, t), Clickable("MeltedCake", new Vector3(0, 0, 2.8f), t));
-            c.MeltedCakeClickable.gameObject.SetActive(false);
+            (c.CakeClickable, c.MeltedCakeClickable, c.CakeMeltTime) = (Clickable("CakeBox", t.position, t), Hide(Clickable("MeltedCake", new Vector3(0, 0, 2.8f), t)), 0.3f);
             (c.TapeClickable, c.CakeSkinnedMesh) = (Holdable<HoldableObject>("BirthdayTape", new Vector3(0, 0, 3.3f), parent: t).Clickable, Add<SkinnedMeshRenderer>("MeltingCake", parent: t));
-            (c.CandlePositions, c.CakeNoCandles, c.StartingCandle) = (new[] { Point("Spot1", t.position, t), Point("Spot2", t.position, t) }, new GameObject("Cake"), new GameObject("FirstCandle"));
-            (c.CakeMeltFmodEvent, c.CakeMeltTime) = (Ev("Melt"), 0.3f);
+            (c.CandlePositions, c.CakeNoCandles, c.StartingCandle) = (new[] { Point("Spot1", t.position, t), Point("Spot2", t.position, t) }, Go("Cake"), Go("FirstCandle"));
             c.Singers = new[] { new BirthdaySingers { SingerPosition = t, SingerFmodEvent = Ev("Singer") } };
         });
         Managers();
@@ -149,13 +134,11 @@ public class AtticToyJobs : EngineTest
         Click(candles[1]);
         Click(cake.CakeClickable);
         Assert.Same(cake.CandlePositions[1], candles[1].transform.parent);
-        Assert.True(Playing("Melt") && Playing("Singer"));
-        Assert.True(cake.CakeSkinnedMesh.gameObject.activeSelf);
+        Assert.True(Playing("CakeMeltFmodEvent") && Playing("Singer") && cake.CakeSkinnedMesh.gameObject.activeSelf);
         Assert.False(cake.CakeNoCandles.activeSelf || cake.CandlePositions[1].gameObject.activeSelf);
         Engine.Run(0.4f);
         Assert.Equal(100f, cake.CakeSkinnedMesh.GetBlendShapeWeight(0), 0);
-        Assert.True(Achieved("BIRTHDAY_ACHIEVEMENT_1_6"));
-        Assert.True(Save.CurrentPuzzleSolved);
+        Assert.True(Achieved("BIRTHDAY_ACHIEVEMENT_1_6") && Save.CurrentPuzzleSolved);
         Click(cake.MeltedCakeClickable);
         Assert.Same(cake.TapeClickable.gameObject, Player.HeldObject.gameObject);
     }

@@ -23,7 +23,7 @@ public class AtticWaterJobs : EngineTest
             flower = Holdable<PieIngredient>("Flower", h.transform.position, f => f.CanAddToPie = false, h.transform);
             flower.GetComponent<BoxCollider>().size = Vector3.one * 0.05f;
             var p = h.gameObject.AddComponent<PottedPlant>();
-            (p.IsSecretPlant, p.WateringsTillGrown, p.PlantGrowTime, p.PlantGrowFmodEvent) = (true, 2, 0.3f, Ev("Grow"));
+            (p.IsSecretPlant, p.WateringsTillGrown, p.PlantGrowTime) = (true, 2, 0.3f);
         }).GetComponent<PottedPlant>();
         Bucket bucket = Bucket(new Vector3(-0.6f, -0.5f, 2));
         HoldableObject cup = Holdable<HoldableObject>("Cup", new Vector3(-1, -0.5f, 2));
