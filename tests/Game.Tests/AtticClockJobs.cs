@@ -7,12 +7,12 @@ using static AtticScene;
 
 public class AtticClockJobs : EngineTest
 {
-    /// <summary>A clock at (x,0,2) under the manager, with four arrows (or digits) around it.</summary>
-    static Clock MakeClock(string name, float x, Transform manager, System.Action<Clock> setup) => Add<Clock>(name, new Vector3(x, 0, 2), c =>
+    // A clock at (x,0,2) under the manager, with four arrows (or digits) around it.
+    static Clock MakeClock(string name, float x, Transform manager, System.Action<Clock> setup) => Add<Clock>(name, new(x, 0, 2), c =>
     {
         ClickableObject Ctl(string n, float dx, float dy)
         {
-            ClickableObject k = Clickable(n, new Vector3(x + dx, dy, 2), c.transform);
+            ClickableObject k = Clickable(n, new(x + dx, dy, 2), c.transform);
             Add<SpriteRenderer>(n + "Arrow", parent: k.transform);
             return k;
         }
@@ -22,7 +22,7 @@ public class AtticClockJobs : EngineTest
         setup(c);
     }, manager);
 
-    /// <summary>The manager with the grandfather clock (3:30, to be 4:30) and a PM radio (01:00 AM, to be 01:05 PM).</summary>
+    // The manager with the grandfather clock (3:30, to be 4:30) and a PM radio (01:00 AM, to be 01:05 PM).
     static (Clock gramps, Clock radio, AnimationClip door) BuildClocks(bool missingHand = false)
     {
         AnimationClip door = Clip("GrandfatherOpen");
@@ -52,8 +52,7 @@ public class AtticClockJobs : EngineTest
         Click(gramps.MinuteForwardClickable); // 3:35: wrong
         Engine.Run(0.6f);
         Assert.False(gramps.IsLocked);
-        Click(gramps.MinuteBackwardClickable);
-        Click(gramps.HourForwardClickable);
+        Click(gramps.MinuteBackwardClickable, gramps.HourForwardClickable);
         Engine.Run(0.6f);
         Assert.True(gramps.IsLocked && Playing("CorrectTimeLoopFmodEvent"));
         Assert.True(Achieved("CLOCK_ACHIEVEMENT_1_2") && Save.CurrentPuzzleSolved);
@@ -83,8 +82,8 @@ public class AtticClockJobs : EngineTest
     public void HourHandFreesTheClippingAndGoesOnTheClockClickedWithIt()
     {
         Common("Episode 3a - Clocks");
-        HoldableObject clipping = Holdable<HoldableObject>("Clipping", new Vector3(-1, -0.5f, 2));
-        ClockHand hand = Holdable<ClockHand>("HourHand", new Vector3(-1, 0, 2), h => (h.NewspaperClipping, h.AdditionalClickable) = (clipping, Clickable("UnderHand", new Vector3(-1.3f, 0, 2))));
+        HoldableObject clipping = Holdable<HoldableObject>("Clipping", new(-1, -0.5f, 2));
+        ClockHand hand = Holdable<ClockHand>("HourHand", new(-1, 0, 2), h => (h.NewspaperClipping, h.AdditionalClickable) = (clipping, Clickable("UnderHand", new(-1.3f, 0, 2))));
         Clock gramps = BuildClocks(missingHand: true).gramps;
         Assert.False(gramps.HourHandObj.activeSelf);
         Assert.True(clipping.HeldObjRigidbody.isKinematic);

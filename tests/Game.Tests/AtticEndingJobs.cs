@@ -9,7 +9,7 @@ using static AtticScene;
 
 public class AtticEndingJobs : EngineTest
 {
-    /// <summary>The attic with the ending manager, its props and clips (0.1 s each, on one rig), puzzles, credits and the loop's scene loader; the player walks.</summary>
+    // The attic with the ending manager, its props and clips (0.1 s each, on one rig), puzzles, credits and the loop's scene loader; the player walks.
     static EndingManager Attic()
     {
         Engine.Reset();
@@ -23,7 +23,7 @@ public class AtticEndingJobs : EngineTest
         Add<GameManager>("Game", setup: g => g.DebugMode = true);
         Add<SceneLoadManager>("Loader", setup: l => (l.LoadingText, l.AutoSaveText, l.AutoSaveWarning, l.LoadDelay) = (Add<TextMeshProUGUI>("Loading"), Add<TextMeshProUGUI>("AutoSave"), Go("Warning"), 0.1f));
         Add<CreditsMenu>("Credits", setup: c => (c.CreditsRectTransform, c.CreditsDelay) = ((RectTransform)new GameObject("Roll", typeof(RectTransform)).transform, 0.1f));
-        var rig = Add<AnimationEventHandler>("Rig", setup: h => h.Brick = Holdable<Brick>("Brick", new Vector3(0, -3, 0)));
+        var rig = Add<AnimationEventHandler>("Rig", setup: h => h.Brick = Holdable<Brick>("Brick", new(0, -3, 0)));
         EndingManager e = Add<EndingManager>("Endings", setup: m =>
         {
             foreach (var f in typeof(EndingManager).GetFields())
@@ -33,8 +33,8 @@ public class AtticEndingJobs : EngineTest
                     : typeof(Component).IsAssignableFrom(t) && !typeof(MonoBehaviour).IsAssignableFrom(t) ? Go(f.Name).AddComponent(t) : f.GetValue(m));
             }
             (m.MainTVRef, m.TVRef, m.EndingTime, m.CameraLerpToDirTime, m.MonsterRenderer.enabled) = (tv, tv, 0.1f, 0.1f, false);
-            m.PlayerEndingTrigger = Add<PlayerTrigger>("Exit", new Vector3(0, -0.5f, 1.5f), t => t.GetComponent<Collider>().isTrigger = true);
-            (m.TVSmashClickable, m.WindowVideoPlayers) = (Hide(Clickable("Smash", new Vector3(0, -0.5f, 2))), new[] { Add<VideoPlayer>("Window") });
+            m.PlayerEndingTrigger = Add<PlayerTrigger>("Exit", new(0, -0.5f, 1.5f), t => t.GetComponent<Collider>().isTrigger = true);
+            (m.TVSmashClickable, m.WindowVideoPlayers) = (Hide(Clickable("Smash", new(0, -0.5f, 2))), new[] { Add<VideoPlayer>("Window") });
             m.Meats = new[] { Add<SwingingMeat>("Meat", setup: s => { s.gameObject.AddComponent<SkinnedMeshRenderer>(); s.enabled = false; }) };
             m.TVFreakoutPlayerAnim.events = new[] { new AnimationEvent { functionName = "PutBrickInHand", time = 0.05f } };
             Animate(rig.gameObject, typeof(EndingManager).GetFields().Select(f => f.GetValue(m)).OfType<AnimationClip>().ToArray());
@@ -43,7 +43,7 @@ public class AtticEndingJobs : EngineTest
         return e;
     }
 
-    /// <summary>The tape in the TV plays a scene that starts the ending.</summary>
+    // The tape in the TV plays a scene that starts the ending.
     static void Play(TapeEvent ending) => TV.Instance.CurrentTape.PlayScene(Scene(ending.name, ending));
 
     static void Walk() { Engine.PressKey(KeyCode.W); Engine.Run(0.5f); Engine.ReleaseKey(KeyCode.W); }
@@ -55,23 +55,19 @@ public class AtticEndingJobs : EngineTest
         Save.SetVariable(SaveVariables.SecretTapesUnlocked, 5);
         Play(e.CreditsEndingEvent);
         Engine.Run(0.5f);
-        Assert.True(Save.GetBool(SaveVariables.SunEndingObtained));
-        Assert.True(e.TVSmashClickable.gameObject.activeSelf);
+        Assert.True(Save.GetBool(SaveVariables.SunEndingObtained) && e.TVSmashClickable.gameObject.activeSelf);
         Assert.IsType<Brick>(Player.HeldObject);
         Click(e.TVSmashClickable);
         Engine.Run(1.5f);
-        Assert.True(e.BrokenTV.activeSelf);
         Assert.Same(e.TVRef.MainTVMesh.transform, Object.FindObjectOfType<Brick>(true).transform.parent);
-        Assert.True(Achieved("SUN_END_ACHIEVEMENT_1_16") && Achieved("TRUE_END_ACHIEVEMENT_1_17"));
-        Assert.True(Save.GetBool(SaveVariables.TrueEndingObtained));
+        Assert.True(e.BrokenTV.activeSelf && Achieved("SUN_END_ACHIEVEMENT_1_16") && Achieved("TRUE_END_ACHIEVEMENT_1_17") && Save.GetBool(SaveVariables.TrueEndingObtained));
         Engine.Run(3f);
         Assert.Equal("Title", Engine.ActiveScene);
 
         e = Attic();
         Play(e.TrappedEndingEvent);
         Engine.Run(0.2f);
-        Assert.True(Save.GetBool(SaveVariables.TrappedEndingObtained));
-        Assert.True(e.MeatMan.activeSelf && e.Meats[0].enabled);
+        Assert.True(Save.GetBool(SaveVariables.TrappedEndingObtained) && e.MeatMan.activeSelf && e.Meats[0].enabled);
         Walk();
         Engine.Run(5f);
         Assert.Same(e.TrappedEndCameraTransform, PlayerCamera.Instance.Cam.transform.parent);
@@ -82,8 +78,7 @@ public class AtticEndingJobs : EngineTest
         e = Attic();
         Play(e.MonsterEndingEvent);
         Engine.Run(0.5f);
-        Assert.True(Save.GetBool(SaveVariables.MonsterEndingObtained) && e.MonsterRenderer.enabled);
-        Assert.True(Achieved("MONSTER_END_ACHIEVEMENT_1_13"));
+        Assert.True(Save.GetBool(SaveVariables.MonsterEndingObtained) && e.MonsterRenderer.enabled && Achieved("MONSTER_END_ACHIEVEMENT_1_13"));
         Engine.Run(0.5f);
         Assert.Equal("Title", Engine.ActiveScene);
 

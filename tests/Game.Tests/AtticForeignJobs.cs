@@ -8,8 +8,11 @@ using static AtticScene;
 
 public class AtticForeignJobs : EngineTest
 {
-    /// <summary>Sets a private serialized field, as the scene file does.</summary>
-    static void Set(object o, string field, object value) => o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+    // Sets private serialized fields, as the scene file does.
+    static void Set(object o, params (string field, object value)[] fields)
+    {
+        foreach (var (field, value) in fields) o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+    }
 
     static T Box<T>(string name, Vector3 pos, System.Action<T> setup = null, bool trigger = false) where T : Component
         => Add<T>(name, pos, c =>
@@ -23,17 +26,15 @@ public class AtticForeignJobs : EngineTest
     public void ClefOfTheSheetsKeySolvesItAndAWrongOneShowsRed()
     {
         Text display = Add<Text>("MusicDisplay");
-        GameObject placedClef = new GameObject("PlacedClef");
+        GameObject placedClef = Go("PlacedClef");
         bool clicked = false;
-        FinalPuzzle sheet = Box<FinalPuzzle>("SheetMusic", new Vector3(0, 0, 5), f =>
+        FinalPuzzle sheet = Box<FinalPuzzle>("SheetMusic", new(0, 0, 5), f =>
         {
             f.gameObject.AddComponent<ClickableObject>().OnClickUpEvent += _ => clicked = true;
-            Set(f, "clefKey", Key.C);
-            Set(f, "musicDisplay", display);
-            Set(f, "clefToDisappear", placedClef);
+            Set(f, ("clefKey", Key.C), ("musicDisplay", display), ("clefToDisappear", placedClef));
         }, true);
-        LookUntilHit album = Box<LookUntilHit>("Album", new Vector3(3, 0, 5), l => Set(l, "keyBeStruck", Key.G), true);
-        Clef Clef(Key key) => Box<Clef>("Clef" + key, new Vector3(-3, 0, 5), c =>
+        LookUntilHit album = Box<LookUntilHit>("Album", new(3, 0, 5), l => Set(l, ("keyBeStruck", Key.G)), true);
+        Clef Clef(Key key) => Box<Clef>("Clef" + key, new(-3, 0, 5), c =>
         {
             (c.gameObject.tag, c.givenForm().clefKey) = ("Clef", key);
             c.gameObject.AddComponent<Rigidbody>();
@@ -48,8 +49,7 @@ public class AtticForeignJobs : EngineTest
         Engine.Run(3f);
         Assert.Equal("", display.text);
         Drag(c, sheet);
-        Assert.True(clicked);
-        Assert.False(sheet.gameObject.activeSelf || placedClef.activeSelf);
+        Assert.True(clicked && !sheet.gameObject.activeSelf && !placedClef.activeSelf);
         Drag(g, album);
         Assert.False(album.gameObject.activeSelf);
     }
@@ -59,31 +59,21 @@ public class AtticForeignJobs : EngineTest
     {
         Common();
         bool doorClicked = false;
-        HallwayDoor door = Box<HallwayDoor>("HallwayDoor", new Vector3(-0.5f, 0, 3), d => d.OnClickUpEvent += _ => doorClicked = true);
-        IncomingHuskIntro husk = Box<IncomingHuskIntro>("Husk", new Vector3(0.5f, 0, 3), h => h.gameObject.AddComponent<HallwayDoor>().enabled = false);
-        GameObject hyperRain = new GameObject("HyperRain"), sheet = new GameObject("MusicSheet"), future = new GameObject("HyperRainPuzzle");
-        future.SetActive(false);
-        ParkBench bench = Box<ParkBench>("ParkBench", new Vector3(0, 0.5f, 3), b => Set(b, "futurePuzzle", future));
+        HallwayDoor door = Box<HallwayDoor>("HallwayDoor", new(-0.5f, 0, 3), d => d.OnClickUpEvent += _ => doorClicked = true);
+        IncomingHuskIntro husk = Box<IncomingHuskIntro>("Husk", new(0.5f, 0, 3), h => h.gameObject.AddComponent<HallwayDoor>().enabled = false);
+        GameObject hyperRain = Go("HyperRain"), sheet = Go("MusicSheet"), future = Go("HyperRainPuzzle", false);
+        ParkBench bench = Box<ParkBench>("ParkBench", new(0, 0.5f, 3), b => Set(b, ("futurePuzzle", future)));
         Text objective = Add<Text>("Objective");
-        StringReceiver receiver = Box<StringReceiver>("StringReceiver", new Vector3(0, -0.5f, 3), r =>
-        {
-            Set(r, "hyperRainObject", hyperRain);
-            Set(r, "albumObjective", objective);
-            Set(r, "musicSheet", sheet);
-        });
+        StringReceiver receiver = Box<StringReceiver>("StringReceiver", new(0, -0.5f, 3), r => Set(r, ("hyperRainObject", hyperRain), ("albumObjective", objective), ("musicSheet", sheet)));
         Assert.False(hyperRain.activeSelf || sheet.activeSelf);
         Assert.Equal("Find the album to play me", objective.text);
 
         Click(door);
         Assert.True(doorClicked);
         Assert.Contains(Engine.Log, l => l.type == LogType.Error && l.message.StartsWith("Scene 'HallwayScene' couldn't be loaded"));
-        Click(husk);
-        Assert.False(husk.gameObject.activeSelf);
-        Assert.True(husk.GetComponent<HallwayDoor>().enabled);
-        Click(bench);
-        Assert.True(future.activeSelf);
-        Click(receiver);
-        Assert.True(hyperRain.activeSelf);
+        Click(husk, bench, receiver);
+        Assert.True(husk.GetComponent<HallwayDoor>().enabled && !husk.gameObject.activeSelf);
+        Assert.True(future.activeSelf && hyperRain.activeSelf);
         Assert.Equal("Now reveal the cards you've won with Hyper Rain", objective.text);
     }
 }

@@ -15,21 +15,21 @@ public class AtticKitchenJobs : EngineTest
         public HoldableObject Pie, Cake, Tape;
     }
 
-    /// <summary>The oven (dials 0/350/400 degrees, 0/30/45 minutes), a two-slot tin, ingredients, the dishes and secret tape hidden.</summary>
+    // The oven (dials 0/350/400 degrees, 0/30/45 minutes), a two-slot tin, ingredients, the dishes and secret tape hidden.
     static Kitchen Build(params TapeEvent[] burningStart)
     {
         Common("Episode 1 - Pie");
         TV tv = Tv();
         var k = new Kitchen();
-        k.Tin = Holdable<PieTin>("Tin", new Vector3(1, -0.5f, 2), t => t.PieTinIngredientTransforms = new[] { Point("Slot1", t.transform.position, t.transform), Point("Slot2", t.transform.position, t.transform) });
-        (k.Apple, k.Crust, k.Peach) = (Holdable<PieIngredient>("Apple", new Vector3(1.4f, -0.5f, 2)), Holdable<PieIngredient>("Crust", new Vector3(1.8f, -0.5f, 2)), Holdable<PieIngredient>("Peach", new Vector3(0.6f, -0.5f, 2)));
-        HoldableObject Dish(string n) => Hide(Holdable<HoldableObject>(n, new Vector3(0, -3, 3)));
+        k.Tin = Holdable<PieTin>("Tin", new(1, -0.5f, 2), t => t.PieTinIngredientTransforms = new[] { Point("Slot1", t.transform.position, t.transform), Point("Slot2", t.transform.position, t.transform) });
+        (k.Apple, k.Crust, k.Peach) = (Holdable<PieIngredient>("Apple", new(1.4f, -0.5f, 2)), Holdable<PieIngredient>("Crust", new(1.8f, -0.5f, 2)), Holdable<PieIngredient>("Peach", new(0.6f, -0.5f, 2)));
+        HoldableObject Dish(string n) => Hide(Holdable<HoldableObject>(n, new(0, -3, 3)));
         (k.Pie, k.Cake, k.Tape) = (Dish("ApplePie"), Dish("CandleCake"), Dish("SecretTape"));
-        k.Oven = Add<Oven>("Oven", new Vector3(0, 0, 3), o =>
+        k.Oven = Add<Oven>("Oven", new(0, 0, 3), o =>
         {
-            ClickableObject Part(string n, float x, float y) => Clickable(n, new Vector3(x, y, 2.5f), o.transform);
+            ClickableObject Part(string n, float x, float y) => Clickable(n, new(x, y, 2.5f), o.transform);
             (o.OvenDoor, o.OvenInsideClickable, o.OvenTempratureDial, o.OvenTimeDial) = (Part("Door", -0.3f, -0.3f), Part("Inside", 0.3f, -0.3f), Part("TempDial", 0.3f, 0.3f), Part("TimeDial", -0.3f, 0.3f));
-            (o.PieInOvenTransform, o.CorrectIngredientTransform) = (Point("PieSpot", new Vector3(0.3f, -0.3f, 3.2f), o.transform), Point("Counter", new Vector3(1, -1, 3)));
+            (o.PieInOvenTransform, o.CorrectIngredientTransform) = (Point("PieSpot", new(0.3f, -0.3f, 3.2f), o.transform), Point("Counter", new(1, -1, 3)));
             (o.OvenTempratures, o.OvenTimes, o.DialTurnSpeed) = (new() { 0, 350, 400 }, new() { 0, 30, 45 }, 10f);
             (o.OvenTempratureUI, o.OvenTimeUI, o.TempratureDegrees) = (Add<TextMeshProUGUI>("Temp"), Add<TextMeshProUGUI>("Time"), Add<TextMeshProUGUI>("Degrees"));
             o.ApplePieRecepie = new Recepie { Temprature = 350, Time = 45, Ingredients = new[] { k.Apple, k.Crust }, RecepieSuccessObj = k.Pie, RecepieBakeFmodEvent = Ev("Bake") };
@@ -43,13 +43,12 @@ public class AtticKitchenJobs : EngineTest
         return k;
     }
 
-    /// <summary>Opens the door, puts the held tin in and shuts the door.</summary>
+    // Opens the door, puts the held tin in and shuts the door.
     static void BakeHeldTin(Oven oven)
     {
         Click(oven.OvenDoor);
         Engine.Run(0.4f);
-        Click(oven.OvenInsideClickable);
-        Click(oven.OvenDoor);
+        Click(oven.OvenInsideClickable, oven.OvenDoor);
         Engine.Run(0.4f);
     }
 
@@ -57,12 +56,7 @@ public class AtticKitchenJobs : EngineTest
     public void RightRecipeBakesThePieAndAWrongOneIsSpatOut()
     {
         Kitchen k = Build();
-        Click(k.Tin);
-        Click(k.Apple);
-        Click(k.Crust);
-        Click(k.Oven.OvenTempratureDial);
-        Click(k.Oven.OvenTimeDial);
-        Click(k.Oven.OvenTimeDial);
+        Click(k.Tin, k.Apple, k.Crust, k.Oven.OvenTempratureDial, k.Oven.OvenTimeDial, k.Oven.OvenTimeDial);
         Assert.Equal(("350", "45"), (k.Oven.OvenTempratureUI.text, k.Oven.OvenTimeUI.text));
         BakeHeldTin(k.Oven);
         Assert.Null(Player.HeldObject);
@@ -76,8 +70,7 @@ public class AtticKitchenJobs : EngineTest
 
         Engine.Reset();
         k = Build();
-        Click(k.Tin);
-        Click(k.Peach);
+        Click(k.Tin, k.Peach);
         BakeHeldTin(k.Oven);
         Assert.True(Playing("IncorrectRecepieFmodEvent"));
         Engine.Run(1.2f);
@@ -102,8 +95,7 @@ public class AtticKitchenJobs : EngineTest
         Assert.True(Playing("OvenSpitFmodEvent"));
 
         k.Oven.CandleRecepieEnableEvent.Run();
-        Click(k.Oven.OvenTempratureDial);
-        Click(k.Oven.OvenTempratureDial);
+        Click(k.Oven.OvenTempratureDial, k.Oven.OvenTempratureDial);
         Click(k.Oven.OvenTimeDial); // 400 degrees, 30 minutes, with the door still open
         Assert.False(k.Cake.gameObject.activeSelf);
         Click(k.Oven.OvenDoor);
@@ -130,7 +122,7 @@ public class AtticKitchenJobs : EngineTest
         Kitchen k = Build();
         bool full = false;
         k.Tin.PieFullEvent += () => full = true;
-        PieIngredient herb = Holdable<PieIngredient>("Herb", new Vector3(2.2f, -0.5f, 2), h => h.CanAddToPie = false);
+        PieIngredient herb = Holdable<PieIngredient>("Herb", new(2.2f, -0.5f, 2), h => h.CanAddToPie = false);
         Engine.Frame();
         Click(k.Apple);
         Click(k.Tin); // the apple goes into the tin on the counter
@@ -141,8 +133,7 @@ public class AtticKitchenJobs : EngineTest
         Assert.DoesNotContain(herb, k.Tin.pieIngredients);
         Assert.Null(Player.HeldObject);
 
-        Click(k.Tin);
-        Click(k.Crust);
+        Click(k.Tin, k.Crust);
         Assert.Same(k.Tin.PieTinIngredientTransforms[1], k.Crust.transform.parent);
         Assert.True(full && k.Tin.IsPieFull);
         Click(k.Peach); // a full tin takes no more: the click drops the tin

@@ -7,7 +7,7 @@ using static AtticScene;
 
 public class AtticRatJobs : EngineTest
 {
-    /// <summary>The rat seen scurrying now and then, until the save says it is dead.</summary>
+    // The rat seen scurrying now and then, until the save says it is dead.
     static RatScurryController Scurry(out AnimationClip clip)
     {
         AnimationClip c = clip = Clip("Scurry", 0.3f);
@@ -24,9 +24,9 @@ public class AtticRatJobs : EngineTest
     {
         Common("Episode 2a - Rat");
         RatScurryController scurry = Scurry(out _);
-        HoldableObject cheese = Holdable<HoldableObject>("Cheese", new Vector3(0.5f, -0.5f, 2));
-        Rat rat = Holdable<Rat>("Rat", new Vector3(-0.3f, -0.5f, 2), r => (r.RatMeshFilter, r.HeldRatMesh) = (r.gameObject.AddComponent<MeshFilter>(), new Mesh()));
-        Mousetrap trap = Add<Mousetrap>("Mousetrap", new Vector3(0, -0.5f, 2), m =>
+        HoldableObject cheese = Holdable<HoldableObject>("Cheese", new(0.5f, -0.5f, 2));
+        Rat rat = Holdable<Rat>("Rat", new(-0.3f, -0.5f, 2), r => (r.RatMeshFilter, r.HeldRatMesh) = (r.gameObject.AddComponent<MeshFilter>(), new Mesh()));
+        Mousetrap trap = Add<Mousetrap>("Mousetrap", new(0, -0.5f, 2), m =>
         {
             (m.MousetrapMeshFilter, m.TriggeredMousetrapMesh) = (m.gameObject.AddComponent<MeshFilter>(), new Mesh());
             m.gameObject.AddComponent<MeshRenderer>();
@@ -36,8 +36,7 @@ public class AtticRatJobs : EngineTest
         rat.gameObject.SetActive(false);
         Managers();
 
-        Click(cheese);
-        Click(trap.MousetrapClickable);
+        Click(cheese, trap.MousetrapClickable);
         Assert.Same(trap.CheesePosition, cheese.transform.parent);
         Assert.True(Playing("TrapSetFmodEvent"));
         Engine.Run(0.5f);

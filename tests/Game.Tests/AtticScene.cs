@@ -7,16 +7,14 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-/// <summary>
-/// Builds the attic's objects as its scene holds them (the player's camera at the origin looking
-/// along +z) and clicks as the player does, aiming the mouse through the camera.
-/// </summary>
+// Builds the attic's objects as its scene holds them (the player's camera at the origin looking
+// along +z, boxes 0.2 wide) and clicks as the player does, aiming the mouse through the camera.
 static class AtticScene
 {
     public static PlayerInputController Player => PlayerInputController.Instance;
     public static SaveData Save => SaveManager.Instance.Data;
 
-    /// <summary>Gives each tape event and sound field of a script one named after the field, as the scene's assets do.</summary>
+    // Gives each tape event and sound field of a script one named after the field, as the scene's assets do.
     public static T Wire<T>(T o)
     {
         foreach (FieldInfo f in o.GetType().GetFields())
@@ -25,7 +23,7 @@ static class AtticScene
         return o;
     }
 
-    /// <summary>A component on a new object, wired, its fields set before it wakes.</summary>
+    // A component on a new object, wired, its fields set before it wakes.
     public static T Add<T>(string name, Vector3 pos = default, Action<T> setup = null, Transform parent = null) where T : Component
     {
         var go = Go(name, false);
@@ -58,7 +56,7 @@ static class AtticScene
         return t;
     }
 
-    /// <summary>The player (free to move), camera, floor, menu, cursor, save (at the given puzzle, or as loaded), audio and Steam.</summary>
+    // The player (free to move), camera, floor, menu, cursor, save (at the given puzzle, or as loaded), audio and Steam.
     public static void Common(string puzzle = "", bool solved = false)
     {
         GraphicsScreen.cachedResolutions ??= new();
@@ -78,13 +76,13 @@ static class AtticScene
         (pc.PauseButton, pc.BackButton, pc.SkipButton) = (Add<Button>("Pause"), Add<Button>("Back"), Add<Button>("Skip"));
         var pic = player.AddComponent<PlayerInputController>();
         (pic.CrosshairImage, pic.ClickableLayerMask, pic.CameraTransform, pic.CameraCrouchTransform) = (Add<Image>("Crosshair"), LayerMask.GetMask("Default", "HeldObject"), cam.transform, cam.transform);
-        (pic.HeldObjectHoldTransform, pic.HeldObjectDropTransform) = (Point("Hold", new Vector3(0, -0.3f, 0.5f), cam.transform), Point("Drop", new Vector3(0, -1, 1), cam.transform));
+        (pic.HeldObjectHoldTransform, pic.HeldObjectDropTransform) = (Point("Hold", new(0, -0.3f, 0.5f), cam.transform), Point("Drop", new(0, -1, 1), cam.transform));
         player.SetActive(true);
         pic.ToggleMovement(true);
-        Add<BoxCollider>("Floor", new Vector3(0, -2, 0), f => f.size = new Vector3(40, 1, 40));
+        Add<BoxCollider>("Floor", new(0, -2, 0), f => f.size = new(40, 1, 40));
     }
 
-    /// <summary>The managers that gather the scene's animators and resettables when they wake: made last.</summary>
+    // The managers that gather the scene's animators and resettables when they wake: made last.
     public static void Managers()
     {
         Add<AnimationManager>("Animation");
@@ -92,7 +90,7 @@ static class AtticScene
         Engine.Frame();
     }
 
-    /// <summary>An interactable clicked at its own position and seen from 1.5 nearer the player.</summary>
+    // An interactable clicked at its own position and seen from 1.5 nearer the player.
     public static void Zoomable(InteractableObject i)
     {
         i.InteractClickable = Clickable(i.name + "Box", i.transform.position, i.transform);
@@ -119,7 +117,6 @@ static class AtticScene
         return v;
     }
 
-    /// <summary>A tape scene whose start runs these events.</summary>
     public static SceneData Scene(string name, params TapeEvent[] start)
     {
         var s = ScriptableObject.CreateInstance<SceneData>();
@@ -127,13 +124,13 @@ static class AtticScene
         return s;
     }
 
-    /// <summary>The video manager, get-up input and the TV with a tape in it.</summary>
+    // The video manager, get-up input and the TV with a tape in it.
     public static TV Tv()
     {
         Add<GetUpInput>("GetUp");
         Add<AudioSource>("Video", setup: a => a.gameObject.AddComponent<VideoPlayer>().gameObject.AddComponent<VideoManager>());
         var tape = Add<TapeComponent>("Tape", setup: t => t.DisableOnEvents = new TapeEvent[0]);
-        return Add<TV>("TV", new Vector3(-3, 0, 3), tv =>
+        return Add<TV>("TV", new(-3, 0, 3), tv =>
         {
             Zoomable(tv);
             (tv.CurrentTape, tv.BlueScreenVideo, tv.DisablePauseTapeEvent, tv.StaticOverlay) = (tape, Video("BlueScreen"), Event("DisablePause"), Go("Static"));
@@ -148,11 +145,9 @@ static class AtticScene
 
     public static bool Achieved(string name) => new Steamworks.Data.Achievement(name).State;
 
-    /// <summary>A clickable box (0.2 wide) at pos.</summary>
     public static ClickableObject Clickable(string name, Vector3 pos, Transform parent = null)
         => Add<ClickableObject>(name, pos, c => c.gameObject.AddComponent<BoxCollider>().size = Vector3.one * 0.2f, parent);
 
-    /// <summary>A holdable of type T with its box, body and clickable.</summary>
     public static T Holdable<T>(string name, Vector3 pos, Action<T> setup = null, Transform parent = null) where T : HoldableObject
         => Add<T>(name, pos, h =>
         {
@@ -162,7 +157,6 @@ static class AtticScene
             setup?.Invoke(h);
         }, parent);
 
-    /// <summary>A bucket with its splash prefab and fish.</summary>
     public static Bucket Bucket(Vector3 pos)
     {
         var splash = Go("SplashPrefab", false);
@@ -176,8 +170,8 @@ static class AtticScene
         });
     }
 
-    /// <summary>The leak at (0,1,3) dripping every 2 s; its drop prefab lies asleep far below, out of raycasts' way.</summary>
-    public static WaterSource Leak() => Add<WaterSource>("Leak", new Vector3(0, 1, 3), w => w.WaterDropObject = Add<WaterDrop>("DropPrefab", Vector3.down * 100, d =>
+    // The leak at (0,1,3) dripping every 2 s; its drop prefab lies asleep far below, out of raycasts' way.
+    public static WaterSource Leak() => Add<WaterSource>("Leak", new(0, 1, 3), w => w.WaterDropObject = Add<WaterDrop>("DropPrefab", Vector3.down * 100, d =>
     {
         d.gameObject.layer = 2;
         d.gameObject.AddComponent<Rigidbody>();
@@ -185,11 +179,9 @@ static class AtticScene
         (c.radius, c.isTrigger) = (0.05f, true);
     }).gameObject);
 
-    /// <summary>A clip placeholder; events as (function, time) pairs.</summary>
     public static AnimationClip Clip(string name, float length = 0.5f, params (string fn, float t)[] events)
         => new AnimationClip { name = name, length = length, events = Array.ConvertAll(events, e => new AnimationEvent { functionName = e.fn, time = e.t }) };
 
-    /// <summary>An animator on go that holds these clips.</summary>
     public static Animator Animate(GameObject go, params AnimationClip[] clips)
     {
         Animator a = go.AddComponent<Animator>();
@@ -199,7 +191,7 @@ static class AtticScene
 
     public static bool IsPlaying(AnimationClip clip) => AnimationManager.Instance.GetClipAnimator(clip).GetCurrentAnimatorStateInfo(0).IsName(clip.name);
 
-    /// <summary>Aims the mouse at the point through the camera and clicks with the interact button, then lets the click lockout pass.</summary>
+    // Aims the mouse at the point through the camera and clicks with the interact button, then lets the click lockout pass.
     public static void ClickAt(Vector3 point)
     {
         Engine.SetMousePosition(PlayerCamera.Instance.Cam.WorldToScreenPoint(point));
@@ -210,8 +202,11 @@ static class AtticScene
         Engine.Run(0.1f);
     }
 
-    public static void Click(Component target) => ClickAt(target.transform.position);
+    public static void Click(params Component[] targets)
+    {
+        foreach (Component t in targets) ClickAt(t.transform.position);
+    }
 
-    /// <summary>Clicks the floor: what is held is dropped.</summary>
-    public static void Drop() => ClickAt(new Vector3(0.5f, -1.5f, 1.5f));
+    // Clicks the floor: what is held is dropped.
+    public static void Drop() => ClickAt(new(0.5f, -1.5f, 1.5f));
 }
