@@ -49,9 +49,11 @@ namespace TalmeRa.Dorvodor.FirstGame
 		public TapeEvent OvenBranchDisableEvent;
 		private bool canBranch;
 		public PieIngredient Peach;
+		public HoldableObject SecretTape;
 		private bool vomitSecretTape;
 		/// <summary>
-		/// Starts true so an animation event before any bake does not run the eject path.
+		/// Set by each bake's recipe check, the candle recipe's included; starts true so an
+		/// animation event before any bake does not run the eject path.
 		/// </summary>
 		private bool recepieIsCorrect = true;
 		private HoldableObject itemInOven;
@@ -245,6 +247,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 				successfulRecepie = CakeCandleRecepie;
 				AudioManager.PlaySFX(successfulRecepie.RecepieBakeFmodEvent, null, transform);
 				CanUseCandleRecepie = false;
+				recepieIsCorrect = true;
 				Singleton<AnimationManager>.Instance.PlayAnimation(BakeAnim, BakeComplete, null);
 				return true;
 			}
@@ -487,7 +490,8 @@ namespace TalmeRa.Dorvodor.FirstGame
 				{
 					Singleton<DorvodorSteamworks>.Instance.UnlockAchievement("PIE_SECRET_ACHIEVEMENT_1_8");
 				}
-				HoldableObject holdableObject = null;
+				HoldableObject holdableObject = SecretTape;
+				SecretTape.gameObject.SetActive(true);
 				holdableObject.transform.parent = null;
 				holdableObject.transform.position = ejectedPie.transform.position;
 				holdableObject.TogglePhysics(true, true);
