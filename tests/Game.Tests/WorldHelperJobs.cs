@@ -168,7 +168,7 @@ public class WorldHelperJobs : WorldTest
         var noise = new Material("Static");
         Make<GameManager>(setup: g => { g.DebugMode = true; g.staticMaterial = noise; });
         var sprite = Make<BillboardSprite>("Sprite", b => b.transform.position = new Vector3(3f, 0.6f, 3f));
-        var ghost = Make<RemoveWhenOutOfView>("Ghost", g => g.gameObject.AddComponent<MeshRenderer>());
+        var ghost = Make<RemoveWhenOutOfView>("Ghost", g => { g.transform.position = new Vector3(0f, 0.6f, 4f); g.gameObject.AddComponent<MeshRenderer>(); });
         PhysSounds Ball(string name, float speed, bool falls) => Make<PhysSounds>(name, p =>
         {
             p.transform.position = new Vector3(speed * 10f, 0f, 5f);
