@@ -89,8 +89,13 @@ public class ClickableObject : MonoBehaviour
         Singleton<CursorManager>.Instance.SetNormalCursor();
     }
 
+    /// <summary>
+    /// Also works before Awake, for a clickable under an object that has not been active yet
+    /// (e.g. a frog organ set that starts hidden).
+    /// </summary>
     public void ToggleCollider(bool enabled)
     {
+        colliders ??= GetComponents<Collider>();
         for (int i = 0; i < colliders.Length; i++)
         {
             colliders[i].enabled = enabled;

@@ -355,8 +355,8 @@ public class FrogOrganSocket : MonoBehaviour
 
         if (allCut)
         {
-            organ.Clickable.SetClickable(true, true);
             popped = true;
+            SetClickable(true);
         }
     }
 
