@@ -432,7 +432,6 @@ public class WoodenActivityBlock : Resettable
                 };
                 //instanciate tape, assign it to blockSecretTape, respawn it in the secret tape holder, set parent, turn off physics.
                 //on complete, turn on physics and lift the cover.
-                StartCoroutine(CompleteSolution(solution, tape, tapeThrowDelay * solutionsSolved, false, actionOnComplete));
             }
         }
         

@@ -13,13 +13,15 @@ using UnityEngine.Video;
 /// </summary>
 static class PuzzlesTwoScene
 {
-    public static T Add<T>(string name, Vector3 pos = default, Transform parent = null, Action<T> setup = null) where T : Component
+    /// <summary>T on a new object (with a box collider and, when asked, a ClickableObject before it), fields set before Awake.</summary>
+    public static T Add<T>(string name, Vector3 pos = default, Transform parent = null, Action<T> setup = null, bool clickable = false, float size = 0.3f) where T : Component
     {
         var go = new GameObject(name);
         go.SetActive(false);
         if (parent != null) go.transform.SetParent(parent, false);
         go.transform.position = pos;
-        if (typeof(ClickableObject).IsAssignableFrom(typeof(T))) go.AddComponent<BoxCollider>().size = Vector3.one * 0.3f;
+        if (clickable || typeof(ClickableObject).IsAssignableFrom(typeof(T))) go.AddComponent<BoxCollider>().size = Vector3.one * size;
+        if (clickable) go.AddComponent<ClickableObject>();
         T c = go.AddComponent<T>();
         setup?.Invoke(c);
         go.SetActive(true);
@@ -105,6 +107,13 @@ static class PuzzlesTwoScene
         a.runtimeAnimatorController = new RuntimeAnimatorController { animationClips = clips };
         return a;
     }
+
+    public static TapeManager Tapes(params HoldableObject[] secretTapes) => Add<TapeManager>("TapeManager", setup: m =>
+    {
+        m.SecretTapes = secretTapes;
+        m.Mixtapes = new HoldableObject[0];
+        m.SetupEpisode1TapeEvent = Ev("SetupEpisode1");
+    });
 
     public static AudioCutseneData Cutscene(string sfx) => new AudioCutseneData { sfx = Sfx(sfx, 500) };
 
