@@ -76,11 +76,11 @@ static class PuzzlesTwoScene
         return v;
     }
 
-    public static SceneData Scene(string name, InteractionMode mode = InteractionMode.Auto)
+    public static SceneData Scene(string name, InteractionMode mode = InteractionMode.Auto, float seconds = 60f)
     {
         var s = ScriptableObject.CreateInstance<SceneData>();
         s.name = name;
-        s.IntroVideo = Video(name);
+        s.IntroVideo = Video(name, seconds);
         s.SceneStartEvents = new TapeEvent[0];
         s.SceneEndEvents = new TapeEvent[0];
         s.InteractMode = mode;
@@ -209,6 +209,16 @@ static class PuzzlesTwoScene
         tape.StartTape();
         return tape;
     }
+
+    /// <summary>The player picks the tape up and puts it in the TV, which zooms in and starts it.</summary>
+    public static void PlayOnTV(TapeComponent tape)
+    {
+        Click(tape);
+        Click(TV.Instance.InteractClickable, 1.5f);
+    }
+
+    public static bool Replaces(TapeComponent tape, SceneData original, SceneData replacement) =>
+        tape.replacementScenes.Exists(r => r.originalScene == original && r.replacementScene == replacement);
 
     /// <summary>
     /// What exists once every object is built and awake: the animation registry and the item
