@@ -3,6 +3,7 @@ using TalmeRa.Dorvodor.SecondGame;
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using Xunit;
 using static PuzzlesTwoScene;
 
@@ -147,5 +148,65 @@ public class PuzzlesTwoMicroficheJobs : EngineTest, System.IDisposable
         Assert.True(secretTape.gameObject.activeSelf);
         Assert.Equal(new Vector3(1, 1, 1), secretTape.transform.position);
         Assert.Equal((1, 0), (Save.GetInt(SaveVariables.SecretTapesUnlocked), Save.GetInt(SaveVariables.CassetteSecretTapeIndex)));
+    }
+
+    static T UI<T>(string name) where T : Component => new GameObject(name, typeof(RectTransform)).AddComponent<T>();
+
+    [Fact]
+    public void ReaderTakesACardInItsTrayShowsItAndItsDialsAndTrayMoveTheImage()
+    {
+        Library();
+        card = Prop<Microfiche>("Card", new Vector3(0.6f, 1.2f, 1.2f), c => (c.meshRenderer = c.gameObject.AddComponent<MeshRenderer>()).sharedMaterial = new Material("Card"));
+        card.readerSprite = NewSprite();
+        var go = Go("Reader", new Vector3(0, 1.2f, 1.5f), active: false);
+        var reader = go.AddComponent<MicrofilmReader>();
+        DraggableDial Dial(string name, float x) => Add<DraggableDial>(name, new Vector3(x, 1.05f, 1.3f), go.transform, d => (d.clickableObject, d.handle) = (d.GetComponent<ClickableObject>(), d.transform), clickable: true, size: 0.05f);
+        reader.InteractClickable = Add<ClickableObject>("Body", new Vector3(0, 1.3f, 1.55f), go.transform);
+        (reader.InteractClickableIsVisual, reader.AdditionalInteractClickables) = (true, new ClickableObject[0]);
+        reader.CameraZoomTransform = Go("ReaderZoom", new Vector3(0, 1.2f, 0.5f), go.transform).transform;
+        (reader.imageContainer, reader.backingImage, reader.image, reader.blurImage) = ((RectTransform)UI<Image>("Container").transform, UI<Image>("Backing"), UI<Image>("Image"), UI<Image>("Blur"));
+        reader.blurImage.material = new Material("Blur");
+        reader.lightSource = Add<Light>("Light");
+        (reader.zoomDial, reader.focusDial, reader.rotateDial) = (Dial("Zoom", -0.15f), Dial("Focus", 0), Dial("Rotate", 0.15f));
+        reader.tray = Add<DraggableSlide>("Tray", new Vector3(0.3f, 1.05f, 1.3f), go.transform, t => (t.clickableObject, t.handle, t.sensitivity, t.allowPerpendicularDirection) = (t.GetComponent<ClickableObject>(), Go("Plate", parent: t.transform).transform, 0.001f, true), clickable: true, size: 0.05f);
+        reader.trayInsertClickable = Add<ClickableObject>("TrayInsert", new Vector3(0.3f, 1.2f, 1.3f), go.transform);
+        reader.trayInsertClickable.GetComponent<BoxCollider>().size = Vector3.one * 0.08f;
+        (reader.trayInsertedPosition, reader.trayEjectedPosition, reader.microficheTrayPosition) = (Go("Inserted", new Vector3(0.3f, 1.05f, 1.3f), go.transform).transform, Go("Ejected", new Vector3(0.3f, 1.05f, 1.2f), go.transform).transform, Go("CardSpot", new Vector3(0.3f, 0.9f, 1.5f), go.transform).transform);
+        go.SetActive(true);
+        Done();
+
+        Click(reader.trayInsertClickable);
+        Assert.True(reader.trayIsOpen);
+        Click(card);
+        Click(reader.trayInsertClickable);
+        Assert.False(reader.trayIsOpen);
+        Assert.Equal(reader.microficheTrayPosition, card.transform.parent);
+        Assert.Equal(card.readerSprite, reader.image.sprite);
+        Assert.True(reader.lightSource.gameObject.activeSelf);
+
+        Click(reader.InteractClickable, 1f);
+        Assert.Equal(reader, PlayerInputController.Instance.CurrentInteractable);
+        void Turn(Component handle, float dx, float dy)
+        {
+            Press(handle);
+            Engine.MoveMouse(dx, dy);
+            Engine.Run(0.1f);
+            Release();
+        }
+        Turn(reader.zoomDial, 200, 0);
+        Assert.True(reader.backingImage.rectTransform.localScale.x > 1.1f);
+        Assert.True(reader.blurImage.material.GetFloat("_Size") > 0);
+        Turn(reader.rotateDial, 200, 0);
+        Assert.NotEqual(Quaternion.identity, reader.imageContainer.localRotation);
+        Turn(reader.tray, 0, -100);
+        Assert.True(reader.backingImage.rectTransform.localPosition.y != 0);
+
+        Engine.ClickUI(PlayerCamera.Instance.BackButton.gameObject);
+        Engine.Run(1f);
+        Click(reader.trayInsertClickable);
+        Assert.Null(reader.image.sprite);
+        Click(reader.trayInsertClickable);
+        Assert.Equal(card, PlayerInputController.Instance.HeldObject);
+        Assert.False(reader.lightSource.gameObject.activeSelf);
     }
 }
