@@ -231,7 +231,7 @@ static class PuzzlesTwoScene
         Engine.Frame();
     }
 
-    static void Aim(GameObject target)
+    public static void Aim(GameObject target)
     {
         Engine.SetMousePosition(target != null ? Camera.main.WorldToScreenPoint(target.transform.position) : new Vector3(960, 1070, 0));
     }
