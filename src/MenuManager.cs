@@ -197,11 +197,18 @@ public class MenuManager : Singleton<MenuManager>, ILocalizationTermFinder
     }
 
     /// <summary>
-    /// Invoked by name from Overflow once the overflow has ended. The ending itself runs from the
-    /// overflow's tape event; from here on the game can no longer be paused, as in the other endings.
+    /// Invoked by name from Overflow once the overflow has ended: rolls the credits, then loops back
+    /// to the title, as the library's other endings do.
     /// </summary>
     public void StartEnding()
     {
-        CanPause = false;
+        StartCoroutine(EndingRoutine());
+    }
+
+    System.Collections.IEnumerator EndingRoutine()
+    {
+        MenuSingleton<CreditsMenu>.Instance.gameObject.SetActive(true);
+        yield return MenuSingleton<CreditsMenu>.Instance.StartCredits();
+        Singleton<GameManager>.Instance.Loop();
     }
 }

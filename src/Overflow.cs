@@ -27,13 +27,9 @@ public class Overflow : MonoBehaviour
 
     private void Awake()
     {
-        // Update stays off until the waiting tape event runs.
+        // Update stays off until the waiting tape event runs. A disabled script gets no Start, so
+        // the listener is added here.
         enabled = false;
-    }
-
-    // Start is called before the first frame update
-    private void Start()
-    {
         WaitingForEvent.AddListener(Event_SetupTape);
     }
 

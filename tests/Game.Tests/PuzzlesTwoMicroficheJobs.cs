@@ -23,7 +23,7 @@ public class PuzzlesTwoMicroficheJobs : EngineTest, System.IDisposable
     void Build(SceneData start)
     {
         Library("Microfiche");
-        Add<TypingInput>("TypingInput", setup: t => (t.inputField, t.PlaceholderLines, t.InputText) = (Add<TMP_InputField>("Field"), Add<TextMeshProUGUI>("Lines"), Add<TextMeshProUGUI>("Typed")));
+        Typing();
         Add<GameManager>("GameManager", setup: g =>
         {
             g.DebugMode = true;
@@ -57,9 +57,7 @@ public class PuzzlesTwoMicroficheJobs : EngineTest, System.IDisposable
     public void CardPlacedOnTheStaticTvBurnsWhenTheTvUnpauses()
     {
         Build(Scene("Ep2"));
-        PlayOnTV(tape);
-        Engine.ClickUI(PlayerCamera.Instance.PauseButton.gameObject);
-        Engine.Run(1f);
+        PlayOnTV(tape, true);
         Assert.True(TV.Instance.TVIsPaused);
 
         Click(card); // no static: the deposit stays off

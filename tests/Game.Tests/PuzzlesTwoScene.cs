@@ -210,11 +210,23 @@ static class PuzzlesTwoScene
         return tape;
     }
 
+    public static TypingInput Typing() => Add<TypingInput>("TypingInput", setup: t => (t.inputField, t.PlaceholderLines, t.InputText) = (Add<TMP_InputField>("Field"), Add<TextMeshProUGUI>("Lines"), Add<TextMeshProUGUI>("Typed")));
+
+    /// <summary>A registered Title scene and the scene loader that goes there.</summary>
+    public static void TitleScene()
+    {
+        Engine.RegisterScene("Title", () => Go("TitleScreen"));
+        Add<SceneLoadManager>("SceneLoadManager", setup: l => (l.LoadingText, l.AutoSaveText, l.AutoSaveWarning, l.LoadDelay) = (Add<TextMeshProUGUI>("Loading"), Add<TextMeshProUGUI>("AutoSave"), Go("AutoSaveWarning"), 0.1f));
+    }
+
     /// <summary>The player picks the tape up and puts it in the TV, which zooms in and starts it.</summary>
-    public static void PlayOnTV(TapeComponent tape)
+    public static void PlayOnTV(TapeComponent tape, bool thenPause = false)
     {
         Click(tape);
         Click(TV.Instance.InteractClickable, 1.5f);
+        if (!thenPause) return;
+        Engine.ClickUI(PlayerCamera.Instance.PauseButton.gameObject);
+        Engine.Run(1f);
     }
 
     public static bool Replaces(TapeComponent tape, SceneData original, SceneData replacement) =>
