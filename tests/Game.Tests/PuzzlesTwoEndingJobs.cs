@@ -108,4 +108,53 @@ public class PuzzlesTwoEndingJobs : EngineTest, System.IDisposable
         Engine.Run(0.5f);
         Assert.Equal("Title", Engine.ActiveScene);
     }
+
+    [Fact]
+    public void DemoMonsterGivesItsTapeAndTheTeaserZoomsToTheTitle()
+    {
+        Library();
+        Engine.RegisterScene("Title", () => Go("TitleScreen"));
+        var light = Add<Light>("Lamp");
+        light.intensity = 2;
+        var monster = Add<ClickableObject>("Monster", new Vector3(0, 1.2f, 2.5f));
+        var enter = Clip("MonsterEnter");
+        enter.events = new[] { new AnimationEvent { functionName = "TriggerEvent", stringParameter = "enableTape", time = 0.1f } };
+        var demo = Add<DemoManager>("DemoManager", setup: d =>
+        {
+            (d.monsterClickable, d.monsterAnimator, d.animationEventHandler) = (monster, Animator(monster.gameObject, enter), monster.gameObject.AddComponent<AnimationEventHandler>());
+            d.teaserTape = Prop<HoldableObject>("TeaserTape", new Vector3(0, 1.2f, 2.3f), parent: monster.transform);
+            (d.boundingColliders, d.throwPosition, d.breakCeilingAnimationDuration) = (Go("Bounds"), Go("Throw").transform, 0.5f);
+            d.startMonsterTrigger = Add<PlayerTrigger>("MonsterTrigger", new Vector3(0, 1, 1.5f), setup: t => t.GetComponent<Collider>().isTrigger = true);
+            (d.startTeaserTapeEvent, d.endPuzzleTapeEvent) = (Ev("StartTeaser"), Ev("EndPuzzle"));
+            (d.ventEventEmitter, d.ventCover) = (Add<FMODUnity.StudioEventEmitter>("VentSound"), Add<Rigidbody>("VentCover", new Vector3(0, 3, 2)));
+            (d.zoomDelay, d.zoomInDuration, d.postZoomDelay, d.burstThroughFmodEvent, d.retractFmodEvent) = (0.1f, 0.5f, 0.1f, Sfx("event:/demo/burst"), Sfx("event:/demo/retract"));
+        });
+        Done();
+        Assert.False(demo.startMonsterTrigger.gameObject.activeSelf);
+        demo.endPuzzleTapeEvent.Run();
+        Engine.PressKey(KeyCode.W);
+        Engine.Run(0.1f);
+        Engine.ReleaseKey(KeyCode.W);
+        Assert.True(Playing("event:/demo/burst"));
+        Assert.False(demo.startMonsterTrigger.gameObject.activeSelf || demo.ventCover.isKinematic);
+        Assert.True(demo.monsterAnimator.GetBool("enter"));
+        demo.monsterAnimator.Play("MonsterEnter"); // the controller's move on the trigger
+        Engine.Run(0.6f);
+        Assert.True(demo.teaserTape.gameObject.activeSelf);
+
+        Press(monster);
+        Assert.Equal(demo.teaserTape, PlayerInputController.Instance.HeldObject);
+        Release(); // over the monster, now unclickable: the tape is dropped again
+        Assert.True(Playing("event:/demo/retract"));
+        Assert.True(demo.monsterAnimator.GetBool("exit"));
+
+        demo.startTeaserTapeEvent.Run();
+        Engine.Run(1f);
+        bool zoom = Title.doDemoZoom;
+        Title.doDemoZoom = false;
+        Assert.True(zoom);
+        Assert.Equal(0, light.intensity);
+        Engine.Run(1.1f);
+        Assert.Equal("Title", Engine.ActiveScene);
+    }
 }
