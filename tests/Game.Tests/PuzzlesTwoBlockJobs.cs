@@ -9,10 +9,8 @@ using static PuzzlesTwoScene;
 using Side = WoodenActivityBlock.ActivitySolutionSide;
 using Solution = WoodenActivityBlock.SolutionInfo;
 
-public class PuzzlesTwoBlockJobs : EngineTest, System.IDisposable
+public class PuzzlesTwoBlockJobs : EngineTest
 {
-    void System.IDisposable.Dispose() { Dump(); base.Dispose(); }
-
     WoodenActivityBlock block;
     FlipEmblemActivity flip;
     FlipEmblemButton button;

@@ -7,10 +7,8 @@ using UnityEngine.StandIn;
 using Xunit;
 using static PuzzlesTwoScene;
 
-public class PuzzlesTwoEndingJobs : EngineTest, System.IDisposable
+public class PuzzlesTwoEndingJobs : EngineTest
 {
-    void System.IDisposable.Dispose() { Dump(); base.Dispose(); }
-
     TreasureHuntPuzzle hunt;
 
     void Hunt()

@@ -7,10 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 using static PuzzlesTwoScene;
 
-public class PuzzlesTwoMicroficheJobs : EngineTest, System.IDisposable
+public class PuzzlesTwoMicroficheJobs : EngineTest
 {
-    void System.IDisposable.Dispose() { Dump(); base.Dispose(); }
-
     MicrofichePuzzle puzzle;
     Microfiche card;
     ItemDeposit deposit;

@@ -7,10 +7,8 @@ using UnityEngine.StandIn;
 using Xunit;
 using static PuzzlesTwoScene;
 
-public class PuzzlesTwoMonkeyJobs : EngineTest, System.IDisposable
+public class PuzzlesTwoMonkeyJobs : EngineTest
 {
-    void System.IDisposable.Dispose() { Dump(); base.Dispose(); }
-
     WiseMonkeys monkeys;
     TapeComponent tape;
     SceneData intro;

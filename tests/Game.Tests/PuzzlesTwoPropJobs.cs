@@ -4,10 +4,8 @@ using UnityEngine.StandIn;
 using Xunit;
 using static PuzzlesTwoScene;
 
-public class PuzzlesTwoPropJobs : EngineTest, System.IDisposable
+public class PuzzlesTwoPropJobs : EngineTest
 {
-    void System.IDisposable.Dispose() { Dump(); base.Dispose(); }
-
     [Fact]
     public void OpenedTerrariumGivesItsTrainPieceToEmptyHands()
     {

@@ -6,10 +6,8 @@ using UnityEngine.StandIn;
 using Xunit;
 using static PuzzlesTwoScene;
 
-public class PuzzlesTwoTrainJobs : EngineTest, System.IDisposable
+public class PuzzlesTwoTrainJobs : EngineTest
 {
-    void System.IDisposable.Dispose() { Dump(); base.Dispose(); }
-
     static readonly List<TrainPiecePath> Straight = new() { new TrainPiecePath { pointA = new Vector2(-1, 0), pointB = new Vector2(1, 0) } };
 
     static T Piece<T>(string name, Vector3 pos, TrainPieceType type, Transform parent = null) where T : HoldableObject => Prop<T>(name, pos, h =>
