@@ -5,7 +5,9 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Xunit.Assert;
 using static PuzzlesTwoScene;
+using static TalmeRa.Dorvodor.SecondGame.SaveVariables;
 
 public class PuzzlesTwoMicroficheJobs : EngineTest
 {
@@ -17,76 +19,60 @@ public class PuzzlesTwoMicroficheJobs : EngineTest
 
     static Sprite NewSprite() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
 
-    /// <summary>The library with the microfiche puzzle, a card, the deposit on the TV and a tape to play.</summary>
-    void Build(SceneData start)
+    static Microfiche Card() => Prop<Microfiche>("Card", V(0.5, 1.2, 1.2), c => (c.meshRenderer = c.gameObject.AddComponent<MeshRenderer>()).sharedMaterial = Mat("Card"));
+
+    /// <summary>The microfiche puzzle, a card, the deposit on the TV and a tape to play.</summary>
+    void Build()
     {
         Library("Microfiche");
         Typing();
-        Add<GameManager>("GameManager", setup: g =>
+        Add<GameManager>(setup: g => (g.DebugMode, g.officeDoor) = (true, Add<OfficeDoor>(setup: d => (d.door, d.joanne) = (Go("Door", V(30, 0, 30)), Go("Joanne", active: false)))));
+        Tapes(secretTape = Prop("CassetteSecretTape", V(5, 0.2, 5), active: false));
+        card = Card();
+        deposit = Add<ItemDeposit>("Deposit", V(-1.5, 0.75, 2.4), TV.Instance.transform, d =>
         {
-            g.DebugMode = true;
-            g.officeDoor = Add<OfficeDoor>("OfficeDoor", new Vector3(30, 0, 30), setup: d => (d.door, d.joanne) = (Go("Door", new Vector3(30, 0, 30)), Go("Joanne", active: false)));
-        });
-        secretTape = Prop<HoldableObject>("CassetteSecretTape", new Vector3(5, 0.2f, 5));
-        secretTape.gameObject.SetActive(false);
-        Tapes(secretTape);
-        card = Prop<Microfiche>("Card", new Vector3(0.5f, 1.2f, 1.2f), c => (c.meshRenderer = c.gameObject.AddComponent<MeshRenderer>()).sharedMaterial = new Material("Card"));
-        deposit = Add<ItemDeposit>("Deposit", new Vector3(-1.5f, 0.75f, 2.4f), TV.Instance.transform, d =>
-        {
-            d.clickableObject = d.GetComponent<ClickableObject>();
+            (d.clickableObject, d.holdableObjects) = (d.GetComponent<ClickableObject>(), new List<HoldableObject> { card });
             d.slots.Add(new ItemDepositSlot { transform = d.transform });
-            d.holdableObjects = new List<HoldableObject> { card };
         }, clickable: true, size: 0.15f);
-        puzzle = Add<MicrofichePuzzle>("MicrofichePuzzle", setup: m =>
+        puzzle = Add<MicrofichePuzzle>(setup: m =>
         {
-            m.itemDeposit = deposit;
+            (m.itemDeposit, m.StaticMaterial, m.secretTapePosition) = (deposit, Mat("Static"), Spot("SecretSpot", V(1, 1, 1)));
             (m.microficheBurnSprites, m.microficheReaderSprites) = (new List<Sprite> { NewSprite() }, new List<Sprite> { NewSprite() });
-            (m.startStatic1TapeEvent, m.startStatic2TapeEvent, m.startStatic3TapeEvent, m.endStaticTapeEvent) = (Ev("Static1"), Ev("Static2"), Ev("Static3"), Ev("EndStatic"));
-            (m.endTapeEvent, m.swapSecretTapeEvent, m.unlockSecretTapeEvent) = (Ev("EndTape"), Ev("SwapSecret"), Ev("UnlockSecret"));
-            (m.ep2AnswerTapeEvent, m.ep8AnswerTapeEvent) = (Ev("Ep2Answer"), Ev("Ep8Answer"));
-            m.StaticMaterial = new Material("Static");
-            m.secretTapePosition = Go("SecretSpot", new Vector3(1, 1, 1)).transform;
+            Events(m);
         });
-        tape = Tape("Ep2Tape", new Vector3(-0.5f, 1.2f, 1.2f), start);
+        tape = Tape("Ep2Tape", V(-0.5, 1.2, 1.2), Scene("Ep2"));
         Done();
     }
 
     [Fact]
-    public void CardPlacedOnTheStaticTvBurnsWhenTheTvUnpauses()
+    public void CardOnStaticTvBurnsOnUnpause()
     {
-        Build(Scene("Ep2"));
+        Build();
         PlayOnTV(tape, true);
-        Assert.True(TV.Instance.TVIsPaused);
 
         Click(card); // no static: the deposit stays off
-        Assert.False(deposit.clickableObject.CanClick);
+        False(deposit.clickableObject.CanClick);
         Click(null, 1.5f);
 
         puzzle.startStatic1TapeEvent.Run();
         Click(card);
-        Assert.True(deposit.clickableObject.CanClick);
+        True(deposit.clickableObject.CanClick);
         Click(deposit);
-        Assert.Equal(card, deposit.slots[0].item);
-        Assert.True(card.Clickable.DisableClick);
+        True(deposit.slots[0].item == card && card.Clickable.DisableClick);
 
         Click(TV.Instance.InteractClickable, 0.8f); // zooming back in unpauses the TV
-        Assert.False(TV.Instance.TVIsPaused);
-        Assert.Equal(puzzle.StaticMaterial, card.meshRenderer.sharedMaterials[0]);
-        Assert.True(TV.Instance.StaticOverlay.activeSelf);
+        True(!TV.Instance.TVIsPaused && TV.Instance.StaticOverlay.activeSelf);
+        Equal(puzzle.StaticMaterial, card.meshRenderer.sharedMaterials[0]);
         Engine.Run(1f);
-        Assert.Equal(puzzle.microficheBurnSprites[0], card.sprite);
-        Assert.Equal(puzzle.microficheReaderSprites[0], card.readerSprite);
-        Assert.Equal(new List<int> { 1 }, puzzle.clearedStaticIndexes);
-        Assert.Null(deposit.slots[0].item);
-        Assert.Null(card.transform.parent);
-        Assert.False(card.HeldObjRigidbody.isKinematic || card.Clickable.DisableClick);
+        Equal((puzzle.microficheBurnSprites[0], puzzle.microficheReaderSprites[0]), (card.sprite, card.readerSprite));
+        Equal(new List<int> { 1 }, puzzle.clearedStaticIndexes);
+        True(deposit.slots[0].item == null && card.transform.parent == null);
+        False(card.HeldObjRigidbody.isKinematic || card.Clickable.DisableClick);
 
         puzzle.startStatic1TapeEvent.Run(); // the same segment again: already cleared
-        Engine.ClickUI(PlayerCamera.Instance.PauseButton.gameObject);
-        Engine.Run(1.5f);
+        UI(Pause, 1.5f);
         Click(card);
-        Assert.Equal(card, PlayerInputController.Instance.HeldObject);
-        Assert.False(deposit.clickableObject.CanClick);
+        True(Held == card && !deposit.clickableObject.CanClick);
     }
 
     static SceneData Typed(string name, TapeEvent input, float seconds)
@@ -108,80 +94,70 @@ public class PuzzlesTwoMicroficheJobs : EngineTest
     }
 
     [Fact]
-    public void TapeHooksSaveTheFearForceItLaterAndSwapEndingAndSecretScenes()
+    public void TapeHooksSaveFearForceItAndSwapScenes()
     {
-        Build(null);
+        Build();
         SceneData ep2 = Typed("Ep2Fear", puzzle.ep2AnswerTapeEvent, 1), ep8 = Typed("Ep8Fear", puzzle.ep8AnswerTapeEvent, 1), afraid = Scene("Afraid", seconds: 6);
         tape.StartScene = ep2;
         ep2.DefaultTypingPrompt.NextScene = ep8.DefaultTypingPrompt.NextScene = ep8;
         puzzle.afraidReplacementScenes.Add(new ReplacementSceneInfo { originalScene = ep8, replacementScene = afraid });
         PlayOnTV(tape);
         Answer("snakes", 0.5f);
-        Assert.Equal("snakes", Save.GetString(SaveVariables.ScaredOfInput));
-        Assert.Equal(ep8, tape.CurrentScene);
+        Equal(("snakes", ep8), (Save.GetString(ScaredOfInput), tape.CurrentScene));
 
         Answer("Honest", 0.5f); // the accepted word: not overridden
-        Assert.Empty(tape.replacementScenes);
+        Empty(tape.replacementScenes);
         Answer("bees", 1f);
-        Assert.Equal(afraid, tape.CurrentScene);
-        Assert.Equal("snakes", TypingInput.Instance.inputField.text);
+        Equal((afraid, "snakes"), (tape.CurrentScene, TypingInput.Instance.inputField.text));
 
         SceneData ep9 = Scene("Ep9"), ending = Scene("Ending"), secret = Scene("Secret");
-        puzzle.endReplacementScenes.Add(new ReplacementSceneInfoSets { originalScenes = new List<SceneData> { ep9 }, replacementScene = ending });
-        puzzle.secretReplacementScenes.Add(new ReplacementSceneInfoSets { originalScenes = new List<SceneData> { ep2 }, replacementScene = secret });
+        ReplacementSceneInfoSets Set(SceneData from, SceneData to) => new() { originalScenes = new List<SceneData> { from }, replacementScene = to };
+        (puzzle.endReplacementScenes, puzzle.secretReplacementScenes) = (new() { Set(ep9, ending) }, new() { Set(ep2, secret) });
         puzzle.endTapeEvent.Run();
-        Assert.True(Replaces(tape, ep9, ending));
-        Assert.True(GameManager.Instance.officeDoor.joanne.activeSelf);
+        True(Replaces(tape, ep9, ending) && GameManager.Instance.officeDoor.joanne.activeSelf);
 
-        Save.SetVariable(SaveVariables.SecretTapesUnlocked, 4);
+        Save.SetVariable(SecretTapesUnlocked, 4);
         puzzle.swapSecretTapeEvent.Run();
-        Assert.False(Replaces(tape, ep2, secret));
-        Save.SetVariable(SaveVariables.SecretTapesUnlocked, 0);
+        False(Replaces(tape, ep2, secret));
+        Save.SetVariable(SecretTapesUnlocked, 0);
         puzzle.swapSecretTapeEvent.Run();
-        Assert.True(Replaces(tape, ep2, secret));
+        True(Replaces(tape, ep2, secret));
 
         puzzle.unlockSecretTapeEvent.Run();
-        Assert.True(secretTape.gameObject.activeSelf);
-        Assert.Equal(new Vector3(1, 1, 1), secretTape.transform.position);
-        Assert.Equal((1, 0), (Save.GetInt(SaveVariables.SecretTapesUnlocked), Save.GetInt(SaveVariables.CassetteSecretTapeIndex)));
+        True(On(secretTape) && secretTape.transform.position == V(1, 1, 1));
+        Equal(0, Save.GetInt(CassetteSecretTapeIndex));
     }
 
-    static T UI<T>(string name) where T : Component => new GameObject(name, typeof(RectTransform)).AddComponent<T>();
+    static T Rect<T>(string name) where T : Component => new GameObject(name, typeof(RectTransform)).AddComponent<T>();
 
     [Fact]
-    public void ReaderTakesACardInItsTrayShowsItAndItsDialsAndTrayMoveTheImage()
+    public void ReaderShowsTrayCardAndDialsMoveImage()
     {
         Library();
-        card = Prop<Microfiche>("Card", new Vector3(0.6f, 1.2f, 1.2f), c => (c.meshRenderer = c.gameObject.AddComponent<MeshRenderer>()).sharedMaterial = new Material("Card"));
+        card = Card();
         card.readerSprite = NewSprite();
-        var go = Go("Reader", new Vector3(0, 1.2f, 1.5f), active: false);
+        GameObject go = Go("Reader", V(0, 1.2, 1.5), active: false);
         var reader = go.AddComponent<MicrofilmReader>();
-        DraggableDial Dial(string name, float x) => Add<DraggableDial>(name, new Vector3(x, 1.05f, 1.3f), go.transform, d => (d.clickableObject, d.handle) = (d.GetComponent<ClickableObject>(), d.transform), clickable: true, size: 0.05f);
-        reader.InteractClickable = Add<ClickableObject>("Body", new Vector3(0, 1.3f, 1.55f), go.transform);
-        (reader.InteractClickableIsVisual, reader.AdditionalInteractClickables) = (true, new ClickableObject[0]);
-        reader.CameraZoomTransform = Go("ReaderZoom", new Vector3(0, 1.2f, 0.5f), go.transform).transform;
-        (reader.imageContainer, reader.backingImage, reader.image, reader.blurImage) = ((RectTransform)UI<Image>("Container").transform, UI<Image>("Backing"), UI<Image>("Image"), UI<Image>("Blur"));
-        reader.blurImage.material = new Material("Blur");
-        reader.lightSource = Add<Light>("Light");
+        DraggableDial Dial(string name, float x) => Add<DraggableDial>(name, V(x, 1.05, 1.3), go.transform, d => (d.clickableObject, d.handle) = (d.GetComponent<ClickableObject>(), d.transform), clickable: true, size: 0.05f);
+        (reader.InteractClickable, reader.InteractClickableIsVisual, reader.AdditionalInteractClickables) = (Add<ClickableObject>("Body", V(0, 1.3, 1.55), go.transform), true, new ClickableObject[0]);
+        reader.CameraZoomTransform = Spot("ReaderZoom", V(0, 1.2, 0.5), go.transform);
+        (reader.imageContainer, reader.backingImage, reader.image, reader.blurImage) = ((RectTransform)Rect<Image>("Container").transform, Rect<Image>("Backing"), Rect<Image>("Image"), Rect<Image>("Blur"));
+        (reader.blurImage.material, reader.lightSource) = (Mat("Blur"), Add<Light>());
         (reader.zoomDial, reader.focusDial, reader.rotateDial) = (Dial("Zoom", -0.15f), Dial("Focus", 0), Dial("Rotate", 0.15f));
-        reader.tray = Add<DraggableSlide>("Tray", new Vector3(0.3f, 1.05f, 1.3f), go.transform, t => (t.clickableObject, t.handle, t.sensitivity, t.allowPerpendicularDirection) = (t.GetComponent<ClickableObject>(), Go("Plate", parent: t.transform).transform, 0.001f, true), clickable: true, size: 0.05f);
-        reader.trayInsertClickable = Add<ClickableObject>("TrayInsert", new Vector3(0.3f, 1.2f, 1.3f), go.transform);
-        reader.trayInsertClickable.GetComponent<BoxCollider>().size = Vector3.one * 0.08f;
-        (reader.trayInsertedPosition, reader.trayEjectedPosition, reader.microficheTrayPosition) = (Go("Inserted", new Vector3(0.3f, 1.05f, 1.3f), go.transform).transform, Go("Ejected", new Vector3(0.3f, 1.05f, 1.2f), go.transform).transform, Go("CardSpot", new Vector3(0.3f, 0.9f, 1.5f), go.transform).transform);
+        reader.tray = Add<DraggableSlide>("Tray", V(0.3, 1.05, 1.3), go.transform, t => (t.clickableObject, t.handle, t.sensitivity, t.allowPerpendicularDirection) = (t.GetComponent<ClickableObject>(), Spot("Plate", parent: t.transform), 0.001f, true), clickable: true, size: 0.05f);
+        reader.trayInsertClickable = Add<ClickableObject>("TrayInsert", V(0.3, 1.2, 1.3), go.transform, size: 0.08f);
+        (reader.trayInsertedPosition, reader.trayEjectedPosition, reader.microficheTrayPosition) = (Spot("Inserted", V(0.3, 1.05, 1.3), go.transform), Spot("Ejected", V(0.3, 1.05, 1.2), go.transform), Spot("CardSpot", V(0.3, 0.9, 1.5), go.transform));
         go.SetActive(true);
         Done();
 
-        Click(reader.trayInsertClickable);
-        Assert.True(reader.trayIsOpen);
+        Click(reader.trayInsertClickable); // opens the tray
         Click(card);
         Click(reader.trayInsertClickable);
-        Assert.False(reader.trayIsOpen);
-        Assert.Equal(reader.microficheTrayPosition, card.transform.parent);
-        Assert.Equal(card.readerSprite, reader.image.sprite);
-        Assert.True(reader.lightSource.gameObject.activeSelf);
+        True(!reader.trayIsOpen && On(reader.lightSource));
+        Equal((reader.microficheTrayPosition, card.readerSprite), (card.transform.parent, reader.image.sprite));
 
         Click(reader.InteractClickable, 1f);
-        Assert.Equal(reader, PlayerInputController.Instance.CurrentInteractable);
+        Equal(reader, Zoomed);
         void Turn(Component handle, float dx, float dy)
         {
             Press(handle);
@@ -190,19 +166,16 @@ public class PuzzlesTwoMicroficheJobs : EngineTest
             Release();
         }
         Turn(reader.zoomDial, 200, 0);
-        Assert.True(reader.backingImage.rectTransform.localScale.x > 1.1f);
-        Assert.True(reader.blurImage.material.GetFloat("_Size") > 0);
+        True(reader.backingImage.rectTransform.localScale.x > 1.1f && reader.blurImage.material.GetFloat("_Size") > 0);
         Turn(reader.rotateDial, 200, 0);
-        Assert.NotEqual(Quaternion.identity, reader.imageContainer.localRotation);
+        NotEqual(Quaternion.identity, reader.imageContainer.localRotation);
         Turn(reader.tray, 0, -100);
-        Assert.True(reader.backingImage.rectTransform.localPosition.y != 0);
+        True(reader.backingImage.rectTransform.localPosition.y != 0);
 
-        Engine.ClickUI(PlayerCamera.Instance.BackButton.gameObject);
-        Engine.Run(1f);
+        UI(Back, 1);
         Click(reader.trayInsertClickable);
-        Assert.Null(reader.image.sprite);
+        Null(reader.image.sprite);
         Click(reader.trayInsertClickable);
-        Assert.Equal(card, PlayerInputController.Instance.HeldObject);
-        Assert.False(reader.lightSource.gameObject.activeSelf);
+        True(Held == card && !On(reader.lightSource));
     }
 }

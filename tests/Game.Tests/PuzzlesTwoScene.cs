@@ -7,16 +7,13 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-/// <summary>
-/// Builds what the library scene holds for the PuzzlesTwo tests (managers, the player looking
-/// along +z from the origin, a floor, the TV) and drives the player's mouse.
-/// </summary>
+/// <summary>Builds the library scene's objects for the PuzzlesTwo tests and drives the player's mouse.</summary>
 static class PuzzlesTwoScene
 {
-    /// <summary>T on a new object, with a box collider for clickables (or a ClickableObject when asked), set up before Awake.</summary>
-    public static T Add<T>(string name, Vector3 pos = default, Transform parent = null, Action<T> setup = null, bool clickable = false, float size = 0.3f, bool body = false) where T : Component
+    /// <summary>T on a new object (a box collider for clickables), set up before Awake.</summary>
+    public static T Add<T>(string name = null, Vector3 pos = default, Transform parent = null, Action<T> setup = null, bool clickable = false, float size = 0.3f, bool body = false) where T : Component
     {
-        GameObject go = Go(name, pos, parent, false);
+        GameObject go = Go(name ?? typeof(T).Name, pos, parent, false);
         if (clickable || typeof(ClickableObject).IsAssignableFrom(typeof(T))) go.AddComponent<BoxCollider>().size = Vector3.one * size;
         if (body) go.AddComponent<Rigidbody>().isKinematic = true;
         if (clickable) go.AddComponent<ClickableObject>();
@@ -35,13 +32,18 @@ static class PuzzlesTwoScene
         return go;
     }
 
-    /// <summary>A holdable prop: collider, rigidbody, clickable.</summary>
-    public static T Prop<T>(string name, Vector3 pos, Action<T> setup = null, Transform parent = null, bool active = true) where T : HoldableObject
+    public static T Prop<T>(string name, Vector3 pos, Action<T> setup = null, Transform parent = null, bool active = true, float size = 0.3f) where T : HoldableObject
     {
-        T h = Add(name, pos, parent, setup, true, body: true);
+        T h = Add(name, pos, parent, setup, true, size, true);
         h.gameObject.SetActive(active);
         return h;
     }
+
+    public static HoldableObject Prop(string name, Vector3 pos, Action<HoldableObject> setup = null, Transform parent = null, bool active = true) => Prop<HoldableObject>(name, pos, setup, parent, active);
+
+    public static Transform Spot(string name, Vector3 pos = default, Transform parent = null) => Go(name, pos, parent).transform;
+
+    public static Material Mat(string name) => new Material(name);
 
     public static TapeEvent Ev(string name)
     {
@@ -50,10 +52,16 @@ static class PuzzlesTwoScene
         return e;
     }
 
-    public static EventReference Sfx(string path, int lengthMs = 0)
+    public static void Events(object o)
     {
-        if (lengthMs > 0) Engine.AddAudioEvent(path, lengthMs);
-        return RuntimeManager.PathToEventReference(path);
+        foreach (var f in o.GetType().GetFields())
+            if (f.FieldType == typeof(TapeEvent) && f.GetValue(o) == null) f.SetValue(o, Ev(f.Name));
+    }
+
+    public static EventReference Sfx(string name, int lengthMs = 0)
+    {
+        if (lengthMs > 0) Engine.AddAudioEvent("event:/" + name, lengthMs);
+        return RuntimeManager.PathToEventReference("event:/" + name);
     }
 
     public static bool Playing(string path) => AudioManager.IsPlaying(Sfx(path));
@@ -91,34 +99,34 @@ static class PuzzlesTwoScene
     }
 
     public static TapeManager Tapes(params HoldableObject[] secretTapes) =>
-        Add<TapeManager>("TapeManager", setup: m => (m.SecretTapes, m.Mixtapes, m.SetupEpisode1TapeEvent) = (secretTapes, new HoldableObject[0], Ev("SetupEpisode1")));
+        Add<TapeManager>(setup: m => (m.SecretTapes, m.Mixtapes, m.SetupEpisode1TapeEvent) = (secretTapes, new HoldableObject[0], Ev("SetupEpisode1")));
 
     public static AudioCutseneData Cutscene(string sfx) => new AudioCutseneData { sfx = Sfx(sfx, 500) };
 
-    /// <summary>Managers, player, floor, puzzles of those names and the TV; movement is on, as after the intro.</summary>
+    /// <summary>Managers, player (at the origin, facing +z, free to move), floor, puzzles, TV.</summary>
     public static void Library(params string[] puzzles)
     {
-        GraphicsScreen.cachedResolutions ??= new List<ResolutionOption>(); // as the title scene's menus leave it
-        Add<MenuManager>("MenuManager");
-        Add<CursorManager>("CursorManager");
-        Add<AudioManager>("AudioManager", setup: a => a.DefaultPoolSize = 0);
-        Add<SaveManager>("SaveManager", setup: s => s.AutoSaveIcon = Add<Image>("AutoSaveIcon"));
+        GraphicsScreen.cachedResolutions ??= new List<ResolutionOption>(); // as the title's menus leave it
+        Add<MenuManager>();
+        Add<CursorManager>();
+        Add<AudioManager>(setup: a => a.DefaultPoolSize = 0);
+        Add<SaveManager>(setup: s => s.AutoSaveIcon = Add<Image>("AutoSaveIcon"));
         Add<DorvodorSteamworks>("Steamworks");
-        Add<GetUpInput>("GetUpInput");
+        Add<GetUpInput>();
         Add<TextMeshProUGUI>("Subtitles").gameObject.AddComponent<SubtitleManager>();
-        Add<CutsceneManager>("CutsceneManager", setup: c => c.container = Go("CutsceneText"));
-        Add<BoxCollider>("Floor", new Vector3(0, -0.5f, 0)).size = new Vector3(40, 1, 40);
+        Add<CutsceneManager>(setup: c => c.container = Go("CutsceneText"));
+        Add<BoxCollider>("Floor", V(0, -0.5, 0)).size = V(40, 1, 40);
 
-        GameObject player = Go("Player", active: false), cam = Go("Camera", new Vector3(0, 1.6f, 0), player.transform);
+        GameObject player = Go("Player", active: false), cam = Go("Camera", V(0, 1.6, 0), player.transform);
         (player.layer, cam.tag) = (11, "MainCamera");
         cam.AddComponent<Camera>();
         player.AddComponent<CharacterController>();
         var input = player.AddComponent<PlayerInputController>();
         (input.ClickableLayerMask, input.CrosshairImage) = (LayerMask.GetMask("Default", "HeldObject"), Add<Image>("Crosshair"));
-        input.HeldObjectHoldTransform = Go("Hold", new Vector3(0.3f, 1.3f, 0.6f), cam.transform).transform;
-        input.HeldObjectDropTransform = Go("Drop", new Vector3(0, 1.6f, 1f), cam.transform).transform;
-        input.CameraTransform = Go("Stand", new Vector3(0, 1.6f, 0), player.transform).transform;
-        input.CameraCrouchTransform = Go("Crouch", new Vector3(0, 1f, 0), player.transform).transform;
+        input.HeldObjectHoldTransform = Spot("Hold", V(0.3, 1.3, 0.6), cam.transform);
+        input.HeldObjectDropTransform = Spot("Drop", V(0, 1.6, 1), cam.transform);
+        input.CameraTransform = Spot("Stand", V(0, 1.6, 0), player.transform);
+        input.CameraCrouchTransform = Spot("Crouch", V(0, 1, 0), player.transform);
         var pc = player.AddComponent<PlayerCamera>();
         pc.CameraLerpInTime = pc.CameraLerpOutTime = 0.5f;
         (pc.BlackoutImage, pc.PauseButtonGlow, pc.SkipButton) = (Add<Image>("Blackout"), Add<Image>("PauseGlow"), Add<Button>("SkipButton"));
@@ -128,74 +136,70 @@ static class PuzzlesTwoScene
         player.SetActive(true);
         input.ToggleMovement(true);
 
-        Add<PuzzleManager>("PuzzleManager", setup: m => m.Puzzles = Array.ConvertAll(puzzles, n => new Puzzle
+        Add<PuzzleManager>(setup: m => m.Puzzles = Array.ConvertAll(puzzles, n => new Puzzle
         {
             Name = n, PuzzleItems = new PuzzleItem[0], PuzzleEnabledEvents = new List<TapeEvent> { Ev(n + "Enable") },
             PuzzleDisabledEvents = new TapeEvent[0], lockPuzzleVariables = new List<string>(), onEnableVariables = new List<string>(),
         }));
-        Add<VideoManager>("VideoManager", setup: v => { v.gameObject.AddComponent<VideoPlayer>(); v.gameObject.AddComponent<AudioSource>(); });
+        Add<VideoManager>(setup: v => { v.gameObject.AddComponent<VideoPlayer>(); v.gameObject.AddComponent<AudioSource>(); });
 
-        GameObject go = Go("TV", new Vector3(-1.5f, 1f, 2.5f), active: false);
+        GameObject go = Go("TV", V(-1.5, 1, 2.5), active: false);
         var tv = go.AddComponent<TV>();
         (tv.InteractClickable, tv.InteractClickableIsVisual, tv.AdditionalInteractClickables) = (Add<ClickableObject>("TVScreen", go.transform.position, go.transform), true, new ClickableObject[0]);
-        tv.CameraZoomTransform = Go("TVZoom", new Vector3(-1.5f, 1f, 1.8f), go.transform).transform;
-        tv.CameraTapeAnimTransform = tv.PauseButtonAnimTransform = Go("TapeAnim", new Vector3(-1.5f, 0.7f, 2.3f), go.transform).transform;
+        tv.CameraZoomTransform = Spot("TVZoom", V(-1.5, 1, 1.8), go.transform);
+        tv.CameraTapeAnimTransform = Spot("TapeAnim", V(-1.5, 0.7, 2.3), go.transform);
         (tv.PauseOverlay, tv.MainTVMesh) = (Add<MeshRenderer>("PauseOverlay", parent: go.transform), Add<MeshRenderer>("TVMesh", parent: go.transform));
-        tv.MainTVMesh.sharedMaterials = new[] { new Material("Screen"), new Material("Reflection") };
-        (tv.StaticOverlay, tv.BlueScreenVideo, tv.DisablePauseTapeEvent) = (Go("Static", parent: go.transform, active: false), Video("ATA2_BlueScreen", 10), Ev("DisablePause"));
+        tv.MainTVMesh.sharedMaterials = new[] { Mat("Screen"), Mat("Reflection") };
+        (tv.StaticOverlay, tv.BlueScreenVideo) = (Go("Static", parent: go.transform, active: false), Video("ATA2_BlueScreen", 10));
+        Events(tv);
         tv.RemoveObjTrigger = Add<RemoveHeldObjTrigger>("TVTrigger", parent: go.transform);
-        (tv.centerPosition, tv.offsetPosition) = (Go("Center", new Vector3(0, 1f, 2.5f)).transform, Go("Offset", go.transform.position).transform);
+        tv.centerPosition = Spot("Center", V(0, 1, 2.5));
         (tv.centerWires, tv.offsetWires) = (new List<GameObject>(), new List<GameObject>());
         (tv.TapeInsertAnimation, tv.TapeRemoveAnimation, tv.TapeShootAnimation, tv.VCRShakeAnimation) = (Clip("TapeInsert"), Clip("TapeRemove"), Clip("TapeShoot"), Clip("VCRShake"));
         Animator(go, tv.TapeInsertAnimation, tv.TapeRemoveAnimation, tv.TapeShootAnimation, tv.VCRShakeAnimation);
         go.SetActive(true);
     }
 
-    /// <summary>
-    /// Once every object is built and awake: the animation registry and the item manager that
-    /// initializes every Resettable; then the first frame.
-    /// </summary>
+    /// <summary>Once all is built: the animation registry, the item manager that initializes every Resettable, a frame.</summary>
     public static void Done()
     {
-        Add<AnimationManager>("AnimationManager");
-        Add<ItemManager>("ItemManager");
+        Add<AnimationManager>();
+        Add<ItemManager>();
         Engine.Frame();
     }
 
-    /// <summary>Leaves a tape in the TV playing its start scene, with the player not zoomed in.</summary>
-    public static TapeComponent InsertTape(TapeComponent tape)
+    /// <summary>A tape left in the TV playing, the player not zoomed in.</summary>
+    public static void InsertTape(TapeComponent tape)
     {
         (TV.Instance.CurrentTape, tape.CurrentTV) = (tape, TV.Instance);
         tape.GetComponent<HoldableObject>().TogglePhysics(false);
         tape.transform.SetParent(TV.Instance.CameraTapeAnimTransform, false);
         tape.StartTape();
-        return tape;
     }
 
-    /// <summary>The player puts the tape in the TV, which zooms in and starts it; then maybe pauses it.</summary>
+    /// <summary>The player puts the tape in the TV (zoom, insert, play), maybe then pauses.</summary>
     public static void PlayOnTV(TapeComponent tape, bool thenPause = false)
     {
         Click(tape);
         Click(TV.Instance.InteractClickable, 1.5f);
-        if (thenPause) UI(PlayerCamera.Instance.PauseButton, 1);
+        if (thenPause) UI(Pause, 1);
     }
 
-    public static TypingInput Typing() => Add<TypingInput>("TypingInput", setup: t => (t.inputField, t.PlaceholderLines, t.InputText) = (Add<TMP_InputField>("Field"), Add<TextMeshProUGUI>("Lines"), Add<TextMeshProUGUI>("Typed")));
+    public static TypingInput Typing() => Add<TypingInput>(setup: t => (t.inputField, t.PlaceholderLines, t.InputText) = (Add<TMP_InputField>("Field"), Add<TextMeshProUGUI>("Lines"), Add<TextMeshProUGUI>("Typed")));
 
-    /// <summary>A Title scene to load, and the scene loader.</summary>
     public static void TitleScene()
     {
         Engine.RegisterScene("Title", () => Go("TitleScreen"));
-        Add<SceneLoadManager>("SceneLoadManager", setup: l => (l.LoadingText, l.AutoSaveText, l.AutoSaveWarning, l.LoadDelay) = (Add<TextMeshProUGUI>("Loading"), Add<TextMeshProUGUI>("AutoSave"), Go("AutoSaveWarning"), 0.1f));
+        Add<SceneLoadManager>(setup: l => (l.LoadingText, l.AutoSaveText, l.AutoSaveWarning, l.LoadDelay) = (Add<TextMeshProUGUI>("Loading"), Add<TextMeshProUGUI>("AutoSave"), Go("AutoSaveWarning"), 0.1f));
     }
 
     public static bool Replaces(TapeComponent tape, SceneData original, SceneData replacement) =>
         tape.replacementScenes.Exists(r => r.originalScene == original && r.replacementScene == replacement);
 
+    /// <summary>Aims the mouse at the object, or with null at the ceiling, where nothing is.</summary>
     public static void Aim(GameObject target) =>
-        Engine.SetMousePosition(target != null ? Camera.main.WorldToScreenPoint(target.transform.position) : new Vector3(960, 1070, 0));
+        Engine.SetMousePosition(target != null ? Camera.main.WorldToScreenPoint(target.transform.position) : V(960, 1070, 0));
 
-    /// <summary>Aims at the object (null: the empty ceiling), clicks the interact button and waits.</summary>
     public static void Click(Component target, float wait = 0.2f)
     {
         Press(target);
@@ -222,7 +226,6 @@ static class PuzzlesTwoScene
         Engine.Run(wait);
     }
 
-    /// <summary>Moves the held mouse onto a world point over half a second.</summary>
     public static void DragTo(Vector3 world)
     {
         Vector3 from = Input.mousePosition, to = Camera.main.WorldToScreenPoint(world);
@@ -233,6 +236,11 @@ static class PuzzlesTwoScene
         }
     }
 
+    public static Vector3 V(double x, double y, double z) => new Vector3((float)x, (float)y, (float)z);
+    public static bool On(Component c) => c.gameObject.activeSelf;
+    public static bool Flag(SaveDataVariable v) => Save.GetBool(v);
+    public static Button Back => PlayerCamera.Instance.BackButton;
+    public static Button Pause => PlayerCamera.Instance.PauseButton;
     public static SaveData Save => SaveManager.Instance.Data;
     public static HoldableObject Held => PlayerInputController.Instance.HeldObject;
     public static InteractableObject Zoomed => PlayerInputController.Instance.CurrentInteractable;
