@@ -39,7 +39,7 @@ public class PuzzlesTwoBlockJobs : EngineTest
         Library("ActivityBlock");
         (enableSides, enableMain) = (Ev("EnableSides"), Ev("EnableMain"));
         Tapes(secretTape = Prop("SecretTape", V(3, 0.2, 3), active: false));
-        GameObject go = Go("Block", V(0, 1.2, 1.5), active: false);
+        GameObject go = Go("Block", active: false);
         block = go.AddComponent<WoodenActivityBlock>();
 
         flip = SideOf<FlipEmblemActivity>("FlipSide", 0, go.transform);
@@ -74,8 +74,8 @@ public class PuzzlesTwoBlockJobs : EngineTest
         block.secretTapeHolder = Spot("SecretHolder", V(0, 0.85, 1.5), go.transform);
         block.secretCover = Add<Rigidbody>("SecretCover", V(0, 1.1, 1.6), go.transform, r => r.isKinematic = true);
         (block.fryingPan, block.fryingPanRedHerrings, block.lights) = (Prop("FryingPan", V(3, 0.2, 0), active: false), Go("PanHerrings", active: false), Go("Lights"));
-        (block.lightFlickerClip, block.lightsOffSfx) = (Clip("Flicker"), Sfx("lights/off"));
-        Animator(block.lights, block.lightFlickerClip);
+        Animator(block.lights, block.lightFlickerClip = Clip("Flicker"));
+        block.lightsOffSfx = Sfx("lights/off");
         Events(block);
         flip.gameObject.SetActive(true);
         drag.gameObject.SetActive(true);

@@ -25,8 +25,7 @@ public class PuzzlesTwoEndingJobs : EngineTest
             t.applicableToys = new List<HoldableObject> { t.woolyToy, t.cowToy };
             t.playerPosition = Spot("PlayerSpot", V(0.2, 5, 0.1));
             t.audioSource = t.cameraSocket = t.toySocket = t.cowSocket = Spot("Socket", V(0, 1.5, 2));
-            (t.TVCrawlClip, t.idleClip, t.goodEndClip, t.badEndClip) = (Clip("Crawl"), Clip("Idle"), Clip("GoodEnd"), Clip("BadEnd"));
-            t.animator = Animator(t.monstermanda, t.TVCrawlClip, t.idleClip, t.goodEndClip, t.badEndClip);
+            t.animator = Animator(t.monstermanda, t.TVCrawlClip = Clip("Crawl"), t.idleClip = Clip("Idle"), t.goodEndClip = Clip("Good"), t.badEndClip = Clip("Bad"));
             (t.crawlSfx, t.rightToySfx, t.wrongToySfx) = (Sfx("hunt/crawl"), Sfx("hunt/right"), Sfx("hunt/wrong"));
         });
         var tape = Tape("Ep7Tape", V(0.3, 1.2, 1), Scene("Ep7"));

@@ -16,7 +16,7 @@ public class PuzzlesTwoFrogJobs : EngineTest
     FrogOrganSocket socket;
     TapeComponent tvTape, swapTape;
 
-    /// <summary>The frog tape in the TV, the frog (organ sets: liver, then heart with a socket), scalpel, terrarium.</summary>
+    /// <summary>Frog tape in the TV; the frog (organ sets: liver, heart with a socket), scalpel, terrarium.</summary>
     void Build(bool cutOpen = false, bool tapePlayed = false)
     {
         Library("Frog");
@@ -24,7 +24,7 @@ public class PuzzlesTwoFrogJobs : EngineTest
         (tvTape, swapTape) = (Tape("FrogTape", Vector3.zero, Scene("Ep4")), Tape("SwapTape", V(5, 0, 5)));
         swapTape.gameObject.SetActive(false);
         scalpel = Prop<Scalpel>("Scalpel", V(0.6, 1.2, 1.5), active: false);
-        Add<Terrarium>("Terrarium", V(2, 1, 3), setup: t => (t.clickable, t.trainPiece, t.lid, t.frog, t.openLidPosition) =
+        Add<Terrarium>(setup: t => (t.clickable, t.trainPiece, t.lid, t.frog, t.openLidPosition) =
             (Add<ClickableObject>("Inside", V(2, 1, 3)), Prop("Piece", V(2, 1, 3)), Go("Lid"), Go("TerrariumFrog"), Spot("LidOpen", V(2.5, 1.5, 3))));
 
         GameObject go = Go("Frog", V(0, 1.2, 1.5), active: false);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using TalmeRa.Dorvodor.SecondGame;
 using TMPro;
 using UnityEngine;
@@ -78,7 +79,7 @@ public class PuzzlesTwoPropJobs : EngineTest
     public void LeverSpinsToActivePanelsUntilLidPops()
     {
         Library();
-        var seeNSay = Add<SeeNSay>("SeeNSay", V(0, 1.2, 1.5), setup: s =>
+        var seeNSay = Add<SeeNSay>(setup: s =>
         {
             s.LeverClickable = Add<ClickableObject>("Lever", V(0.3, 1.2, 1.5), s.transform);
             s.Arrow = Go("Arrow", parent: s.transform);
@@ -114,7 +115,7 @@ public class PuzzlesTwoPropJobs : EngineTest
         var bench = Add<CallingAtParkBench>("ParkBench", setup: b =>
         {
             b.gameObject.AddComponent<Rigidbody>();
-            var fields = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance; // as the scene sets them
+            var fields = BindingFlags.NonPublic | BindingFlags.Instance; // as the scene sets them
             typeof(CallingAtParkBench).GetField("playerCamera", fields).SetValue(b, Add<Camera>());
             typeof(CallingAtParkBench).GetField("noOfCardsRevealed", fields).SetValue(b, 3);
         });
@@ -216,9 +217,9 @@ public class PuzzlesTwoPropJobs : EngineTest
         Tapes(secretTape = Prop("PatienceTape", V(5, 0.2, 5), active: false));
         MonkeyStatue Statue(string name, float x) => Add<MonkeyStatue>(name, V(x, 1.2, 1.5), setup: m =>
         {
-            (m.clickable, m.onTriggerClip, m.onFailClip) = (m.GetComponent<ClickableObject>(), Clip(name + "Yes"), Clip(name + "No"));
+            m.clickable = m.GetComponent<ClickableObject>();
             (m.onCorrectSfx, m.onIncorrectSfx) = (Sfx("monkey/right"), Sfx("monkey/wrong", 300));
-            Animator(m.gameObject, m.onTriggerClip, m.onFailClip);
+            Animator(m.gameObject, m.onTriggerClip = Clip(name + "Yes"), m.onFailClip = Clip(name + "No"));
         }, clickable: true, size: 0.15f);
         monkeys = Add<WiseMonkeys>(setup: w =>
         {

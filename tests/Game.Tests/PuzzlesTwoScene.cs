@@ -7,7 +7,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using UnityEngine.Video;
 
-/// <summary>Builds the library scene's objects for the PuzzlesTwo tests and drives the player's mouse.</summary>
+/// <summary>The library scene's objects for the PuzzlesTwo tests, and the player's mouse.</summary>
 static class PuzzlesTwoScene
 {
     /// <summary>T on a new object (a box collider for clickables), set up before Awake.</summary>
@@ -106,8 +106,10 @@ static class PuzzlesTwoScene
     /// <summary>Managers, player (at the origin, facing +z, free to move), floor, puzzles, TV.</summary>
     public static void Library(params string[] puzzles)
     {
-        GraphicsScreen.cachedResolutions ??= new List<ResolutionOption>(); // as the title's menus leave it
+        var cache = GraphicsScreen.cachedResolutions; // spares MenuManager a GraphicsScreen
+        GraphicsScreen.cachedResolutions ??= new List<ResolutionOption>();
         Add<MenuManager>();
+        GraphicsScreen.cachedResolutions = cache;
         Add<CursorManager>();
         Add<AudioManager>(setup: a => a.DefaultPoolSize = 0);
         Add<SaveManager>(setup: s => s.AutoSaveIcon = Add<Image>("AutoSaveIcon"));
@@ -155,8 +157,7 @@ static class PuzzlesTwoScene
         tv.RemoveObjTrigger = Add<RemoveHeldObjTrigger>("TVTrigger", parent: go.transform);
         tv.centerPosition = Spot("Center", V(0, 1, 2.5));
         (tv.centerWires, tv.offsetWires) = (new List<GameObject>(), new List<GameObject>());
-        (tv.TapeInsertAnimation, tv.TapeRemoveAnimation, tv.TapeShootAnimation, tv.VCRShakeAnimation) = (Clip("TapeInsert"), Clip("TapeRemove"), Clip("TapeShoot"), Clip("VCRShake"));
-        Animator(go, tv.TapeInsertAnimation, tv.TapeRemoveAnimation, tv.TapeShootAnimation, tv.VCRShakeAnimation);
+        Animator(go, tv.TapeInsertAnimation = Clip("TapeInsert"), tv.TapeRemoveAnimation = Clip("TapeRemove"), tv.TapeShootAnimation = Clip("TapeShoot"), tv.VCRShakeAnimation = Clip("VCRShake"));
         go.SetActive(true);
     }
 
