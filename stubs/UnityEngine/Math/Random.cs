@@ -39,18 +39,5 @@ namespace UnityEngine
                     (float)(b * Math.Cos(2 * Math.PI * u3)));
             }
         }
-
-        // A point drawn evenly from inside the sphere of radius 1.
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    var p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (p.sqrMagnitude <= 1f) return p;
-                }
-            }
-        }
     }
 }
