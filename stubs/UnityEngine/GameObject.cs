@@ -97,10 +97,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName) { foreach (Component c in components.ToArray()) Engine.SendMessageTo(c, methodName); }
-
-        public void SendMessage(string methodName, object value) { foreach (Component c in components.ToArray()) Engine.SendMessageTo(c, methodName, value); }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
@@ -116,9 +112,5 @@ namespace UnityEngine
             }
             return Engine.Find(typeof(GameObject), false).Cast<GameObject>().FirstOrDefault(g => g.name == name);
         }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag) { return Engine.Find(typeof(GameObject), false).Cast<GameObject>().FirstOrDefault(g => g.tag == tag); }
     }
 }

@@ -23,8 +23,6 @@ namespace UnityEngine
         /// <summary>The layer's number, or -1 for a name no layer has.</summary>
         public static int NameToLayer(string layerName) { return string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(names, layerName); }
 
-        public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? names[layer] ?? "" : ""; }
-
         public static int GetMask(params string[] layerNames)
         {
             int bits = 0;

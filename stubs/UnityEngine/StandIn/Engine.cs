@@ -13,7 +13,7 @@ namespace UnityEngine.StandIn
         static readonly List<Object> objects = new List<Object>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour target, string method, float time, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour target, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(Object obj, float time)> destroys = new List<(Object, float)>();
         static readonly List<(string scene, AsyncOperation op)> loads = new List<(string, AsyncOperation)>();
         static readonly List<Component> deferred = new List<Component>();
@@ -406,11 +406,9 @@ namespace UnityEngine.StandIn
             foreach (Coroutine c in coroutines.ToArray()) if (c.Owner == (object)owner && which(c)) Finish(c);
         }
 
-        internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat) { invokes.Add((target, method, Time.time + delay, repeat)); }
+        internal static void Invoke(MonoBehaviour target, string method, float delay) { invokes.Add((target, method, Time.time + delay)); }
 
         internal static void CancelInvoke(MonoBehaviour target, string method) { invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method)); }
-
-        internal static bool IsInvoking(MonoBehaviour target, string method) { return invokes.Any(i => i.target == (object)target && i.method == method); }
 
         static void RunInvokes()
         {
@@ -418,7 +416,6 @@ namespace UnityEngine.StandIn
             {
                 if (i.time > Time.time || !invokes.Remove(i)) continue;
                 if (i.target.destroyed) continue;
-                if (i.repeat > 0f) invokes.Add((i.target, i.method, i.time + i.repeat, i.repeat));
                 MethodInfo m = FindMethod(i.target.GetType(), i.method);
                 if (m == null || m.GetParameters().Length > 0) Debug.LogError("Trying to Invoke method: " + i.target.GetType().Name + "." + i.method + " couldn't be called.");
                 else SendMessageTo(i.target, i.method);
