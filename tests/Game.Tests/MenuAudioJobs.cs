@@ -54,11 +54,7 @@ public class MenuAudioJobs : MenuTest
     [Fact]
     public void PauseMenuPausesAndStopAllStopsEveryInstanceAndEmitter()
     {
-        StudioEventEmitter radio = Live(On<StudioEventEmitter>(null, "Radio", e =>
-        {
-            e.EventReference = RuntimeManager.PathToEventReference("event:/Radio");
-            e.PlayEvent = EmitterGameEvent.ObjectStart;
-        }));
+        StudioEventEmitter radio = Radio();
         GameScene();
         EventInstance hum = AudioManager.PlaySFX("event:/Hum", null);
         bool Paused(EventInstance i) { i.getPaused(out bool p); return p; }

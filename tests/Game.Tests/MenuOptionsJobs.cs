@@ -10,11 +10,7 @@ public class MenuOptionsJobs : MenuTest
     [Fact]
     public void VolumeSliderSavesAndSetsEveryVolume()
     {
-        StudioEventEmitter radio = Live(On<StudioEventEmitter>(null, "Radio", e =>
-        {
-            e.EventReference = RuntimeManager.PathToEventReference("event:/Radio");
-            e.PlayEvent = EmitterGameEvent.ObjectStart;
-        }));
+        StudioEventEmitter radio = Radio();
         GameScene();
         EventInstance sfx = AudioManager.PlaySFX("event:/Ding", null);
         float heard = -1;

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using FMODUnity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -53,6 +54,13 @@ public abstract class MenuTest : EngineTest, IDisposable
     }
 
     protected static T Live<T>(T c) where T : Component { c.transform.root.gameObject.SetActive(true); return c; }
+
+    /// <summary>An emitter that plays "event:/Radio" from its Start.</summary>
+    protected static StudioEventEmitter Radio() => Live(On<StudioEventEmitter>(null, "Radio", e =>
+    {
+        e.EventReference = RuntimeManager.PathToEventReference("event:/Radio");
+        e.PlayEvent = EmitterGameEvent.ObjectStart;
+    }));
 
     protected static TextMeshProUGUI Text(Transform parent, string name, string text = "") => On<TextMeshProUGUI>(parent, name, t => t.text = text);
 
