@@ -143,6 +143,7 @@ public class DemoManager : Singleton<DemoManager>
 
         // Releases the tape first, then runs its own click so the player picks it up.
         teaserTape.Event_OnClick(teaserTape.gameObject);
+        teaserTape.holdRelease = true;
     }
 
     private void RemoveTapeFromMonster()

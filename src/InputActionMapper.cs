@@ -330,6 +330,7 @@ public class InputActionMapper : MenuInteractable
     void OnStopped(InputMapper.StoppedEventData data)
     {
         Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.SetMapsEnabled(true, "UI");
+        RedrawButtons();
         StartCoroutine(ButtonReenableRoutine());
     }
 

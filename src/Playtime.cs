@@ -26,8 +26,7 @@ public class Playtime : MonoBehaviour
         lastRecordedTime += Time.unscaledTime - LastOpenedMenuTime;
 
         TimeSpan timeSpan = TimeSpan.FromSeconds(lastRecordedTime);
-        // Hours are not shown past 23, because TimeSpan.Hours does not include whole days.
-        playtimeText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+        playtimeText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
     }
 
     private void OnDisable()
@@ -41,7 +40,7 @@ public class Playtime : MonoBehaviour
         lastRecordedTime += Time.unscaledDeltaTime;
 
         TimeSpan timeSpan = TimeSpan.FromSeconds(lastRecordedTime);
-        playtimeText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds);
+        playtimeText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeSpan.TotalHours, timeSpan.Minutes, timeSpan.Seconds);
     }
 
 

@@ -110,17 +110,17 @@ public class MenuHelperJobs : MenuTest
     [Fact]
     public void PlaytimeCountsOnFromTheSavedTimeAndWhileHidden()
     {
-        PlayerPrefs.SetFloat("Playtime", 3600f);
+        PlayerPrefs.SetFloat("Playtime", 90061f);
         Playtime clock = Live(On<Playtime>(null, "Playtime", p => p.gameObject.AddComponent<TMPro.TextMeshProUGUI>()));
         TMPro.TextMeshProUGUI text = clock.GetComponent<TMPro.TextMeshProUGUI>();
-        Engine.Run(2.1f);
-        Assert.Equal("01:00:02", text.text);
+        Engine.Run(2.5f);
+        Assert.Equal("25:01:03", text.text);
 
         clock.gameObject.SetActive(false);
-        Assert.Equal(3602.1f, PlayerPrefs.GetFloat("Playtime"), 1);
+        Assert.InRange(PlayerPrefs.GetFloat("Playtime"), 90063f, 90064f);
         Engine.Run(3f);
         clock.gameObject.SetActive(true);
-        Assert.Equal("01:00:05", text.text);
+        Assert.Equal("25:01:06", text.text);
     }
 
     [Fact]

@@ -52,6 +52,12 @@ public class MenuOptionsJobs : MenuTest
         DorvodorLocalization.Instance.ChangeLanguage(13);
         Assert.True(Logged("New language index out of bounds!"));
         Assert.Equal(("Turkish", 1), (LocalizationManager.CurrentLanguage, changed));
+
+        Options.LanguageToggle.Button_IncreaseToggleValue();
+        Options.LanguageToggle.Button_IncreaseToggleValue();
+        Assert.Equal("Portuguese (Brazil)", LocalizationManager.CurrentLanguage);
+        Assert.Equal("Português (Brasil)", Options.LanguageToggle.ToggleText.text);
+        Assert.False(Logged("Error getting translation with key 'UI/Portuguese ( Brazil)'"));
     }
 
     [Fact]

@@ -32,6 +32,11 @@ public class MenuRemapJobs : MenuTest
         Assert.Equal(("W", "Not Set"), (Label(MoveRow.PositiveAxisButton), Label(MoveRow.NegativeAxisButton)));
 
         Engine.ClickUI(MoveRow.PositiveAxisButton.gameObject);
+        Engine.Run(5.5f);
+        Assert.Equal("W", Label(MoveRow.PositiveAxisButton));
+        Assert.True(MoveRow.PositiveAxisButton.enabled);
+
+        Engine.ClickUI(MoveRow.PositiveAxisButton.gameObject);
         Engine.Run(0.15f);
         Assert.Equal("Listening...", Label(MoveRow.PositiveAxisButton));
         Assert.False(MoveRow.PositiveAxisButton.enabled);

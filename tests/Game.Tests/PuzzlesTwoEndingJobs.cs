@@ -135,7 +135,8 @@ public class PuzzlesTwoEndingJobs : EngineTest
 
         Press(monster);
         Equal(demo.teaserTape, Held);
-        Release(); // over the now unclickable monster: the tape drops
+        Release(); // the same click's release, over the now unclickable monster
+        Equal(demo.teaserTape, Held);
         True(Playing("demo/retract") && demo.monsterAnimator.GetBool("exit"));
 
         demo.startTeaserTapeEvent.Run();
