@@ -15,7 +15,6 @@ public class CursorManager : Singleton<CursorManager>
     public Texture2D ClickCursor;
 
     private bool cursorVisible;
-    private Texture2D currentCursor;
 
     public void SetCursorVisible(bool visible)
     {
@@ -42,7 +41,7 @@ public class CursorManager : Singleton<CursorManager>
 
     public void SetNormalCursor()
     {
-        currentCursor = NormalCursor;
+        Cursor.SetCursor(NormalCursor, Vector2.zero, CursorMode.Auto);
     }
 
     /// <summary>
@@ -50,7 +49,7 @@ public class CursorManager : Singleton<CursorManager>
     /// </summary>
     public void SetClickCursor(Texture2D cursor)
     {
-        currentCursor = cursor != null ? cursor : ClickCursor;
+        Cursor.SetCursor(cursor != null ? cursor : ClickCursor, Vector2.zero, CursorMode.Auto);
     }
 
     public void SetCursorSensitivity(float sensitivity)

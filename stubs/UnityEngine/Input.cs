@@ -1,15 +1,18 @@
-// Stand-in for the engine's Input and Cursor: key, mouse button and pointer states set by the stand-in's input device; downs and ups last one frame.
+// Stand-in for the engine's Input and Cursor: key, mouse button and pointer states set by the stand-in's input device; downs and ups last one frame; the cursor keeps the texture it is given.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorMode { Auto }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+        internal static Texture2D texture;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { Cursor.texture = texture; }
     }
 
     public static class Input

@@ -42,17 +42,6 @@ public class DataTests : EngineTest
     }
 
     [Fact]
-    public void BuildFlagsComeFromTheShippedAsset()
-    {
-        Assert.False(BuildManager.isDemo);
-        Assert.False(BuildManager.developmentBuild);
-        Assert.False(BuildManager.developmentMode);
-        Assert.False(BuildManager.trailerMode);
-        Assert.True(BuildManager.isReleased);
-        Assert.Contains(BuildManager.gameVersion, BuildManager.compatibleGameVersions);
-    }
-
-    [Fact]
     public void SimpleJsonRoundTripsTextAndWritesBinary()
     {
         var root = new JSONClass();

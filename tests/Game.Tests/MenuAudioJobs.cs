@@ -88,6 +88,7 @@ public class MenuHelperJobs : MenuTest
         Engine.ClickUI(resume.gameObject);
         ColorUtility.TryParseHtmlString("#2E3287", out Color highlight);
         Assert.Equal(highlight, text.color);
+        Assert.Equal(CursorManager.Instance.ClickCursor, Engine.CursorTexture);
         Assert.Equal(Color.white, resume.GetComponent<UnityEngine.UI.Image>().color);
         Assert.True(AudioManager.IsPlaying(resume.GetComponent<UIMouseOver>().UISound));
         Engine.ClickUI(quiet.gameObject);

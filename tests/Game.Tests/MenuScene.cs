@@ -97,7 +97,7 @@ public abstract class MenuTest : EngineTest, IDisposable
     /// confirmation window, and the menu manager holding the pause menu and its screens.</summary>
     protected void GameScene()
     {
-        Live(On<CursorManager>(null, "CursorManager"));
+        Live(On<CursorManager>(null, "CursorManager", c => c.ClickCursor = new Texture2D(1, 1)));
         Live(On<BoxCollider>(null, "Floor", f => (f.transform.position, f.transform.localScale) = (new Vector3(0, -1.5f, 0), new Vector3(50, 1, 50))));
         Live(On<PlayerInputController>(null, "Player", p =>
         {

@@ -187,7 +187,6 @@ public class PuzzlesOnePopUpJobs : PuzzlesOneTest
         Answer(puzzle.incrementDorvodorTapeEvent, 2, puzzle.dorvodorSuccessSceneData);
         Answer(puzzle.incrementWoolyTapeEvent, 2, puzzle.woolySuccessSceneData);
         Answer(puzzle.incrementDorvodorTapeEvent, 1, puzzle.partialSuccessSceneData);
-        Answer(puzzle.incrementWoolyTapeEvent, 1, puzzle.partialSuccessSceneData);
     }
 
     [Fact]

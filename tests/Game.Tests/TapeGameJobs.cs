@@ -26,7 +26,11 @@ public class TapeGameJobs : TapeTest
     static string SaveWith(string puzzle, params string[] trueVars) =>
         "{\"CurrentPuzzle\":\"" + puzzle + "\",\"variables\":[" + string.Join(",", trueVars.Select(v => "{\"name\":\"" + v + "\",\"value\":\"True\"}")) + "]}";
 
-    static float Playthrough() => ((Dictionary<string, float>)typeof(FMOD.Studio.System).GetField("globals", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))["Playthrough"];
+    static float Playthrough()
+    {
+        RuntimeManager.StudioSystem.getParameterByName("Playthrough", out float value);
+        return value;
+    }
 
     /// <summary>The library scene's props that GameManager restores, over a fresh engine reading the given save.</summary>
     void Library(string save, PuzzleId puzzle, bool debug = false)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using FMODUnity;
 using TMPro;
 using UnityEngine;
@@ -116,14 +115,13 @@ public abstract class WorldTest : EngineTest
         Engine.ReleaseKey(key);
     }
 
-    /// <summary>Whether the cursor manager shows the click cursor (it keeps the current one to itself).</summary>
-    protected bool CursorIsClick() =>
-        typeof(CursorManager).GetField("currentCursor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Cursors) == (object)Cursors.ClickCursor;
+    /// <summary>Whether the engine shows the click cursor.</summary>
+    protected bool CursorIsClick() => Engine.CursorTexture == Cursors.ClickCursor;
 
     /// <summary>The value the studio system holds for a global parameter.</summary>
     protected static float Global(string name)
     {
-        var globals = (Dictionary<string, float>)typeof(FMOD.Studio.System).GetField("globals", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-        return globals.TryGetValue(name, out float v) ? v : float.NaN;
+        RuntimeManager.StudioSystem.getParameterByName(name, out float value);
+        return value;
     }
 }

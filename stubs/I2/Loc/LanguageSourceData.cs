@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's LanguageSourceData and TermData: a table of languages (name, code) and terms with one text per language.
+// Replacement for I2 Localization's LanguageSourceData and TermData: a table of languages (name, code) and terms with one text per language.
 using System.Collections.Generic;
 using System.Text.Json;
 

@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's LocalizationManager: the table of Resources/I2Languages.json, the current language, and term lookups.
+// Replacement for I2 Localization's LocalizationManager: the table of Resources/I2Languages.json, the current language, and term lookups.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for I2 Localization's Localize component: puts its term's translation into the TMP_Text or UI Text on its object.
+// Replacement for I2 Localization's Localize component: puts its term's translation into the TMP_Text or UI Text on its object.
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -465,7 +465,7 @@ namespace UnityEngine.StandIn
             deferDepth = 0; inFrame = false; HasQuit = false; ActiveScene = "";
             Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.timeSinceLevelLoad = 0f;
             Time.frameCount = 0; Time.timeScale = 1f;
-            Cursor.visible = true; Cursor.lockState = CursorLockMode.None;
+            Cursor.visible = true; Cursor.lockState = CursorLockMode.None; Cursor.texture = null;
             Input.Clear(); PlayerPrefs.Forget(); Resources.Forget();
             Random.InitState(0);
             ResetPhysics(); ResetUI(); ResetAudio(); ResetInputMaps(); ResetLocalization(); ResetPlatform();
@@ -480,6 +480,8 @@ namespace UnityEngine.StandIn
         public static void SetMousePosition(Vector3 position) { Input.mousePosition = position; }
         public static void MoveMouse(float dx, float dy) { Input.mouseDelta += new Vector2(dx, dy); Input.mousePosition += new Vector3(dx, dy, 0f); }
         public static void Type(string text) { Input.typed += text; }
+        /// <summary>The texture last handed to Cursor.SetCursor.</summary>
+        public static Texture2D CursorTexture { get { return Cursor.texture; } }
 
         // ---- the log ----
 
