@@ -26,6 +26,13 @@ public abstract class EngineTest : IDisposable
         Directory.Delete(DataPath, true);
     }
 
+    /// <summary>The value the studio system holds for a global parameter.</summary>
+    protected static float Global(string name)
+    {
+        FMODUnity.RuntimeManager.StudioSystem.getParameterByName(name, out float value);
+        return value;
+    }
+
     /// <summary>Adds T on a new object, as a scene holds it, after setting its fields.</summary>
     protected static T Make<T>(string name = null, Action<T> setup = null) where T : Component
     {

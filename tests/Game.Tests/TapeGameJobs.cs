@@ -26,12 +26,6 @@ public class TapeGameJobs : TapeTest
     static string SaveWith(string puzzle, params string[] trueVars) =>
         "{\"CurrentPuzzle\":\"" + puzzle + "\",\"variables\":[" + string.Join(",", trueVars.Select(v => "{\"name\":\"" + v + "\",\"value\":\"True\"}")) + "]}";
 
-    static float Playthrough()
-    {
-        RuntimeManager.StudioSystem.getParameterByName("Playthrough", out float value);
-        return value;
-    }
-
     /// <summary>The library scene's props that GameManager restores, over a fresh engine reading the given save.</summary>
     void Library(string save, PuzzleId puzzle, bool debug = false)
     {
@@ -100,13 +94,13 @@ public class TapeGameJobs : TapeTest
         Assert.False(Player.movementEnabled);
         Assert.True(On("IntroProps") && On("Door") && On("DeskLock"));
         Engine.Run(2.5f);
-        Assert.Equal(1, Playthrough());
+        Assert.Equal(1, Global("Playthrough"));
         Assert.False(On("IntroProps") || On("TrainSet"));
         Assert.True(On("Left") && On("Right") && Player.movementEnabled);
 
         Library(SaveWith("", "ToyEndingObtained"), PuzzleId.Database);
         Engine.Run(.5f);
-        Assert.Equal(2, Playthrough());
+        Assert.Equal(2, Global("Playthrough"));
         Assert.False(On("IntroProps"));
         Assert.True(Player.movementEnabled);
 

@@ -117,11 +117,4 @@ public abstract class WorldTest : EngineTest
 
     /// <summary>Whether the engine shows the click cursor.</summary>
     protected bool CursorIsClick() => Engine.CursorTexture == Cursors.ClickCursor;
-
-    /// <summary>The value the studio system holds for a global parameter.</summary>
-    protected static float Global(string name)
-    {
-        RuntimeManager.StudioSystem.getParameterByName(name, out float value);
-        return value;
-    }
 }
