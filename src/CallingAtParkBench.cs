@@ -20,8 +20,11 @@ public class CallingAtParkBench : MonoBehaviour
                 RaycastHit benchCard;
                 Physics.Raycast(hyperRainRay, out benchCard);
                 Rigidbody benchPiece = benchCard.rigidbody;
-                GetComponent<Rigidbody>().AddForce(Vector3.forward * 100);
-                GetComponent<Rigidbody>().angularVelocity.Set(-10, -1000, 0);
+                if (benchPiece != null)
+                {
+                    benchPiece.AddForce(Vector3.forward * 100);
+                    benchPiece.angularVelocity = new Vector3(-10, -1000, 0);
+                }
         }
     }
     

@@ -110,8 +110,9 @@ public class PuzzlesTwoPropJobs : EngineTest
     }
 
     [Fact]
-    public void ParkBenchKeysPushBodyAndLog()
+    public void ParkBenchKeysPushClickedCardAndLog()
     {
+        var card = Add<Rigidbody>("Card", V(0, 0, 3), setup: r => r.gameObject.AddComponent<BoxCollider>());
         var bench = Add<CallingAtParkBench>("ParkBench", setup: b =>
         {
             b.gameObject.AddComponent<Rigidbody>();
@@ -119,10 +120,12 @@ public class PuzzlesTwoPropJobs : EngineTest
             typeof(CallingAtParkBench).GetField("playerCamera", fields).SetValue(b, Add<Camera>());
             typeof(CallingAtParkBench).GetField("noOfCardsRevealed", fields).SetValue(b, 3);
         });
+        Engine.SetMousePosition(V(960, 540, 0));
         Engine.PressKey(KeyCode.T);
         Engine.PressMouse(0);
         Engine.Frame();
-        True(bench.GetComponent<Rigidbody>().velocity.z > 0);
+        True(card.velocity.z > 0 && card.angularVelocity == V(-10, -1000, 0));
+        True(bench.GetComponent<Rigidbody>().IsSleeping());
         Engine.PressKey(KeyCode.Q);
         Engine.Frame();
         True(Logged("The no of cards revealed are 3"));
