@@ -175,9 +175,9 @@ public class InteractableObject : Resettable {
     }
 
     public virtual void ZoomOutFinished() {
-        // Clickability is restored only when the hands are empty, which matches
-        // Event_OnHeldItemChanged.
-        if (PlayerInputController.Instance.HeldObject == null) {
+        // Clickability is restored only when the hands are empty and it was not disabled, which
+        // matches Event_OnHeldItemChanged.
+        if (PlayerInputController.Instance.HeldObject == null && !disableClickable) {
             SetClickable(true);
         }
 

@@ -285,5 +285,13 @@ public class WorldPlayerJobs : WorldTest
         Assert.True(side.gameObject.activeSelf && tv.InteractClickable.gameObject.activeSelf);
         Assert.False(Cursor.visible || Rig.BackButton.gameObject.activeSelf);
         Assert.Equal(new[] { "TV", "in", "in end", "none", "out", "out end" }, events);
+
+        // Disabled while zoomed in (as a solved puzzle does), it stays unclickable after the zoom out.
+        Click();
+        Engine.Run(2.1f);
+        tv.DisableClickable(true);
+        Engine.ClickUI(Rig.BackButton.gameObject);
+        Engine.Run(2.1f);
+        Assert.False(Rig.CameraZoomedIn || tv.InteractClickable.gameObject.activeSelf || side.gameObject.activeSelf);
     }
 }
