@@ -368,9 +368,9 @@ public class PlayerInputController : Singleton<PlayerInputController>
 
         crouchLerp = Mathf.Clamp01(crouchLerp);
 
-        // crouchLerp goes from 0 (standing) to 1 (crouched). This line assumes
-        // CameraCrouchTransform is set, even though the input check above tests it for null.
-        var y = Vector3.Lerp(CameraTransform.position, CameraCrouchTransform.position, crouchLerp).y;
+        // crouchLerp goes from 0 (standing) to 1 (crouched); with no CameraCrouchTransform the
+        // camera stays at standing height.
+        var y = CameraCrouchTransform != null ? Vector3.Lerp(CameraTransform.position, CameraCrouchTransform.position, crouchLerp).y : CameraTransform.position.y;
 
         mainCam.transform.position = new Vector3(mainCam.transform.position.x, y, mainCam.transform.position.z);
 	}

@@ -25,6 +25,10 @@ public class WorldPlayerJobs : WorldTest
         Assert.Equal(-0.2f, Eye.transform.localPosition.y, 3);
         Engine.Run(0.5f);
         Assert.Equal(0.6f, Eye.transform.localPosition.y, 3);
+        Player.CameraCrouchTransform = null;
+        Hold(KeyCode.LeftControl, 0.5f);
+        Assert.Equal(0.6f, Eye.transform.localPosition.y, 3);
+        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
 
         // Movement off: keys do nothing, but SimpleMove still lets the player fall to the floor.
         Player.ToggleMovement(false);
