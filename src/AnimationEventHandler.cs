@@ -108,8 +108,9 @@ public class AnimationEventHandler : MonoBehaviour
     public void PlayAudio(string fmodPath)
     {
         string path = fmodPath;
-        // Accepts "objectName=eventPath" to play on a named object, or a bare path to play on this
-        // object. More than one '=' logs an error and plays nothing.
+        // Accepts "objectName=eventPath" to play on a named object (on this object when none is
+        // active by that name), or a bare path to play on this object. More than one '=' logs an
+        // error and plays nothing.
         string[] splitPath = fmodPath.Split('=', StringSplitOptions.None);
         Transform parent = transform;
 
@@ -121,7 +122,9 @@ public class AnimationEventHandler : MonoBehaviour
         else if (splitPath.Length == 2)
         {
             // GameObject.Find only searches active objects.
-            parent = GameObject.Find(splitPath[0]).transform;
+            GameObject named = GameObject.Find(splitPath[0]);
+            if (named != null)
+                parent = named.transform;
             path = splitPath[1];
         }
 

@@ -100,6 +100,10 @@ public class InteractableObject : Resettable {
             }
             
             for (int i = 0; i < AdditionalInteractClickables.Length; i++) {
+                if (AdditionalInteractClickables[i] == null) {
+                    continue;
+                }
+
                 AdditionalInteractClickables[i].SetClickable(state, onlyChangeCanClick);
             }
         }
@@ -112,6 +116,10 @@ public class InteractableObject : Resettable {
             }
 
             for (int i = 0; i < AdditionalInteractClickables.Length; i++) {
+                if (AdditionalInteractClickables[i] == null) {
+                    continue;
+                }
+
                 if (onlyChangeCanClick) {
                     AdditionalInteractClickables[i].SetClickable(state, onlyChangeCanClick);
                     continue;

@@ -33,7 +33,7 @@ public class ItemDeposit : Resettable {
     }
 
     public override void OnHeldItemChanged(HoldableObject item) {
-        clickableObject.SetClickable(holdableObjects.Contains(item));
+        clickableObject.SetClickable(PlayerInputController.Instance.CurrentInteractable == null && holdableObjects.Contains(item));
     }
 
     private void OnClick(GameObject go) {

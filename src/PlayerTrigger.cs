@@ -10,6 +10,8 @@ public class PlayerTrigger : MonoBehaviour
 
 	public bool IsPlayerInTrigger { get; private set; }
 
+	private int collidersInTrigger;
+
 	private void Awake()
 	{
 		gameObject.layer = LayerMask.NameToLayer("PlayerOnly"); 
@@ -17,6 +19,7 @@ public class PlayerTrigger : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
 	{
+		collidersInTrigger++;
 		IsPlayerInTrigger = true;
 
 		onPlayerEnterTrigger?.Invoke();
@@ -24,7 +27,8 @@ public class PlayerTrigger : MonoBehaviour
 
 	private void OnTriggerExit(Collider other)
 	{
-		// With two colliders inside, the first one to exit clears the flag.
+		// With two colliders inside, the player is out only when the last one exits.
+		if (--collidersInTrigger > 0) return;
 		IsPlayerInTrigger = false;
 
 		onPlayerExitTrigger?.Invoke();

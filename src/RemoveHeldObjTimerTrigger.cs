@@ -136,11 +136,14 @@ public class RemoveHeldObjTimerTrigger : MonoBehaviour
             yield return new WaitForSeconds(PreResetDelay);
 
         // Velocities are cleared after the respawn, so the object does not carry momentum out of
-        // the zone.
-        holdable.Respawn();
+        // the zone. One picked up (or gone) during the delay is no longer tracked and stays put.
+        if (objectsInTrigger.Contains(holdable))
+        {
+            holdable.Respawn();
 
-        holdable.HeldObjRigidbody.velocity = Vector3.zero;
-        holdable.HeldObjRigidbody.angularVelocity = Vector3.zero;
+            holdable.HeldObjRigidbody.velocity = Vector3.zero;
+            holdable.HeldObjRigidbody.angularVelocity = Vector3.zero;
+        }
 
 
             yield return new WaitForSeconds(PostResetDelay);
