@@ -136,8 +136,8 @@ public class RemoveHeldObjTimerTrigger : MonoBehaviour
             yield return new WaitForSeconds(PreResetDelay);
 
         // Velocities are cleared after the respawn, so the object does not carry momentum out of
-        // the zone. One picked up (or gone) during the delay is no longer tracked and stays put.
-        if (objectsInTrigger.Contains(holdable))
+        // the zone. One picked up during the delay stays in the player's hands.
+        if (holdable != PlayerInputController.Instance.HeldObject)
         {
             holdable.Respawn();
 
