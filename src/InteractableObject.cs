@@ -100,6 +100,10 @@ public class InteractableObject : Resettable {
             }
             
             for (int i = 0; i < AdditionalInteractClickables.Length; i++) {
+                if (AdditionalInteractClickables[i] == null) {
+                    continue;
+                }
+
                 AdditionalInteractClickables[i].SetClickable(state, onlyChangeCanClick);
             }
         }
@@ -112,6 +116,10 @@ public class InteractableObject : Resettable {
             }
 
             for (int i = 0; i < AdditionalInteractClickables.Length; i++) {
+                if (AdditionalInteractClickables[i] == null) {
+                    continue;
+                }
+
                 if (onlyChangeCanClick) {
                     AdditionalInteractClickables[i].SetClickable(state, onlyChangeCanClick);
                     continue;
@@ -175,9 +183,9 @@ public class InteractableObject : Resettable {
     }
 
     public virtual void ZoomOutFinished() {
-        // Clickability is restored only when the hands are empty, which matches
-        // Event_OnHeldItemChanged.
-        if (PlayerInputController.Instance.HeldObject == null) {
+        // Clickability is restored only when the hands are empty and it was not disabled, which
+        // matches Event_OnHeldItemChanged.
+        if (PlayerInputController.Instance.HeldObject == null && !disableClickable) {
             SetClickable(true);
         }
 

@@ -136,11 +136,14 @@ public class RemoveHeldObjTimerTrigger : MonoBehaviour
             yield return new WaitForSeconds(PreResetDelay);
 
         // Velocities are cleared after the respawn, so the object does not carry momentum out of
-        // the zone.
-        holdable.Respawn();
+        // the zone. One picked up during the delay stays in the player's hands.
+        if (holdable != PlayerInputController.Instance.HeldObject)
+        {
+            holdable.Respawn();
 
-        holdable.HeldObjRigidbody.velocity = Vector3.zero;
-        holdable.HeldObjRigidbody.angularVelocity = Vector3.zero;
+            holdable.HeldObjRigidbody.velocity = Vector3.zero;
+            holdable.HeldObjRigidbody.angularVelocity = Vector3.zero;
+        }
 
 
             yield return new WaitForSeconds(PostResetDelay);

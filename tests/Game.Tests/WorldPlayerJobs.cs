@@ -25,6 +25,10 @@ public class WorldPlayerJobs : WorldTest
         Assert.Equal(-0.2f, Eye.transform.localPosition.y, 3);
         Engine.Run(0.5f);
         Assert.Equal(0.6f, Eye.transform.localPosition.y, 3);
+        Player.CameraCrouchTransform = null;
+        Hold(KeyCode.LeftControl, 0.5f);
+        Assert.Equal(0.6f, Eye.transform.localPosition.y, 3);
+        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
 
         // Movement off: keys do nothing, but SimpleMove still lets the player fall to the floor.
         Player.ToggleMovement(false);
@@ -285,5 +289,13 @@ public class WorldPlayerJobs : WorldTest
         Assert.True(side.gameObject.activeSelf && tv.InteractClickable.gameObject.activeSelf);
         Assert.False(Cursor.visible || Rig.BackButton.gameObject.activeSelf);
         Assert.Equal(new[] { "TV", "in", "in end", "none", "out", "out end" }, events);
+
+        // Disabled while zoomed in (as a solved puzzle does), it stays unclickable after the zoom out.
+        Click();
+        Engine.Run(2.1f);
+        tv.DisableClickable(true);
+        Engine.ClickUI(Rig.BackButton.gameObject);
+        Engine.Run(2.1f);
+        Assert.False(Rig.CameraZoomedIn || tv.InteractClickable.gameObject.activeSelf || side.gameObject.activeSelf);
     }
 }
