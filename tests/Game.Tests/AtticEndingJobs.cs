@@ -53,6 +53,7 @@ public class AtticEndingJobs : EngineTest
     {
         EndingManager e = Attic();
         Save.SetVariable(SaveVariables.SecretTapesUnlocked, 5);
+        e.TVRef.CameraZoomTransform.rotation = Quaternion.Euler(0, 7, 0); // a turned zoom spot: the camera turn back to the TV lands off target by rounding
         Play(e.CreditsEndingEvent);
         Engine.Run(0.5f);
         Assert.True(Save.GetBool(SaveVariables.SunEndingObtained) && e.TVSmashClickable.gameObject.activeSelf);

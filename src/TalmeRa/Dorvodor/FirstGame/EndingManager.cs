@@ -213,10 +213,10 @@ namespace TalmeRa.Dorvodor.FirstGame
             Quaternion startRot = Singleton<PlayerCamera>.Instance.Cam.transform.rotation;
             Quaternion targetRot = Quaternion.Euler(rotation);
             float percentage = 0;
-            // 1 - |dot| is 0 only when the rotations match up to sign, and percentage is clamped
-            // at 1 so the last Lerp lands exactly on targetRot and ends the loop. Example: with a
-            // 1 s time at 60 fps, percentage rises by about 0.0167 each frame.
-            while(1f - Mathf.Abs(Quaternion.Dot(Singleton<PlayerCamera>.Instance.Cam.transform.rotation, targetRot)) != 0)
+            // percentage is clamped at 1, so the last Lerp lands on targetRot and ends the loop;
+            // the rotation read back may differ from it by rounding. Example: with a 1 s time at
+            // 60 fps, percentage rises by about 0.0167 each frame.
+            while(percentage < 1f)
             {
                 yield return null;
                 percentage += Time.deltaTime / this.CameraLerpToDirTime;
