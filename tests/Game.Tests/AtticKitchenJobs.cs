@@ -104,6 +104,10 @@ public class AtticKitchenJobs : EngineTest
         Engine.Run(1.2f);
         Assert.Same(k.Oven.PieInOvenTransform, k.Cake.transform.parent);
         Assert.False(Save.CurrentPuzzleSolved);
+        k.Oven.CandleRecepieEnableEvent.Run();
+        Click(k.Oven.OvenDoor); // shut on the cake: the same settings bake with a finished dish inside
+        Engine.Run(1.6f);
+        Assert.DoesNotContain(Engine.Log, l => l.type == LogType.Exception);
 
         k.Oven.OvenBranchEnableEvent.Run();
         Assert.Equal(("OFF", "00"), (k.Oven.OvenTempratureUI.text, k.Oven.OvenTimeUI.text));

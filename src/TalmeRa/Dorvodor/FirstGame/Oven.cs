@@ -388,7 +388,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 		{
 			if (recepieIsCorrect)
 			{
-				if (itemInOven != null)
+				if ((itemInOven as PieTin) != null)
 				{
 					PieTin pieTin = itemInOven as PieTin;
 					pieTin.transform.position = CorrectIngredientTransform.position;
