@@ -43,8 +43,9 @@ public class AtticLockJobs : EngineTest
         Engine.Run(0.3f);
         Assert.Null(Player.CurrentInteractable);
 
-        Drop();
         piano.SecretCodeEnableEvent.Run();
+        Assert.True(tape.gameObject.activeSelf && Player.HeldObject == tape); // the taken tape stays in hand
+        Drop();
         ZoomIn(piano);
         Play(Key.G, Key.E, Key.C);
         Assert.Same(piano.SecretTapeTransform, secret.transform.parent);

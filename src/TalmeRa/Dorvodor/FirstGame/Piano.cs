@@ -115,8 +115,8 @@ namespace TalmeRa.Dorvodor.FirstGame
         {
             Debug.Log("Enabling piano default code");
         
-            // Reset happens before the new code is set, so the tape from a previous default solve
-            // is hidden again and the keys become clickable.
+            // Reset happens before the new code is set, so a tape from a previous default solve
+            // that was not taken is hidden again and the keys become clickable.
             ResetPiano();
 
             activePianoCode = DefaultPianoCode;
@@ -190,6 +190,7 @@ namespace TalmeRa.Dorvodor.FirstGame
             {
                 DefaultTapeGrabClickable.gameObject.SetActive(false);
                 PlayerInputController.Instance.PutHoldableObjectIntoPlayersHand(defaultHoldableItem);
+                defaultHoldableItem = null;
             }
             else
             {
