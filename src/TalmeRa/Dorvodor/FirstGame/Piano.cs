@@ -148,6 +148,7 @@ namespace TalmeRa.Dorvodor.FirstGame
             TogglePianoClickables(true);
 
             AnimationManager.Instance.GetClipAnimator(DefaultPianoSuccessAnim).Play("Idle");
+            inputKeySequence.Clear();
 
             if (defaultHoldableItem != null)
             {
