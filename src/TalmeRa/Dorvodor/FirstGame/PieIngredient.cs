@@ -45,6 +45,10 @@ namespace TalmeRa.Dorvodor.FirstGame
         public override void Event_OnHeldItemChanged(HoldableObject heldItem)
         {
             PieTin pieTin = heldItem as PieTin;
+            if (heldPieTin != null)
+            {
+                heldPieTin.PieFullEvent -= Event_PieFull;
+            }
             if (pieTin != null && !pieTin.IsPieFull && CanAddToPie)
             {
                 heldPieTin = heldItem as PieTin;
@@ -52,10 +56,6 @@ namespace TalmeRa.Dorvodor.FirstGame
             }
             else
             {
-                if (heldPieTin != null)
-                {
-                    heldPieTin.PieFullEvent -= Event_PieFull;
-                }
                 heldPieTin = null;
                 base.Event_OnHeldItemChanged(heldItem);
             }
