@@ -495,6 +495,7 @@ namespace TalmeRa.Dorvodor.FirstGame
                                 // Waits for the key-press sound to finish before the voice line
                                 // starts.
                                 yield return new WaitForSeconds(AudioManager.GetFmodEventLength(clickedButton.ButtonPressedFmodEvent));
+                                if (blabbotDead) yield break;
 
                                 AudioManager.PlaySFX(BlabbotCodes[i].CodeVoiceLine, null, transform);
 
@@ -519,6 +520,9 @@ namespace TalmeRa.Dorvodor.FirstGame
 
                     yield return new WaitForSeconds(AudioManager.GetFmodEventLength(InvalidInputFmodEvent));
                 }
+
+                // A toy splashed during the check keeps the buttons its death locked.
+                if (blabbotDead) yield break;
 
                 // The input is cleared after every Enter, matched or not.
                 buttonInput.Clear();
