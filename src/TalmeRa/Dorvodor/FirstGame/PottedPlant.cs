@@ -70,7 +70,7 @@ namespace TalmeRa.Dorvodor.FirstGame
                     GrowInstantly();
                 }
 
-                plantAnimator.SetFloat("Time", (float)waterings / WateringsTillGrown);
+                plantAnimator.SetFloat("Time", IsGrown ? 1 : (float)waterings / WateringsTillGrown);
 
                 if (SaveManager.Instance.Data.GetBool(SaveVariables.PlantUsed))
                 {
