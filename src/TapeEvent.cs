@@ -30,17 +30,19 @@ public class TapeEvent : ScriptableObject
     {
         Debug.Log("Running TapeEvent: " + name, this);
 
-        for (int i = 0; i < subscribers.Count; i++)
+        // A copy is walked, so a listener that removes itself while it runs does not make the
+        // next one be skipped.
+        List<Action<TapeEvent>> running = new List<Action<TapeEvent>>(subscribers);
+        for (int i = 0; i < running.Count; i++)
         {
             // A destroyed Unity object's ToString gives "null". Its subscriptions are dropped here
-            // instead of being called.
-            if (subscribers[i].Target.ToString() == "null")
+            // instead of being called. A static method has no target and is called.
+            if (running[i].Target?.ToString() == "null")
             {
-                subscribers.RemoveAt(i);
-                i--;
+                subscribers.Remove(running[i]);
                 continue;
             }
-            subscribers[i]?.Invoke(this);
+            running[i]?.Invoke(this);
         }
 
         if (signals == null)
@@ -56,7 +58,7 @@ public class TapeEvent : ScriptableObject
 
             // Each signal is passed to the onReceiveSignal of its target event, with this event as
             // the sender.
-            if (signals[i].tapeEvent.onReceiveSignal != null)
+            if (signals[i].tapeEvent?.onReceiveSignal != null)
             {
                 signals[i].tapeEvent.onReceiveSignal?.Invoke(this, signals[i]);
             }
@@ -65,13 +67,18 @@ public class TapeEvent : ScriptableObject
 
     public void AddListener(System.Action listener)
     {
+        // The same listener delegate added again stays registered once.
+        if (subscriberDictionary.ContainsKey(listener))
+        {
+            return;
+        }
+
         System.Action<TapeEvent> subscriber = (TapeEvent tapeEvent) =>
         {
             listener?.Invoke();
         };
 
         AddListener(subscriber);
-        // Dictionary.Add throws if the same listener delegate is registered twice.
         subscriberDictionary.Add(listener, subscriber);
         return;
     }
@@ -83,7 +90,7 @@ public class TapeEvent : ScriptableObject
             // Walks backwards so RemoveAt does not skip entries.
             for (int i = subscribers.Count - 1; i >= 0; i--)
             {
-                if (subscribers[i].Target.ToString() == "null")
+                if (subscribers[i].Target?.ToString() == "null")
                 {
                     subscribers.RemoveAt(i);
                     continue;
@@ -92,8 +99,8 @@ public class TapeEvent : ScriptableObject
                 // If this event has the same method and the same target or the same target is a Puzzle with the same name, or the target is a SeeNSayPanel with the same name
                 if ((subscribers[i].Method == listener.Method
                         && (subscribers[i].Target == listener.Target
-                            || ((listener.Target.GetType() == typeof(Puzzle) && subscribers[i].Target.GetType() == typeof(Puzzle)) && ((subscribers[i].Target as Puzzle).Name == (listener.Target as Puzzle).Name))))
-                    || (listener.Target.GetType() == typeof(SeeNSayPanel) && subscribers[i].Target.GetType() == typeof(SeeNSayPanel)) && ((subscribers[i].Target as SeeNSayPanel).Name == (listener.Target as SeeNSayPanel).Name))
+                            || ((listener.Target?.GetType() == typeof(Puzzle) && subscribers[i].Target?.GetType() == typeof(Puzzle)) && ((subscribers[i].Target as Puzzle).Name == (listener.Target as Puzzle).Name))))
+                    || (listener.Target?.GetType() == typeof(SeeNSayPanel) && subscribers[i].Target?.GetType() == typeof(SeeNSayPanel)) && ((subscribers[i].Target as SeeNSayPanel).Name == (listener.Target as SeeNSayPanel).Name))
                 {
                     subscribers[i] = listener;
                     return;
@@ -164,7 +171,7 @@ public class TapeEventSignal
     //     Index of the value to parse.
     public float GetFloatValue(int index = 0)
     {
-        return float.Parse(values[index]);
+        return float.Parse(values[index], System.Globalization.CultureInfo.InvariantCulture);
     }
 
     public string GetStringValue(int index = 0)

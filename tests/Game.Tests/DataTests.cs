@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using I2.Loc.SimpleJSON;
 using UnityEngine;
@@ -12,17 +13,29 @@ public class DataTests : EngineTest
         var target = ScriptableObject.CreateInstance<TapeEvent>();
         tapeEvent.signals = new[] { new TapeEventSignal { tapeEvent = target, values = new[] { "7" } } };
         int calls = 0, received = 0;
-        System.Action listener = () => calls++;
+        System.Action listener = () => calls++, once = null;
+        once = () => { calls += 10; tapeEvent.RemoveListener(once); };
+        tapeEvent.AddListener(once);
         tapeEvent.AddListener(listener);
+        tapeEvent.AddListener(System.GC.KeepAlive); // a static method: its delegate has no target
         target.onReceiveSignal = (sender, signal) => received += signal.GetIntValue();
 
         tapeEvent.Run();
-        Assert.Equal((1, 7), (calls, received));
+        Assert.Equal((11, 7), (calls, received));
         Assert.Contains(tapeEvent, TapeEvent.ClearEventsOnLoad);
 
         tapeEvent.RemoveListener(listener);
         tapeEvent.Run();
-        Assert.Equal((1, 14), (calls, received));
+        Assert.Equal((11, 14), (calls, received));
+        tapeEvent.AddListener(listener);
+        tapeEvent.Run();
+        Assert.Equal((12, 21), (calls, received));
+
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE"); // a machine whose decimal separator is a comma
+        float value = new TapeEventSignal { values = new[] { "2.5" } }.GetFloatValue();
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(2.5f, value);
     }
 
     [Fact]
