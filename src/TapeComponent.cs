@@ -146,10 +146,15 @@ public class TapeComponent : MonoBehaviour
     /// <param name="triggerEndEvents">If the ending events of the current event should be triggered (such as a jumpscare).</param>
     public void PlayScene(SceneData scene, bool keepVideoPlayerState = false, bool triggerEndEvents = true)
     {
-        // Clear the pending failure-scene jump and any bark loop from the old scene before the new
-        // scene starts.
+        // Clear the pending failure-scene jump, any bark loop and the interaction timeout from the
+        // old scene before the new scene starts.
         goToFailureScene = false;
         StopBark();
+        if (TimeoutCoroutine != null)
+        {
+            StopCoroutine(TimeoutCoroutine);
+            TimeoutCoroutine = null;
+        }
 
         if (scene == null)
         {

@@ -172,6 +172,12 @@ public class TapeTvJobs : TapeTest
         Engine.Run(3);
         Assert.Same(u, tape.CurrentScene);
         Assert.Equal(1, timeouts);
+
+        tape.PlayScene(s);
+        Engine.Run(3);
+        tape.ReplaceCurrentScene(u);
+        Engine.Run(1.5f);
+        Assert.Same(u, tape.CurrentScene);
     }
 
     [Fact]
