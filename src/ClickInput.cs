@@ -23,7 +23,9 @@ public class ClickInput : Singleton<ClickInput>
     {
         clickedObjects.Clear();
         Singleton<CursorManager>.Instance.SetCursorVisible(true);
-        // A scene timeout tears the prompts down the same way a click does.
+        // A scene timeout tears the prompts down the same way a click does. Removed first, so a
+        // tape's later scenes do not add it again.
+        tape.TapeSceneTimedOut -= InputTimeout;
         tape.TapeSceneTimedOut += InputTimeout;
         currentTape = tape;
 

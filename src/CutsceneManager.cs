@@ -318,6 +318,12 @@ public class CutsceneManager : Singleton<CutsceneManager>
             yield return null;
         }
 
+        if (data.SubtitleFile != null)
+        {
+            Singleton<SubtitleManager>.Instance.SetSubtitleText("");
+            Singleton<SubtitleManager>.Instance.HideSubtitles();
+        }
+
         // Put back player control
         Singleton<PlayerCamera>.Instance.camLocalRot = Camera.main.transform.rotation;
         container.SetActive(false);

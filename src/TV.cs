@@ -44,7 +44,7 @@ public class TV : InteractableObject
     public TapeEvent DisablePauseTapeEvent;
 
     public bool TVIsPaused { get; set; }
-    private bool _pauseUnlocked = true;
+    private bool _pauseUnlocked = false;
     public bool PauseUnlocked { get => _pauseUnlocked; set => _pauseUnlocked = value; }
     private HoldableObject currentTapeHoldable;
 
