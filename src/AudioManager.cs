@@ -74,33 +74,31 @@ public class AudioManager : Singleton<AudioManager>
     /// </summary>
     private void Update()
     {
-        if (Singleton<MenuManager>.Instance != null)
+        // While the game is paused nothing is released or removed, so paused instances stay
+        // tracked. With no menu manager nothing pauses, so finished instances are released.
+        if (Singleton<MenuManager>.Instance == null || !Singleton<MenuManager>.Instance.GameIsPaused)
         {
-            // While the game is paused nothing is released or removed, so paused instances stay
-            // tracked.
-            if (!Singleton<MenuManager>.Instance.GameIsPaused)
+            // Iterates backwards so RemoveAt does not skip the next instance.
+            for (int i = FmodInstances.Count - 1; i >= 0; i--)
             {
-                // Iterates backwards so RemoveAt does not skip the next instance.
-                for (int i = FmodInstances.Count - 1; i >= 0; i--)
+                //We can check playback state to see if the audio is still running. If it is not, we want to remove it from our buffer.
+                EventInstance instance = FmodInstances[i];
+                PLAYBACK_STATE state;
+                instance.getPlaybackState(out state);
+
+                switch (state)
                 {
-                    //We can check playback state to see if the audio is still running. If it is not, we want to remove it from our buffer.
-                    EventInstance instance = FmodInstances[i];
-                    PLAYBACK_STATE state;
-                    instance.getPlaybackState(out state);
+                    case PLAYBACK_STATE.PLAYING:
+                    case PLAYBACK_STATE.STARTING:
+                    case PLAYBACK_STATE.SUSTAINING:
+                        break;
 
-                    switch (state)
-                    {
-                        case PLAYBACK_STATE.PLAYING:
-                        case PLAYBACK_STATE.STARTING:
-                            break;
-
-                        // Any other state, including STOPPING and SUSTAINING, releases the
-                        // instance and stops tracking it.
-                        default:
-                            instance.release();
-                            FmodInstances.RemoveAt(i);
-                            break;
-                    }
+                    // Any other state, including STOPPING, releases the instance and stops
+                    // tracking it.
+                    default:
+                        instance.release();
+                        FmodInstances.RemoveAt(i);
+                        break;
                 }
             }
         }
@@ -380,7 +378,7 @@ public class AudioManager : Singleton<AudioManager>
             if (firstInstance)
             {
                 //Just return once the first instance is found
-                return true;
+                return playing;
             }
         }
 

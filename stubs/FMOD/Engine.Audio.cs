@@ -11,6 +11,14 @@ namespace UnityEngine.StandIn
             FMOD.Studio.System.events[path] = new FMOD.Studio.System.EventInfo { length = lengthMs, is3D = is3D, parameters = parameters };
         }
 
+        /// <summary>Gives an event a sustain point that many milliseconds in: its timeline holds there, SUSTAINING, until it is stopped.</summary>
+        public static void AddAudioSustainPoint(string path, int atMs)
+        {
+            FMOD.Studio.System.EventInfo info = FMOD.Studio.System.InfoOf(path);
+            info.sustain = atMs;
+            FMOD.Studio.System.events[path] = info;
+        }
+
         static partial void ResetAudio()
         {
             FMOD.Studio.System.generation++;

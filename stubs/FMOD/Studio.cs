@@ -97,14 +97,15 @@ namespace FMOD.Studio
                 }
             }
 
-            // Moves the timeline on by the time since the last look while playing and not paused; a finite event stops at its end.
+            // Moves the timeline on by the time since the last look while playing and not paused; it holds at a sustain point (SUSTAINING until stopped), and a finite event stops at its end.
             internal void Advance()
             {
                 double now = Time.unscaledTime;
                 if (playback == PLAYBACK_STATE.PLAYING && !paused)
                 {
                     position += now - lastTime;
-                    int length = System.InfoOf(path).length;
+                    int length = System.InfoOf(path).length, sustain = System.InfoOf(path).sustain;
+                    if (sustain > 0 && position * 1000.0 >= sustain) { position = sustain / 1000.0; playback = PLAYBACK_STATE.SUSTAINING; }
                     if (length > 0 && position * 1000.0 >= length)
                     {
                         position = length / 1000.0;
@@ -224,7 +225,7 @@ namespace FMOD.Studio
     {
         internal struct EventInfo
         {
-            internal int length;
+            internal int length, sustain;
             internal bool is3D;
             internal string[] parameters;
         }

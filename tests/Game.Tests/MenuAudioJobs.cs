@@ -49,6 +49,21 @@ public class MenuAudioJobs : MenuTest
         Assert.False(AudioManager.PlaySFX("snapshot:/Quiet", null).isValid());
         Assert.Equal(-1f, AudioManager.GetFmodEventLength(RuntimeManager.PathToEventReference("snapshot:/Quiet")));
         Assert.True(Logged("Invalid fmod event passed!"));
+
+        Engine.AddAudioSustainPoint("event:/Alarm", 100);
+        EventReference alarm = RuntimeManager.PathToEventReference("event:/Alarm");
+        EventInstance held = AudioManager.PlaySFX(alarm);
+        Engine.Run(0.3f);
+        Assert.Equal(PLAYBACK_STATE.SUSTAINING, State(held));
+        Assert.Single(AudioManager.GetAllInstancesOfSfx(alarm));
+        AudioManager.StopSFX(alarm);
+        Assert.False(held.isValid());
+
+        Object.Destroy(Menus.gameObject); // a scene with no menu manager
+        Engine.Frame();
+        AudioManager.PlaySFX(door, null, PlayerInputController.Instance.transform);
+        Engine.Run(0.6f);
+        Assert.Empty(AudioManager.GetAllInstancesOfSfx(door));
     }
 
     [Fact]
@@ -66,6 +81,7 @@ public class MenuAudioJobs : MenuTest
 
         AudioManager.StopAllAudio(STOP_MODE.ALLOWFADEOUT);
         Assert.Equal((PLAYBACK_STATE.STOPPED, PLAYBACK_STATE.STOPPED), (State(hum), State(radio.EventInstance)));
+        Assert.False(AudioManager.IsPlaying(RuntimeManager.PathToEventReference("event:/Hum"), true));
     }
 }
 
