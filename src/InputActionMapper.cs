@@ -236,6 +236,14 @@ public class InputActionMapper : MenuInteractable
                     break;
                 }
             }
+
+            // This action has nothing on that pole to hand over, so the conflicting binding is
+            // simply replaced.
+            if (existingElementMap == null)
+            {
+                data.responseCallback(InputMapper.ConflictResponse.Replace);
+                return;
+            }
             existingMap = new ActionElementMap(existingElementMap);
 
             // Keyboard keys can only drive one half of an axis, so the swapped-in assignment is

@@ -15,6 +15,14 @@ public class MenuRemapJobs : MenuTest
 
     static string Label(UnityEngine.UI.Button button) => button.GetComponent<TextMeshProUGUI>().text;
 
+    static void Tap(KeyCode key)
+    {
+        Engine.PressKey(key);
+        Engine.Frame();
+        Engine.ReleaseKey(key);
+        Engine.Run(0.2f);
+    }
+
     void OpenRemap()
     {
         OpenOptions();
@@ -40,15 +48,19 @@ public class MenuRemapJobs : MenuTest
         Engine.Run(0.15f);
         Assert.Equal("Listening...", Label(MoveRow.PositiveAxisButton));
         Assert.False(MoveRow.PositiveAxisButton.enabled);
-        Engine.PressKey(KeyCode.D);
-        Engine.Frame();
-        Engine.ReleaseKey(KeyCode.D);
-        Engine.Run(0.2f);
+        Tap(KeyCode.D);
 
         Assert.Equal("D", Label(MoveRow.PositiveAxisButton));
         Assert.True(MoveRow.PositiveAxisButton.enabled);
         Assert.Equal(new[] { KeyCode.D }, Keys(1, Pole.Positive));
         Assert.Equal(new[] { KeyCode.W }, Keys(0, Pole.Positive));
+
+        Engine.ClickUI(MoveRow.NegativeAxisButton.gameObject);
+        Engine.Run(0.15f);
+        Tap(KeyCode.A);
+        Assert.Equal("A", Label(MoveRow.NegativeAxisButton));
+        Assert.Equal(new[] { KeyCode.A }, Keys(1, Pole.Negative));
+        Assert.Empty(Keys(0, Pole.Negative));
 
         Remap.GoToPreviousScreen();
         Assert.Contains("\"element\":\"D\"", PlayerPrefs.GetString("Rewired.Player0.Maps"));
