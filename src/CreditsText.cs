@@ -29,6 +29,11 @@ public class CreditsText : MonoBehaviour
         UpdateText();
     }
 
+    private void OnDestroy()
+    {
+        ScriptableObjectSingleton<DorvodorLocalization>.Instance.Event_OnLanguageChanged -= UpdateText;
+    }
+
     /// <summary>
     /// Censored lines show CensorText until enough secret tapes are unlocked. Lines with a birthday
     /// number always show the translated text instead.

@@ -11,5 +11,10 @@ public abstract class MenuInteractable : MonoBehaviour
         ScriptableObjectSingleton<DorvodorLocalization>.Instance.Event_OnLanguageChanged += UpdateText;        
     }
 
+    private void OnDestroy()
+    {
+        ScriptableObjectSingleton<DorvodorLocalization>.Instance.Event_OnLanguageChanged -= UpdateText;
+    }
+
     public abstract void UpdateText();
 }

@@ -61,6 +61,11 @@ public class MenuCreditsJobs : MenuTest
         SaveManager.Instance.Data.SetVariable("SecretTapesUnlocked", 2);
         DorvodorLocalization.Instance.ChangeLanguage(0);
         Assert.Equal(("Music", "Secret Singer", "Call 42 now"), (music.text, secret.text, call.text));
+
+        Object.Destroy(roll.gameObject);
+        Engine.Frame();
+        DorvodorLocalization.Instance.ChangeLanguage(6);
+        Assert.Equal("Music", music.text);
     }
 
     [Fact]

@@ -29,6 +29,11 @@ public class MenuLocalizationJobs : MenuTest
         menu.gameObject.SetActive(false);
         menu.gameObject.SetActive(true);
         Assert.Equal(("Branco", "Desligado", "Vermelho"), (toggle.LabelText.text, toggle.ToggleText.text, slider.SliderLabelText.text));
+
+        Object.Destroy(button.gameObject);
+        Engine.Frame();
+        DorvodorLocalization.Instance.ChangeLanguage(6);
+        Assert.Equal("Amarelo", button.ButtonText.text);
     }
 
     [Fact]
