@@ -381,6 +381,8 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
 
         TargetFPS.InitalizeToggle(targetFPS, this.targetFPS);
 
+        Resolution.InitalizeToggle(PlayerPrefs.GetInt("Resolution"), Resolution.valueNames);
+
         setQualatyLevel = -1;
         setTargetFPS = -1;
         setVsync = -1;

@@ -187,9 +187,10 @@ public class MenuScreenJobs : MenuTest
 
         Graphics.Fullscreen.Button_IncreaseToggleValue();
         Graphics.QualatyLevel.Button_IncreaseToggleValue();
+        Graphics.Resolution.Button_IncreaseToggleValue();
         Graphics.GoToPreviousScreen();
         Options.GraphicsButton();
-        Assert.Equal((4, 1), (Graphics.QualatyLevel.GetValueAsInt(), Graphics.Fullscreen.GetValueAsInt()));
+        Assert.Equal((4, 1, 2), (Graphics.QualatyLevel.GetValueAsInt(), Graphics.Fullscreen.GetValueAsInt(), Graphics.Resolution.GetValueAsInt()));
         Graphics.VSync.Button_IncreaseToggleValue();
         Graphics.Button_ApplyGraphicsSettings();
         Assert.True(Screen.fullScreen);
