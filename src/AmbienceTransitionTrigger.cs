@@ -139,7 +139,7 @@ public class AmbienceTransitionTrigger : MonoBehaviour
 					var direct = depthCamera / depthCenter;
 					mixValue *= direct;
 
-					if (cameraCenter > doorwayDistance)
+					if (cameraCenter > depthCenter)
 					{
 						mixValue = 0f;
 					}
@@ -284,6 +284,7 @@ public class AmbienceTransitionTrigger : MonoBehaviour
 			if (boxCollider == false)
 			{
 				boxCollider = gameObject.AddComponent<BoxCollider>();
+				boxCollider.isTrigger = true;
 			}
 		}
 

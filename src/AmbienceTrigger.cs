@@ -23,6 +23,11 @@ public class AmbienceTrigger : MonoBehaviour {
 	    AudioManager.onVolumeChanged += UpdateVolume;
     }
 
+    private void OnDestroy()
+    {
+	    AudioManager.onVolumeChanged -= UpdateVolume;
+    }
+
     private void UpdateVolume(float volume)
     {
 	    if (playerInBounds)

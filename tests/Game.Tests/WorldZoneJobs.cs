@@ -182,19 +182,17 @@ public class WorldZoneJobs : WorldTest
         string seen = "";
         room.onPlayerEnterTrigger = () => seen += "in ";
         room.onPlayerExitTrigger = () => seen += "out ";
-        Trigger<AmbienceTrigger>("Hum", new Vector3(0f, 0.6f, 5f), 2f, a => { a.parameter = "Hum"; a.maxValue = 0.8f; });
+        var hum = Trigger<AmbienceTrigger>("Hum", new Vector3(0f, 0.6f, 5f), 2f, a => { a.parameter = "Hum"; a.maxValue = 0.8f; });
         Make<AmbienceTransitionTrigger>("Doorway", d =>
         {
             d.transform.position = new Vector3(0f, 0f, 10f);
-            var box = d.gameObject.AddComponent<BoxCollider>();
-            box.isTrigger = true;
-            box.center = new Vector3(0f, 0f, 2f);
-            box.size = Vector3.one * 4f;
             d.parameter = "Blend";
             d.maxValue = 1f;
             d.doorwaySize = new Vector2(2f, 3f);
             d.occlusionSourceDistance = 1f;
             d.occlusionFadeDistance = 4f;
+            // The editor adds the doorway's box when it draws the selected doorway's gizmos.
+            d.GetType().GetMethod("OnDrawGizmosSelected", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(d, null);
         });
         Assert.Equal(LayerMask.NameToLayer("PlayerOnly"), room.gameObject.layer);
         Player.ToggleMovement(true);
@@ -204,6 +202,10 @@ public class WorldZoneJobs : WorldTest
         Assert.True(room.IsPlayerInTrigger);
         Assert.Equal(0.8f, Global("Hum"), 4);
         AudioManager.SetVolume(0.5f);
+        Assert.Equal(0.4f, Global("Hum"), 4);
+        Object.Destroy(hum.gameObject);
+        Engine.Frame();
+        AudioManager.SetVolume(0.2f);
         Assert.Equal(0.4f, Global("Hum"), 4);
         Hold(KeyCode.W, 0.4f);
         AudioManager.SetVolume(1f);
