@@ -67,10 +67,10 @@ public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalizati
     public void SetDefaultLanguage()
     {
         List<string> allLanguagesCode = LocalizationManager.GetAllLanguagesCode();
-        // The culture's two-letter prefix matches a code or a code's region form, such as "pt" and
-        // pt-BR. Chinese also needs the full name, such as zh-CN against zh-TW, since both share
-        // "zh". With no match, index 0 is used.
-        string value = System.Globalization.CultureInfo.CurrentCulture.Name.Substring(0,2);
+        // The culture's two-letter language name matches a code or a code's region form, such as
+        // "pt" and pt-BR. Chinese also needs the full name, such as zh-CN against zh-TW, since both
+        // share "zh". With no match (the invariant culture's "iv", say), index 0 is used.
+        string value = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
 
         int num = 0;
         for (int i = 0; i < allLanguagesCode.Count; i++)
