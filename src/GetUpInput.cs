@@ -18,8 +18,8 @@ public class GetUpInput : Singleton<GetUpInput> {
 
     public void InitializeGetUpInput(TapeComponent tape) {
         Debug.Log("Initialize Get Up Input");
-        // The subscription is added on every call and never removed here, so a tape passed in more
-        // than once will invoke InputTimeout more than once.
+        // Removed first, so a tape passed in more than once invokes InputTimeout once.
+        tape.TapeSceneTimedOut -= InputTimeout;
         tape.TapeSceneTimedOut += InputTimeout;
 
         currentTape = tape;

@@ -35,7 +35,9 @@ public class TypingInput : Singleton<TypingInput>
 
     public void InitalizeTypingInput(TapeComponent tape)
     {
-        // A scene timeout ends the input the same way an answer does.
+        // A scene timeout ends the input the same way an answer does. Removed first, so a tape's
+        // later scenes do not add it again.
+        tape.TapeSceneTimedOut -= InputTimeout;
         tape.TapeSceneTimedOut += InputTimeout;
         currentTape = tape;
         allowAnyInput = tape.CurrentScene.allowAnyInput;

@@ -143,6 +143,8 @@ namespace TalmeRa.Dorvodor.FirstGame
                 InteractClickable.SetClickable(false, false);
                 foreach (ClickableObject obj in AdditionalInteractClickables)
                 {
+                    if (obj == null)
+                        continue;
                     obj.SetClickable(false, false);
                 }
             }
