@@ -249,9 +249,13 @@ public class CombinationLock : InteractableObject
         }
 
 
-        // Either clickable of the wheel identifies it, so the right side is passed to toggle both
-        // back.
-        ToggleDialClickable(obj.RightSideClickable.gameObject);
+        // Both sides of the wheel turn back on, unless the player has left the lock or it has
+        // opened meanwhile.
+        if (!LockIsOpen && PlayerInputController.Instance.CurrentInteractable == this)
+        {
+            obj.LeftSideClickable.SetClickable(true);
+            obj.RightSideClickable.SetClickable(true);
+        }
     }
 
 

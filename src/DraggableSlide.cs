@@ -75,13 +75,12 @@ public class DraggableSlide : Resettable
             // Check max offset
             if (limitOffset)
             {
-                // Trims the step so the handle stops at the limit. The side is taken from the
-                // current position, so a handle at 0 is trimmed as if positive.
+                // Trims the step so the handle stops at the limit on the side the step ends on.
                 if (MathF.Abs(handleLocalPosition.x + direction.x) > maxOffset.x)
                 {
                     float excess = MathF.Abs(MathF.Abs(handleLocalPosition.x + direction.x) - maxOffset.x);
 
-                    if (handleLocalPosition.x < 0)
+                    if (handleLocalPosition.x + direction.x < 0)
                     {
                         direction.x += excess;
                     }
@@ -98,7 +97,7 @@ public class DraggableSlide : Resettable
                 {
                     float excess = MathF.Abs(MathF.Abs(handlePerpendicularAxis + direction.y) - maxOffset.y);
 
-                    if (handlePerpendicularAxis < 0)
+                    if (handlePerpendicularAxis + direction.y < 0)
                     {
                         direction.y += excess;
                     }

@@ -169,8 +169,14 @@ public class GridPoint : Resettable
 	public void UnassignPiece(TrainPiece piece)
 	{
 		piece.AssignGridPoint(null);
-		pieces.Remove(piece);
-		UpdateClickable();
+		// AssignPiece listed the piece in every cell it covers, so each of them lets it go.
+		for (int i = 0; i < trainSet.points.Count; i++)
+		{
+			if (trainSet.points[i].pieces.Remove(piece))
+			{
+				trainSet.points[i].UpdateClickable();
+			}
+		}
 	}
 
 	public void PlacePiece(GameObject gameObject, float rotation, bool parent)

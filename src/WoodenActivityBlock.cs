@@ -591,12 +591,19 @@ public class WoodenActivityBlock : Resettable
 		// over 3 s.
 		rewardedTape.canPickUp = false;
 		rewardedTape.Clickable.SetClickable(false, false);
-		// This assumes an interactable is still focused when the tape ends. The cutscene waits for
-		// it to zoom out.
-		Singleton<PlayerInputController>.Instance.CurrentInteractable.onZoomOutEndOneShot += delegate (InteractableObject interactable) {
+		System.Action<InteractableObject> playCutscene = delegate (InteractableObject interactable) {
 			Singleton<CutsceneManager>.Instance.PlayAudioCutscene(houseFireCutscene);
 			rewardedTape.Disappear(3f);
 		};
+		// The cutscene waits for a focused interactable to zoom out, or plays at once without one.
+		if (Singleton<PlayerInputController>.Instance.CurrentInteractable != null)
+		{
+			Singleton<PlayerInputController>.Instance.CurrentInteractable.onZoomOutEndOneShot += playCutscene;
+		}
+		else
+		{
+			playCutscene(null);
+		}
 	}
 
 	void SpawnFryingPan()

@@ -68,7 +68,9 @@ public class PuzzlesOnePadlockJobs : PuzzlesOneTest
         Click(padlock.CombinationWheels[0].RightSideClickable);
         Click(padlock.CombinationWheels[1].LeftSideClickable);
         PlayerCamera.Instance.Button_BackButtonPressed();
-        Engine.Run(4f);
+        Engine.Run(0.6f);
+        Assert.False(padlock.CombinationWheels[1].LeftSideClickable.CanClick); // the dial stopped turning after the back
+        Engine.Run(3.4f);
         Assert.True(padlock.LockIsOpen);
         Assert.False(door.activeSelf);
         Assert.True(Achieved("DATABASE_ACHIEVEMENT_1_0"));

@@ -144,7 +144,7 @@ public class PuzzlesTwoMicroficheJobs : EngineTest
         (reader.imageContainer, reader.backingImage, reader.image, reader.blurImage) = ((RectTransform)Rect<Image>("Container").transform, Rect<Image>("Backing"), Rect<Image>("Image"), Rect<Image>("Blur"));
         (reader.blurImage.material, reader.lightSource) = (Mat("Blur"), Add<Light>());
         (reader.zoomDial, reader.focusDial, reader.rotateDial) = (Dial("Zoom", -0.15f), Dial("Focus", 0), Dial("Rotate", 0.15f));
-        reader.tray = Add<DraggableSlide>("Tray", V(0.3, 1.05, 1.3), go.transform, t => (t.clickableObject, t.handle, t.sensitivity, t.allowPerpendicularDirection) = (t.GetComponent<ClickableObject>(), Spot("Plate", parent: t.transform), 0.001f, true), clickable: true, size: 0.05f);
+        reader.tray = Add<DraggableSlide>("Tray", V(0.3, 1.05, 1.3), go.transform, t => (t.clickableObject, t.handle, t.sensitivity, t.allowPerpendicularDirection, t.limitOffset, t.maxOffset) = (t.GetComponent<ClickableObject>(), Spot("Plate", parent: t.transform), 0.001f, true, true, new Vector2(0.05f, 0.05f)), clickable: true, size: 0.05f);
         reader.trayInsertClickable = Add<ClickableObject>("TrayInsert", V(0.3, 1.2, 1.3), go.transform, size: 0.08f);
         (reader.trayInsertedPosition, reader.trayEjectedPosition, reader.microficheTrayPosition) = (Spot("Inserted", V(0.3, 1.05, 1.3), go.transform), Spot("Ejected", V(0.3, 1.05, 1.2), go.transform), Spot("CardSpot", V(0.3, 0.9, 1.5), go.transform));
         go.SetActive(true);
@@ -171,6 +171,11 @@ public class PuzzlesTwoMicroficheJobs : EngineTest
         NotEqual(Quaternion.identity, reader.imageContainer.localRotation);
         Turn(reader.tray, 0, -100);
         True(reader.backingImage.rectTransform.localPosition.y != 0);
+        Press(reader.tray);
+        Engine.MoveMouse(0, 200);
+        Engine.Frame();
+        Equal(-0.05f, reader.tray.handle.localPosition.y, 4); // one step stops at the far limit
+        Release();
 
         UI(Back, 1);
         Click(reader.trayInsertClickable);

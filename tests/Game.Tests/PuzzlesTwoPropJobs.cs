@@ -162,6 +162,7 @@ public class PuzzlesTwoPropJobs : EngineTest
         (engine.crashSfx, engine.incorrectEndSfx, engine.correctEndSfx) = (Sfx("train/crash"), Sfx("train/wrong"), Sfx("train/right"));
         var paris = Piece<TrainPiece>("Paris", V(0.4, 1.2, 1.1), TrainPieceType.Paris);
         var london = Piece<TrainPiece>("London", V(0.6, 1.2, 1.1), TrainPieceType.London);
+        london.occupiedSpaces.Add(new Vector2(1, 0)); // turned 180, it covers the start cell too
         (paris.ghostPrefab, london.ghostPrefab) = (ghost.gameObject, ghost.gameObject);
         Done();
         GridPoint startCell = set.points[0], middle = set.points[1];
