@@ -156,14 +156,15 @@ public class DraggableEmblemPath : MonoBehaviour
             distToIntersection = CorrectCircleDistance(distToIntersection);
 
             // Direction decides which side of point1 counts; a crossing behind the move is ignored
-            // even if it is close.
-            bool increasing = distance2 > distance1;
+            // even if it is close. A move or crossing over the 0/360 seam reads the other way round.
+            bool increasing = (distance2 > distance1) != (Mathf.Abs(distance1 - distance2) > distanceBetweenPoints);
+            bool intersectionWraps = Mathf.Abs(distance1 - intersectionDist) > distToIntersection;
 
             if(distToIntersection < distanceBetweenPoints + padding && distToIntersection < closestDist)
             {
                 if (increasing)
                 {
-                    if (intersectionDist > distance1)
+                    if ((intersectionDist > distance1) != intersectionWraps)
                     {
                         closestDist = distToIntersection;
                         closestIntersection = intersections[i];
@@ -171,7 +172,7 @@ public class DraggableEmblemPath : MonoBehaviour
                 }
                 else
                 {
-                    if (intersectionDist < distance1)
+                    if ((intersectionDist < distance1) != intersectionWraps)
                     {
                         closestDist = distToIntersection;
                         closestIntersection = intersections[i];
@@ -272,7 +273,7 @@ public class DraggableEmblemPath : MonoBehaviour
     public void AddLineToLineIntersection(DraggableEmblemPath line1, DraggableEmblemPath line2, List<IntersectionInfo> intersections, DraggableEmblemPath addPath)
     {
         Vector3 line1A = line1.lineEnd;
-        Vector3 line2A = line2.lineEnd;
+        Vector3 line2A = line1.transform.InverseTransformDirection(line2.transform.rotation * line2.lineEnd);
 
         Vector3 line1LocalPos = line1.transform.InverseTransformDirection(line2.transform.position - line1.transform.position);
 
@@ -291,7 +292,7 @@ public class DraggableEmblemPath : MonoBehaviour
         Vector3 lineCircleLocalPos = circle.transform.InverseTransformDirection(line.transform.position - circle.transform.position);
 
         Vector3 v1 = lineCircleLocalPos;
-        Vector3 v2 = v1 + line.lineEnd;
+        Vector3 v2 = v1 + circle.transform.InverseTransformDirection(line.transform.rotation * line.lineEnd);
 
         // Solved in the circle's local plane, with the line running from its start to start plus
         // lineEnd.
@@ -299,7 +300,7 @@ public class DraggableEmblemPath : MonoBehaviour
 
         if (result >= 1)
         {
-            Vector3 worldIntersection = circle.transform.position + (transform.rotation * (Vector3)intersection1);
+            Vector3 worldIntersection = circle.transform.position + (circle.transform.rotation * (Vector3)intersection1);
             Vector3 closestPointLine = line.GetClosestPoint(worldIntersection);
 
             // The circle solution treats the line as unbounded, so a point is kept only if it
@@ -312,7 +313,7 @@ public class DraggableEmblemPath : MonoBehaviour
 
         if (result >= 2)
         {
-            Vector3 worldIntersection = circle.transform.position + (transform.rotation * (Vector3)intersection2);
+            Vector3 worldIntersection = circle.transform.position + (circle.transform.rotation * (Vector3)intersection2);
             Vector3 closestPointLine = line.GetClosestPoint(worldIntersection);
 
             if ((worldIntersection - closestPointLine).magnitude < 0.01f)

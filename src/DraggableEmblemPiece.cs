@@ -118,8 +118,8 @@ public class DraggableEmblemPiece : ClickableObject
         }
         else
         {
-            // Roughly 0 to 1 relative to speed, though frame time also scales it.
-            StartDrag(moveDelta / maxMoveDistance);
+            // 0 to 1 of the most the piece may move this frame.
+            StartDrag(moveDelta / (maxMoveDistance * Time.deltaTime));
         }
     }
 

@@ -55,7 +55,7 @@ public class PuzzlesTwoBlockJobs : EngineTest
         var path = Add<DraggableEmblemPath>("Path", V(0.8, 1.2, 1.45), drag.transform, p => p.lineEnd = V(0.4, 0, 0));
         for (int i = 0; i < 3; i++)
             slots[i] = Add<DraggableEmblemSlot>("Slot" + i, V(0.8 + 0.2 * i, 1.2, 1.45), path.transform, s => s.slotSize = 0.06f);
-        DraggableEmblemPiece Piece(int at) => Add<DraggableEmblemPiece>("Piece", slots[at].transform.position, slots[at].transform, p => p.pieceSize = 0.05f, size: 0.1f);
+        DraggableEmblemPiece Piece(int at) => Add<DraggableEmblemPiece>("Piece", slots[at].transform.position, slots[at].transform, p => (p.pieceSize, p.dragParamName, p.globalParameter) = (0.05f, "block/drag", true), size: 0.1f);
         (piece1, piece2) = (Piece(0), Piece(2));
         drag.solutions.Add(new DragEmblemActivitySolution { matches = { new() { piece = piece1, slot = slots[1] } } });
 
@@ -128,6 +128,11 @@ public class PuzzlesTwoBlockJobs : EngineTest
     public void FlipButtonStepsAndReportsSolutions()
     {
         Build();
+        // Train set, piggy bank and toy ending done: the second main solution gives episode 6.
+        foreach (var done in new[] { CompletedTrainSet, CompletedPiggyBank, ToyEndingObtained }) Save.SetVariable(done, true);
+        (block.episode6Tape, block.houseFireCutscene) = (Prop("Ep6Tape", V(0, 1.5, 1.5), active: false), Cutscene("fire"));
+        block.tapeEndEvents.Add(Ev("TapeEnd"));
+        InsertTape(Tape("Ep5", V(3, 0.2, 0), Scene("Ep5")));
         enableSides.Run();
         Zoom(flip);
         Quaternion start = button.transform.rotation;
@@ -144,6 +149,12 @@ public class PuzzlesTwoBlockJobs : EngineTest
         True(Quaternion.Angle(start, button.transform.rotation) < 0.1f);
         True(Solved(3));
         False(Solved(0));
+
+        Engine.Run(0.5f);
+        True(On(block.episode6Tape) && block.animator.GetBool("ep6"));
+        UI(Back, 1);
+        block.tapeEndEvents[0].Run(); // the tape ends with nothing zoomed in
+        True(Playing("fire"));
     }
 
     [Fact]
@@ -152,7 +163,11 @@ public class PuzzlesTwoBlockJobs : EngineTest
         Build();
         enableSides.Run();
         Zoom(drag);
+        FMODUnity.RuntimeManager.StudioSystem.setParameterByName("block/drag", 0);
         Press(piece1);
+        Aim(slots[1].gameObject);
+        Engine.Frame();
+        True(Global("block/drag") > 0.9f); // at full speed
         DragTo(V(0.87, 1.2, 1.45));
         Engine.Run(0.3f);
         Release();
@@ -168,6 +183,18 @@ public class PuzzlesTwoBlockJobs : EngineTest
         Equal((slots[1], piece1, null), (piece1.currentSlot, slots[1].piece, slots[0].piece));
         Equal(slots[1].transform.position, piece1.transform.position);
         True(Solved(4) && Logged("Failed to solve block activity: solution not enabled"));
+
+        // A line's crossings with a turned line and a turned circle.
+        DraggableEmblemPath Path(Vector3 at, System.Action<DraggableEmblemPath> setup)
+        {
+            DraggableEmblemPath p = Add("Crossing", at, setup: setup);
+            p.transform.rotation = Quaternion.Euler(0, 0, 90);
+            return p;
+        }
+        DraggableEmblemPath line = Add<DraggableEmblemPath>("Line", V(0, 3, 0), setup: p => p.lineEnd = V(1, 0, 0));
+        line.connections = new() { Path(V(0.5, 2.5, 0), p => p.lineEnd = V(1, 0, 0)), Path(V(0.5, 3, 0), p => (p.shape, p.radius) = (DraggableEmblemPathShape.Circle, 0.25f)) };
+        var found = line.GetIntersections();
+        True(found.Count == 3 && System.Array.TrueForAll(new[] { V(0.5, 3, 0), V(0.25, 3, 0), V(0.75, 3, 0) }, at => found.Exists(i => i.position == at)));
     }
 
     [Fact]
