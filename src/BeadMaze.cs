@@ -354,8 +354,8 @@ public class BeadMaze : LibraryProp
             if (hit.collider.name == "S_Bead_07")
             {
                 Interact();
-                // Pushing bead 07 forward pulls 08, 09 and 10 back. Beads 05 and 06 are left
-                // unlocked.
+                // Pushing bead 07 forward pulls 08, 09 and 10 back; moving it back takes 05 and 06
+                // back too.
                 if (!ac_beads.GetBool("MoveBead07") && CanBead07Move)
                 {
                     //End of chain
@@ -396,9 +396,13 @@ public class BeadMaze : LibraryProp
                         ac_beads.SetBool("MoveBead06", false);
                         AudioManager.PlaySFX(greenTrack, null, this.transform);
                     }
+                    CanBead05Move = false;
+                    CanBead06Move = false;
                     CanBead07Move = false;
                     ac_beads.SetBool("MoveBead07", false);
                     AudioManager.PlaySFX(greenTrack, null, this.transform);
+                    StartCoroutine(WaitForBead05());
+                    StartCoroutine(WaitForBead06());
                     StartCoroutine(WaitForBead07());
                 }
             }

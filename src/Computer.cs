@@ -203,7 +203,10 @@ public class Computer : InteractableObject {
         // A secret-tape customer gets the tape button instead of Go back; clicking it shows an
         // error screen and gives the tape.
         if (info.secretTape) {
-            CreateButton(secretTapeText, () => {
+            Button tapeButton = null;
+            tapeButton = CreateButton(secretTapeText, () => {
+                // The tape comes once; the button stays but cannot be clicked again.
+                tapeButton.interactable = false;
                 DisplayScreen(errorScreen);
                 errorText.text = "ERROR: UNKNOWN";
                 // This captures latestInfo when the click happens, which by then is this customer.

@@ -144,8 +144,8 @@ public class DraggableDial : Resettable {
                     StopDrag();
 
                 } else {
-                    // Reaches 1 when the delta sits at the maxDragZone cap.
-                    StartDrag(Mathf.Abs(delta) / (maxDragZone * sensitivity));
+                    // Reaches 1 when the delta sits at the maxDragZone cap; with no cap any turn is 1.
+                    StartDrag(maxDragZone > 0 ? Mathf.Abs(delta) / (maxDragZone * sensitivity) : 1f);
                 }
 
                 onDialChanged?.Invoke(delta);

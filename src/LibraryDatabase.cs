@@ -124,10 +124,14 @@ public class LibraryDatabase : ScriptableObject
         {
             foreach (CustomerInfo customer in GetAllCustomers())
             {
+                // A customer with an empty first or last name has no initials to match.
+                if (customer.firstName.Length == 0 || customer.lastName.Length == 0)
+                {
+                    continue;
+                }
                 Debug.Log(customer.firstName[0].ToString().ToLower() + " : " + text[0].ToString().ToLower());
                 Debug.Log(customer.lastName[0].ToString().ToLower() + " : " + text[1].ToString().ToLower());
 
-                // Throws on a customer with an empty first or last name.
                 if (customer.firstName[0].ToString().ToLower() == text[0].ToString().ToLower())
                 {
                     if (customer.lastName[0].ToString().ToLower() == text[1].ToString().ToLower())

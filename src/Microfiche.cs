@@ -30,8 +30,17 @@ public class Microfiche : HoldableObject
         UpdateMaterial();
     }
 
+    // The texture last copied out of an atlas for this sheet.
+    Texture2D copiedTexture;
+
     public void UpdateMaterial()
     {
+        // A copy made for the sprite before is this sheet's own, so it goes with the change.
+        if (copiedTexture != null)
+        {
+            Destroy(copiedTexture);
+        }
+
         if (sprite == null)
         {
             // Using material creates a per-renderer instance, so sheets do not share textures.
@@ -45,8 +54,8 @@ public class Microfiche : HoldableObject
     public Texture2D TextureFromSprite(Sprite sprite)
     {
         // An atlas sprite is copied into a new texture of its own rect. The texture must be
-        // readable, and every call allocates a new texture.
-        if (sprite.rect.width != sprite.texture.width)
+        // readable, and every call allocates a new texture, kept to be destroyed on the next change.
+        if (sprite.rect.width != sprite.texture.width || sprite.rect.height != sprite.texture.height)
         {
             Texture2D newText = new Texture2D((int)sprite.rect.width, (int)sprite.rect.height);
             Color[] newColors = sprite.texture.GetPixels((int)sprite.textureRect.x,
@@ -55,6 +64,7 @@ public class Microfiche : HoldableObject
                                                          (int)sprite.textureRect.height);
             newText.SetPixels(newColors);
             newText.Apply();
+            copiedTexture = newText;
             return newText;
         }
         else

@@ -257,6 +257,8 @@ public class MicrofichePuzzle : Resettable
 		{
 			return;
 		}
+		// One burn a card: a second unpause during it starts no other.
+		TV.Instance.onUnPauseTV -= OnUnPauseTV;
 		// Static is cleared before the burn, so Event_OnHeldItemChanged will not re-enable the
 		// deposit mid-burn.
 		tvIsStatic = false;
