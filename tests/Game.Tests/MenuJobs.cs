@@ -4,8 +4,6 @@ using Xunit;
 
 public class MenuPauseJobs : MenuTest
 {
-    static void Tap(KeyCode key) { Engine.PressKey(key); Engine.Frame(); Engine.ReleaseKey(key); Engine.Frame(); }
-
     [Fact]
     public void PauseKeyOpensMenuStopsTimeAndRemapBlocksUnpause()
     {

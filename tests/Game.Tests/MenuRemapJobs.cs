@@ -15,14 +15,6 @@ public class MenuRemapJobs : MenuTest
 
     static string Label(UnityEngine.UI.Button button) => button.GetComponent<TextMeshProUGUI>().text;
 
-    static void Tap(KeyCode key)
-    {
-        Engine.PressKey(key);
-        Engine.Frame();
-        Engine.ReleaseKey(key);
-        Engine.Run(0.2f);
-    }
-
     void OpenRemap()
     {
         OpenOptions();
@@ -49,6 +41,7 @@ public class MenuRemapJobs : MenuTest
         Assert.Equal("Listening...", Label(MoveRow.PositiveAxisButton));
         Assert.False(MoveRow.PositiveAxisButton.enabled);
         Tap(KeyCode.D);
+        Engine.Run(0.2f);
 
         Assert.Equal("D", Label(MoveRow.PositiveAxisButton));
         Assert.True(MoveRow.PositiveAxisButton.enabled);
@@ -58,6 +51,7 @@ public class MenuRemapJobs : MenuTest
         Engine.ClickUI(MoveRow.NegativeAxisButton.gameObject);
         Engine.Run(0.15f);
         Tap(KeyCode.A);
+        Engine.Run(0.2f);
         Assert.Equal("A", Label(MoveRow.NegativeAxisButton));
         Assert.Equal(new[] { KeyCode.A }, Keys(1, Pole.Negative));
         Assert.Empty(Keys(0, Pole.Negative));

@@ -53,6 +53,8 @@ public abstract class MenuTest : EngineTest, IDisposable
         return c;
     }
 
+    protected static void Tap(KeyCode key) { Engine.PressKey(key); Engine.Frame(); Engine.ReleaseKey(key); Engine.Frame(); }
+
     protected static T Live<T>(T c) where T : Component { c.transform.root.gameObject.SetActive(true); return c; }
 
     /// <summary>An emitter that plays "event:/Radio" from its Start.</summary>
