@@ -104,8 +104,9 @@ namespace FMOD.Studio
                 if (playback == PLAYBACK_STATE.PLAYING && !paused)
                 {
                     position += now - lastTime;
-                    int length = System.InfoOf(path).length, sustain = System.InfoOf(path).sustain;
-                    if (sustain > 0 && position * 1000.0 >= sustain) { position = sustain / 1000.0; playback = PLAYBACK_STATE.SUSTAINING; }
+                    System.EventInfo info = System.InfoOf(path);
+                    int length = info.length;
+                    if (info.sustain > 0 && position * 1000.0 >= info.sustain) { position = info.sustain / 1000.0; playback = PLAYBACK_STATE.SUSTAINING; }
                     if (length > 0 && position * 1000.0 >= length)
                     {
                         position = length / 1000.0;
