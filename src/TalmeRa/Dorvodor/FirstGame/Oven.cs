@@ -428,7 +428,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 				if (successfulRecepie != CakeCandleRecepie)
 				{
 					// Steam may be absent; the save still happens without it.
-					if ((bool)Singleton<DorvodorSteamworks>.Instance)
+					if (Singleton<DorvodorSteamworks>.Instance)
 					{
 						if (successfulRecepie == ApplePieRecepie)
 						{
@@ -486,7 +486,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 			}
 			if (vomitSecretTape)
 			{
-				if ((bool)Singleton<DorvodorSteamworks>.Instance)
+				if (Singleton<DorvodorSteamworks>.Instance)
 				{
 					Singleton<DorvodorSteamworks>.Instance.UnlockAchievement("PIE_SECRET_ACHIEVEMENT_1_8");
 				}
