@@ -153,15 +153,15 @@ namespace TalmeRa.Dorvodor.FirstGame
 				OvenInsideClickable.SetClickable(holdableObject == null, false);
 			}
 		}
-		private void ToggleDialClickable(GameObject obj)
+		private void ToggleDialClickable(GameObject dial)
 		{
-			if (obj == OvenTimeDial.gameObject)
+			if (dial == OvenTimeDial.gameObject)
 			{
 				// The dial is disabled here and re-enabled when its turn animation ends, so clicks
 				// during a turn are ignored.
 				OvenTimeDial.SetClickable(!OvenTimeDial.CanClick, false);
 			}
-			if (obj == OvenTempratureDial.gameObject)
+			if (dial == OvenTempratureDial.gameObject)
 			{
 				OvenTempratureDial.SetClickable(!OvenTempratureDial.CanClick, false);
 			}
@@ -202,10 +202,10 @@ namespace TalmeRa.Dorvodor.FirstGame
 			}
 			StartCoroutine(RotateOvenDialRoutine(clickedObj, rotationDivisions));
 		}
-		private IEnumerator RotateOvenDialRoutine(GameObject obj, float rotationDivisions)
+		private IEnumerator RotateOvenDialRoutine(GameObject dial, float rotationDivisions)
 		{
 			float percentage = 0f;
-			Quaternion startRotation = obj.transform.rotation;
+			Quaternion startRotation = dial.transform.rotation;
 			// One click turns the dial by a full circle divided by the list length, e.g. 90
 			// degrees for 4 entries.
 			Quaternion endRotation = startRotation * Quaternion.Euler(0f, 0f, 360f / rotationDivisions);
@@ -219,18 +219,18 @@ namespace TalmeRa.Dorvodor.FirstGame
 					// Clamped so the loop condition can reach exactly 1 and stop.
 					percentage = 1f;
 				}
-				obj.transform.rotation = Quaternion.Lerp(startRotation, endRotation, percentage);
+				dial.transform.rotation = Quaternion.Lerp(startRotation, endRotation, percentage);
 			}
-			bool flag = false;
+			bool candleBakeStarted = false;
 			// The candle recipe fires from the dials alone, only while the door is shut.
 			if (CanUseCandleRecepie && !ovenIsOpen)
 			{
-				flag = CheckForCandleRecepie();
+				candleBakeStarted = CheckForCandleRecepie();
 			}
 			// When the candle bake starts, the dials stay locked until BakeComplete unlocks them.
-			if (!flag)
+			if (!candleBakeStarted)
 			{
-				ToggleDialClickable(obj);
+				ToggleDialClickable(dial);
 			}
 		}
 		private bool CheckForCandleRecepie()
@@ -266,8 +266,8 @@ namespace TalmeRa.Dorvodor.FirstGame
 				// when that is the dish itself.
 				if (itemInOven.transform.childCount > 0 && (itemInOven as PieTin) == null)
 				{
-					HoldableObject[] componentsInChildren = itemInOven.GetComponentsInChildren<HoldableObject>();
-					HoldableObject holdableObject = componentsInChildren[componentsInChildren.Length - 1];
+					HoldableObject[] dishHoldables = itemInOven.GetComponentsInChildren<HoldableObject>();
+					HoldableObject holdableObject = dishHoldables[dishHoldables.Length - 1];
 					holdableObject.transform.parent = null;
 					Singleton<PlayerInputController>.Instance.PutHoldableObjectIntoPlayersHand(holdableObject, false);
 					if (holdableObject == itemInOven)
@@ -288,9 +288,9 @@ namespace TalmeRa.Dorvodor.FirstGame
 				// Only tins get here because UpdateOvenInsideClickable leaves the inside clickable
 				// only for a held tin.
 				itemInOven = (Singleton<PlayerInputController>.Instance.HeldObject as PieTin);
-				HoldableObject holdableObject2 = Singleton<PlayerInputController>.Instance.DropHeldObject(false, true);
-				holdableObject2.transform.position = PieInOvenTransform.position;
-				holdableObject2.transform.rotation = PieInOvenTransform.rotation;
+				HoldableObject placedTin = Singleton<PlayerInputController>.Instance.DropHeldObject(false, true);
+				placedTin.transform.position = PieInOvenTransform.position;
+				placedTin.transform.rotation = PieInOvenTransform.rotation;
 				AudioManager.PlaySFX(PlaceTinInOvenFmodEvent, null, transform);
 			}
 			UpdateOvenInsideClickable();
@@ -330,35 +330,35 @@ namespace TalmeRa.Dorvodor.FirstGame
 			OvenTimeDial.SetClickable(false, false);
 			OvenTempratureDial.SetClickable(false, false);
 			PieTin pieTin = itemInOven as PieTin;
-			Recepie[] array = new Recepie[2]
+			Recepie[] recepies = new Recepie[2]
 			{
 				ApplePieRecepie,
 				MeatPieRecepie
 			};
 			recepieIsCorrect = false;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < recepies.Length; i++)
 			{
 				// Set before the check so after the loop it holds the matching recipe, or the last
 				// one tried.
-				successfulRecepie = array[i];
-				if (OvenTempratures[ovenTempratureIndex] != array[i].Temprature || OvenTimes[ovenTimeIndex] != array[i].Time || array[i].Ingredients.Length != pieTin.pieIngredients.Count)
+				successfulRecepie = recepies[i];
+				if (OvenTempratures[ovenTempratureIndex] != recepies[i].Temprature || OvenTimes[ovenTimeIndex] != recepies[i].Time || recepies[i].Ingredients.Length != pieTin.pieIngredients.Count)
 				{
 					continue;
 				}
 				// Counts matches over every pair, so with duplicates the count can equal the
 				// length without an exact one-to-one match.
-				int num = 0;
+				int matchCount = 0;
 				for (int j = 0; j < pieTin.pieIngredients.Count; j++)
 				{
-					for (int k = 0; k < array[i].Ingredients.Length; k++)
+					for (int k = 0; k < recepies[i].Ingredients.Length; k++)
 					{
-						if (array[i].Ingredients[k] == pieTin.pieIngredients[j])
+						if (recepies[i].Ingredients[k] == pieTin.pieIngredients[j])
 						{
-							num++;
+							matchCount++;
 						}
 					}
 				}
-				if (num == array[i].Ingredients.Length)
+				if (matchCount == recepies[i].Ingredients.Length)
 				{
 					recepieIsCorrect = true;
 					break;
