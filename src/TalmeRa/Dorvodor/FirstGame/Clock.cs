@@ -141,11 +141,11 @@ namespace TalmeRa.Dorvodor.FirstGame
             if (IsLocked)
             {
                 InteractClickable.SetClickable(false, false);
-                foreach (ClickableObject obj in AdditionalInteractClickables)
+                foreach (ClickableObject clickable in AdditionalInteractClickables)
                 {
-                    if (obj == null)
+                    if (clickable == null)
                         continue;
-                    obj.SetClickable(false, false);
+                    clickable.SetClickable(false, false);
                 }
             }
             if (IsRadio)
@@ -429,18 +429,18 @@ namespace TalmeRa.Dorvodor.FirstGame
             // Make the buttons unclickable while the hand moves
             ToggleObjClickable(clickedObj);
 
-            GameObject obj = null;
+            GameObject hand = null;
             if (clickedObj == HourForwardClickable.gameObject || clickedObj == HourBackwardClickable.gameObject)
             {
-                obj = HourHandObj;
+                hand = HourHandObj;
             }
             else
             {
-                obj = MinuteHandObj;
+                hand = MinuteHandObj;
             }
 
             // Animate the hand click
-            StartCoroutine(ClockHandRoutine(obj, isForward));
+            StartCoroutine(ClockHandRoutine(hand, isForward));
         }
 
         private System.Collections.IEnumerator CheckCorrectTimeRoutine()
@@ -528,10 +528,10 @@ namespace TalmeRa.Dorvodor.FirstGame
         /// Turns the hand 30 degrees over 1 / ClockHandTurnSpeed seconds. Each analog press, for
         /// minutes as well as hours, turns its hand 30 degrees.
         /// </summary>
-        private System.Collections.IEnumerator ClockHandRoutine(GameObject obj, bool rotateForward)
+        private System.Collections.IEnumerator ClockHandRoutine(GameObject hand, bool rotateForward)
         {
             float percentage = 0f;
-            Quaternion startRotation = obj.transform.rotation;
+            Quaternion startRotation = hand.transform.rotation;
             Quaternion endRotation = startRotation * Quaternion.Euler(0f, 0f, 30f);
             if (!rotateForward)
             {
@@ -546,9 +546,9 @@ namespace TalmeRa.Dorvodor.FirstGame
                 {
                     percentage = 1f;
                 }
-                obj.transform.rotation = Quaternion.Lerp(startRotation, endRotation, percentage);
+                hand.transform.rotation = Quaternion.Lerp(startRotation, endRotation, percentage);
             }
-            ToggleObjClickable(obj);
+            ToggleObjClickable(hand);
         }
 
         public Coroutine SpinWildlyCoroutine { get; private set; }
