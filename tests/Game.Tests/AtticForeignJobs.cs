@@ -36,7 +36,7 @@ public class AtticForeignJobs : EngineTest
         LookUntilHit album = Box<LookUntilHit>("Album", new(3, 0, 5), l => Set(l, ("keyBeStruck", Key.G)), true);
         Clef Clef(Key key) => Box<Clef>("Clef" + key, new(-3, 0, 5), c =>
         {
-            (c.gameObject.tag, c.givenForm().clefKey) = ("Clef", key);
+            (c.gameObject.tag, c.GetMusic().clefKey) = ("Clef", key);
             c.gameObject.AddComponent<Rigidbody>();
         });
         Clef a = Clef(Key.A), c = Clef(Key.C), g = Clef(Key.G);

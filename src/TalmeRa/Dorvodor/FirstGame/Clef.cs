@@ -7,7 +7,7 @@ namespace TalmeRa.Dorvodor.FirstGame {
     public class Clef : MonoBehaviour {
         [SerializeField] private Music music = new Music();
 
-        public Music givenForm() {
+        public Music GetMusic() {
             return music;
         }
     }

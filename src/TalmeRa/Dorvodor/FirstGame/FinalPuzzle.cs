@@ -32,13 +32,13 @@ namespace TalmeRa.Dorvodor.FirstGame {
         
         /// <summary>
         /// Only Clef-tagged colliders are checked, and they must carry a Clef component for
-        /// givenForm to be reached.
+        /// GetMusic to be reached.
         /// </summary>
         void OnTriggerEnter(Collider other) //Method to be invoked when the clef has collided successfully with the sheet music
         {
             if (other.tag == "Clef")
             {
-                Music fetchedMusic = other.GetComponent<Clef>().givenForm();
+                Music fetchedMusic = other.GetComponent<Clef>().GetMusic();
                 // A wrong key shows red text that clears after three seconds. A matching key runs
                 // the attached ClickableObject click, if any, then hides this object and the clef.
                 if (fetchedMusic.clefKey != clefKey) {

@@ -10,10 +10,10 @@ namespace TalmeRa.Dorvodor.FirstGame {
             /// 
             ///
             if (other.tag == "Clef") {
-                Music musicIssued = other.GetComponent<Clef>().givenForm();
+                Music music = other.GetComponent<Clef>().GetMusic();
                 // Only a clef of exactly this key hides the object; other keys and non-clef
                 // colliders are ignored.
-                if (musicIssued.clefKey == keyBeStruck)
+                if (music.clefKey == keyBeStruck)
                     {
                         gameObject.SetActive(false);
                     }
