@@ -330,8 +330,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 
         private void ClickedOnBatteryCompartment(GameObject clickedObj)
         {
-            var heldObj = Singleton<PlayerInputController>.Instance.HeldObject;
-            Battery battery = heldObj as Battery;
+            Battery battery = Singleton<PlayerInputController>.Instance.HeldObject as Battery;
 
             if (battery != null)
             {
@@ -570,8 +569,7 @@ namespace TalmeRa.Dorvodor.FirstGame
                     // buffer.
                     if(InputTextUI.text.Length == 11)
                     {
-                        string s = InputTextUI.text.Remove(0, 2);
-                        this.InputTextUI.text = s;
+                        this.InputTextUI.text = InputTextUI.text.Remove(0, 2);
                     }
 
                     this.InputTextUI.text += $" {buttonDisplayValue}";

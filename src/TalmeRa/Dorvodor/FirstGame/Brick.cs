@@ -9,8 +9,7 @@ namespace TalmeRa.Dorvodor.FirstGame
         /// </summary>
         public override bool Initialize()
         {
-            bool att = base.Initialize();
-            if(!att)
+            if(!base.Initialize())
             {
                 return false;
             }

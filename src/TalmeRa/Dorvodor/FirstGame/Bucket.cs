@@ -131,8 +131,7 @@ namespace TalmeRa.Dorvodor.FirstGame
                 // Rises by deltaTime over BucketFillTime each frame. A BucketFillTime of 0 gives
                 // infinity, and the loop ends after one frame.
                 percentage += Time.deltaTime / BucketFillTime;
-                float blendShowWeight = Mathf.Lerp(0f, 100f, percentage);
-                BucketSkinnedMesh.SetBlendShapeWeight(0, blendShowWeight);
+                BucketSkinnedMesh.SetBlendShapeWeight(0, Mathf.Lerp(0f, 100f, percentage));
             }
 
             bucketFillRoutine = null;
@@ -153,10 +152,10 @@ namespace TalmeRa.Dorvodor.FirstGame
                 }
             }
             Debug.Log("No pooled water drop objects avayable, creating a new one to use...");
-            WaterSplash newDrop = Instantiate(WaterSplash, transform).GetComponent<WaterSplash>();
-            waterSplashPool.Add(newDrop);
-            newDrop.Unpool();
-            return newDrop;
+            WaterSplash newSplash = Instantiate(WaterSplash, transform).GetComponent<WaterSplash>();
+            waterSplashPool.Add(newSplash);
+            newSplash.Unpool();
+            return newSplash;
         }
     }
 }

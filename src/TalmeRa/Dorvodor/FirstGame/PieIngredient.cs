@@ -51,7 +51,7 @@ namespace TalmeRa.Dorvodor.FirstGame
             }
             if (pieTin != null && !pieTin.IsPieFull && CanAddToPie)
             {
-                heldPieTin = heldItem as PieTin;
+                heldPieTin = pieTin;
                 heldPieTin.PieFullEvent += Event_PieFull;
             }
             else
