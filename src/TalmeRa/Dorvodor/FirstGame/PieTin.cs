@@ -103,9 +103,9 @@ namespace TalmeRa.Dorvodor.FirstGame
             {
                 Transform[] transforms = ingredient.GetComponentsInChildren<Transform>();
 
-                foreach (Transform oldTransform in transforms)
+                foreach (Transform ingredientPart in transforms)
                 {
-                    oldTransform.gameObject.layer = LayerMask.NameToLayer("HeldObjectInHand");
+                    ingredientPart.gameObject.layer = LayerMask.NameToLayer("HeldObjectInHand");
                 }
             }
 
