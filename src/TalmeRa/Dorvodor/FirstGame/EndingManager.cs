@@ -280,7 +280,7 @@ namespace TalmeRa.Dorvodor.FirstGame
             Singleton<PlayerCamera>.Instance.Cam.transform.localPosition = Vector3.zero;
             Singleton<PlayerCamera>.Instance.Cam.transform.localRotation = Quaternion.identity;
             Singleton<PlayerInputController>.Instance.endingLookEnabled = true;
-            // Sets the free-look clamp for the butcher view; the shown code does not set it back.
+            // Sets the free-look clamp for the butcher view; nothing sets it back afterwards.
             Singleton<PlayerInputController>.Instance.EndCamClamp = 100f;
             AudioManager.PlaySFX(ButcherMusic);
             yield return Singleton<PlayerCamera>.Instance.Fade(true, 2f, Color.white);
