@@ -484,7 +484,7 @@ public class AmbienceTransitionTrigger : MonoBehaviour
 		// An empty tag accepts any collider; otherwise the collider or its attached rigidbody must
 		// carry the tag.
 		if (string.IsNullOrEmpty(this.CollisionTag) || other.CompareTag(this.CollisionTag) ||
-		    (bool) (UnityEngine.Object) other.attachedRigidbody &&
+		    other.attachedRigidbody &&
 		    other.attachedRigidbody.CompareTag(this.CollisionTag))
 		{
 			playerInBounds = true;
@@ -497,7 +497,7 @@ public class AmbienceTransitionTrigger : MonoBehaviour
 	private void OnTriggerExit(Collider other)
 	{
 		if (string.IsNullOrEmpty(this.CollisionTag) || other.CompareTag(this.CollisionTag) ||
-		    (bool) (UnityEngine.Object) other.attachedRigidbody &&
+		    other.attachedRigidbody &&
 		    other.attachedRigidbody.CompareTag(this.CollisionTag))
 		{
 			playerInBounds = false;

@@ -42,7 +42,7 @@ public class AmbienceTrigger : MonoBehaviour {
     void OnTriggerEnter(Collider other)
     {
         if (string.IsNullOrEmpty(this.CollisionTag) || other.CompareTag(this.CollisionTag) ||
-            (bool) (UnityEngine.Object) other.attachedRigidbody &&
+            other.attachedRigidbody &&
             other.attachedRigidbody.CompareTag(this.CollisionTag))
         {
 	        // On exit the parameter is left at its last value; no off value is written.
@@ -55,7 +55,7 @@ public class AmbienceTrigger : MonoBehaviour {
     void OnTriggerExit(Collider other)
     {
         if (string.IsNullOrEmpty(this.CollisionTag) || other.CompareTag(this.CollisionTag) ||
-            (bool) (UnityEngine.Object) other.attachedRigidbody &&
+            other.attachedRigidbody &&
             other.attachedRigidbody.CompareTag(this.CollisionTag))
         {
 	        playerInBounds = false;

@@ -486,6 +486,6 @@ public class AudioManager : Singleton<AudioManager>
         // FMOD reports milliseconds: 2500 becomes 2.5 seconds.
         eventDesc.getLength(out int length);
 
-        return ((float)length)/1000f;
+        return length/1000f;
     }
 }

@@ -44,7 +44,7 @@ public class PlaySFXOnClick : MonoBehaviour
 		// 3D events follow this transform. Otherwise no transform is passed.
 		if (is3D)
 		{
-			AudioManager.PlaySFX(onClickFmodEvent, null, base.transform);
+			AudioManager.PlaySFX(onClickFmodEvent, null, transform);
 		}
 		else
 		{
