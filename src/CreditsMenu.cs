@@ -85,7 +85,7 @@ public class CreditsMenu : MenuSingleton<CreditsMenu>, ILocalizationTermFinder
             float speed = 0;
             // Holding the button switches to the fast speed and sets the music's "credit speed"
             // parameter to match.
-            if(Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton(4))
+            if(Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton(RewiredConsts.Action.Interact))
             {
                 speed = CreditsFastSpeed;
                 AudioManager.SetGlobalParamater("credit speed", 1f);

@@ -150,9 +150,9 @@ public class MenuManager : Singleton<MenuManager>, ILocalizationTermFinder
     // Update is called once per frame
     public void Update()
     {
-        // Action 5 toggles pause. CanPause turns the toggle off without closing a pause that is
-        // already open.
-        if(Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButtonDown(5) && CanPause)
+        // The Pause action toggles pausing. CanPause turns the toggle off without closing a
+        // pause that is already open.
+        if(Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButtonDown(RewiredConsts.Action.Pause) && CanPause)
         {
             PauseGame(!GameIsPaused);
         }

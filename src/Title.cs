@@ -203,7 +203,7 @@ public class Title : Singleton<Title>, ILocalizationTermFinder
     }
 
     /// <summary>
-    /// Fades to black, shows the letter, fades back in, then waits for Rewired action 4 before
+    /// Fades to black, shows the letter, fades back in, then waits for the Interact action before
     /// starting. NewGame starts this.
     /// </summary>
     IEnumerator NewGameRoutine()
@@ -221,7 +221,7 @@ public class Title : Singleton<Title>, ILocalizationTermFinder
         {
             yield return null;
 
-            if (Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButtonDown(4))
+            if (Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButtonDown(RewiredConsts.Action.Interact))
             {
                 waitingForInput = false;
             }
