@@ -39,25 +39,25 @@ public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalizati
                 Debug.Log("Can only add localization terms during runtime (while application is playing)\nSimply press Play and try again!");
                 return;
             }
-            string text2 = category + "/" + term;
+            string fullTerm = category + "/" + term;
             // Only source 0 is edited. New terms get the text as translation 0.
-            if (!LocalizationManager.Sources[0].ContainsTerm(text2))
+            if (!LocalizationManager.Sources[0].ContainsTerm(fullTerm))
             {
                 Debug.Log("ADDING NEW LOCALIZATION TERM: \"" + term + "\" in Category: \"" + category + "\"\n" + word);
-                LocalizationManager.Sources[0].AddTerm(text2).SetTranslation(0, text);
+                LocalizationManager.Sources[0].AddTerm(fullTerm).SetTranslation(0, text);
             }
             else
             {
                 // An existing term is rebuilt only when its trimmed text differs. The "already
                 // exists" warning is logged even when it is replaced.
                 text = text.Trim();
-                string text3 = ScriptableObjectSingleton<DorvodorLocalization>.Instance.GetTranslation(category, term).Trim();
-                if (!string.Equals(text3, text))
+                string oldText = ScriptableObjectSingleton<DorvodorLocalization>.Instance.GetTranslation(category, term).Trim();
+                if (!string.Equals(oldText, text))
                 {
-                    word = word + "\nOld text: \"" + text3 + "\"\nNew text: \"" + text + "\"";
+                    word = word + "\nOld text: \"" + oldText + "\"\nNew text: \"" + text + "\"";
                     Debug.Log("UPDATING EXISTING LOCALIZATION TERM: " + term + " in Category: " + category + "\n" + word);
-                    LocalizationManager.Sources[0].RemoveTerm(text2);
-                    LocalizationManager.Sources[0].AddTerm(text2).SetTranslation(0, text);
+                    LocalizationManager.Sources[0].RemoveTerm(fullTerm);
+                    LocalizationManager.Sources[0].AddTerm(fullTerm).SetTranslation(0, text);
                 }
                 Debug.LogWarning("Localization term: " + term + " already exists! Skipping...");
             }
@@ -70,25 +70,25 @@ public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalizati
         // The culture's two-letter language name matches a code or a code's region form, such as
         // "pt" and pt-BR. Chinese also needs the full name, such as zh-CN against zh-TW, since both
         // share "zh". With no match (the invariant culture's "iv", say), index 0 is used.
-        string value = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+        string languageName = System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
 
-        int num = 0;
+        int languageIndex = 0;
         for (int i = 0; i < allLanguagesCode.Count; i++)
         {
-            if (allLanguagesCode[i] != value && !allLanguagesCode[i].StartsWith(value + "-"))
+            if (allLanguagesCode[i] != languageName && !allLanguagesCode[i].StartsWith(languageName + "-"))
             {
                 continue;
             }
-            if(value != "zh" || allLanguagesCode[i] == System.Globalization.CultureInfo.CurrentCulture.Name)
+            if(languageName != "zh" || allLanguagesCode[i] == System.Globalization.CultureInfo.CurrentCulture.Name)
             {
                 Debug.Log("Using " + allLanguagesCode[i] + " as default");
-                num = i;
+                languageIndex = i;
                 break;
             }
         }
         // The chosen index is also stored under the "Language" PlayerPrefs key.
-        ChangeLanguage(num);
-        PlayerPrefs.SetInt("Language", num);
+        ChangeLanguage(languageIndex);
+        PlayerPrefs.SetInt("Language", languageIndex);
         PlayerPrefs.Save();
     }
 
@@ -110,13 +110,13 @@ public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalizati
 
     public string GetTranslation(string category, string key, bool throwErrorIfKeyNotFound = true)
     {
-        string text = category + "/" + key;
-        string translation = LocalizationManager.GetTranslation(text, true, 0, true); ;
+        string fullTerm = category + "/" + key;
+        string translation = LocalizationManager.GetTranslation(fullTerm, true, 0, true);
         if (translation == null)
         {
             if (throwErrorIfKeyNotFound)
             {
-                Debug.LogWarning("Error getting translation with key '" + text + "'!");
+                Debug.LogWarning("Error getting translation with key '" + fullTerm + "'!");
             }
             // A missing translation falls back to the bare key, not to "category/key".
             translation = key;
@@ -126,7 +126,7 @@ public class DorvodorLocalization : ScriptableObjectSingleton<DorvodorLocalizati
 
     public bool IsUsingAsianLanguage()
     {
-        if (!(CurrentLanguage == "Japanese") && !(CurrentLanguage == "Chinese") && !(CurrentLanguage == "Chinese (Traditional)"))
+        if (CurrentLanguage != "Japanese" && CurrentLanguage != "Chinese" && CurrentLanguage != "Chinese (Traditional)")
         {
             return CurrentLanguage == "Korean";
         }
