@@ -225,14 +225,14 @@ public class InputActionMapper : MenuInteractable
             //Find the existing Element Map and save it
             Debug.Log("Conflict for " + data.assignment.controllerType.ToString());
 
-            ControllerMap mouseMap = Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.GetMap(ControllerType.Keyboard, 0, "Default", "Default");
+            ControllerMap keyboardMap = Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.GetMap(ControllerType.Keyboard, 0, "Default", "Default");
             ActionElementMap existingElementMap = null;
-            for (int i = 0; i < mouseMap.AllMaps.Count; i++)
+            for (int i = 0; i < keyboardMap.AllMaps.Count; i++)
             {
-                if (mouseMap.AllMaps[i].actionId == data.assignment.action.id && mouseMap.AllMaps[i].axisContribution == data.assignment.axisContribution)
+                if (keyboardMap.AllMaps[i].actionId == data.assignment.action.id && keyboardMap.AllMaps[i].axisContribution == data.assignment.axisContribution)
                 {
-                    existingElementMap = mouseMap.AllMaps[i];
-                    existingMapController = mouseMap;
+                    existingElementMap = keyboardMap.AllMaps[i];
+                    existingMapController = keyboardMap;
                     break;
                 }
             }
