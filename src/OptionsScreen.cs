@@ -55,16 +55,16 @@ public class OptionsScreen : MenuScreen, ILocalizationTermFinder
             ScriptableObjectSingleton<DorvodorLocalization>.Instance.SetDefaultLanguage();
         }
 
-        int toggleIndex = PlayerPrefs.GetInt("Language", 0);
-        string[] values = I2.Loc.LocalizationManager.GetAllLanguages().ToArray();
+        int languageIndex = PlayerPrefs.GetInt("Language", 0);
+        string[] languages = I2.Loc.LocalizationManager.GetAllLanguages().ToArray();
         // Guards against a saved index from a build with more languages; a negative stored value
         // is not caught here.
-        if (toggleIndex >= values.Length)
+        if (languageIndex >= languages.Length)
         {
             Debug.LogError("Saved language is out of bounds, setting to default...");
-            toggleIndex = 0;
+            languageIndex = 0;
         }
-        LanguageToggle.InitalizeToggle(toggleIndex, values);
+        LanguageToggle.InitalizeToggle(languageIndex, languages);
 
         LanguageToggle.OnValueChanged += ToggleLanguage;
 
@@ -75,14 +75,14 @@ public class OptionsScreen : MenuScreen, ILocalizationTermFinder
 
         // Only the upper bound is checked; an index equal to the enum count falls back to
         // Episode1.
-        int toggleIndex2 = PlayerPrefs.GetInt("DebugTape", 0);
-        string[] values2 = System.Enum.GetNames(typeof(StartingTape));
-        if (toggleIndex2 >= values2.Length)
+        int tapeIndex = PlayerPrefs.GetInt("DebugTape", 0);
+        string[] tapeNames = System.Enum.GetNames(typeof(StartingTape));
+        if (tapeIndex >= tapeNames.Length)
         {
             Debug.LogError("Saved debug tape is out of bounds, setting to default...");
-            toggleIndex2 = 0;
+            tapeIndex = 0;
         }
-        StartingTapeToggle.InitalizeToggle(toggleIndex2, values2);
+        StartingTapeToggle.InitalizeToggle(tapeIndex, tapeNames);
         StartingTapeToggle.OnValueChanged += ToggleStartingTape;
     }
 

@@ -21,11 +21,11 @@ public class SubtitleScreen: MenuScreen, ILocalizationTermFinder
     {
         string context = "UI";
 
-        string[] languages = System.Enum.GetNames(typeof(ColorNames));
+        string[] colorNames = System.Enum.GetNames(typeof(ColorNames));
 
-        for (int i = 0; i < languages.Length; i++)
+        for (int i = 0; i < colorNames.Length; i++)
         {
-            DorvodorLocalization.AddLocalizationTerm(languages[i], context, languages[i]);
+            DorvodorLocalization.AddLocalizationTerm(colorNames[i], context, colorNames[i]);
         }
     }
 
@@ -49,17 +49,17 @@ public class SubtitleScreen: MenuScreen, ILocalizationTermFinder
         // Every slider step writes and saves the size, as with volume.
         SubtitleSizeSlider.Slider.onValueChanged.AddListener((value) => { SetSubtitleSize(); });
 
-        int toggleIndex2 = PlayerPrefs.GetInt("SubtitleColor", 0);
+        int colorIndex = PlayerPrefs.GetInt("SubtitleColor", 0);
 
-        string[] values = System.Enum.GetNames(typeof(ColorNames));
+        string[] colorNames = System.Enum.GetNames(typeof(ColorNames));
 
-        if (toggleIndex2 >= values.Length)
+        if (colorIndex >= colorNames.Length)
         {
             Debug.LogError("Saved subtitle color is out of bounds, setting to default value...");
-            toggleIndex2 = 0;
+            colorIndex = 0;
         }
 
-        SubtitleColorToggle.InitalizeToggle(toggleIndex2, values);
+        SubtitleColorToggle.InitalizeToggle(colorIndex, colorNames);
         SubtitleColorToggle.OnValueChanged += ToggleSubtitleColor;
     }
 
@@ -78,16 +78,16 @@ public class SubtitleScreen: MenuScreen, ILocalizationTermFinder
 
         Singleton<SubtitleManager>.Instance.SetSubtitleSize(PlayerPrefs.GetFloat("SubtitleSize", .5f));
 
-        int toggleIndex2 = PlayerPrefs.GetInt("SubtitleColor", 0);
+        int colorIndex = PlayerPrefs.GetInt("SubtitleColor", 0);
         // Checked against the color array, not the name enum; both have five entries and must stay
         // equal.
-        if (toggleIndex2 >= subtitleColors.Length)
+        if (colorIndex >= subtitleColors.Length)
         {
             Debug.LogError("Saved subtitle color is out of bounds, setting to default value...");
-            toggleIndex2 = 0;
+            colorIndex = 0;
         }
 
-        Singleton<SubtitleManager>.Instance.SetSubtitleColor(subtitleColors[toggleIndex2]);
+        Singleton<SubtitleManager>.Instance.SetSubtitleColor(subtitleColors[colorIndex]);
     }
 
     void ToggleSubtitleColor()
