@@ -123,15 +123,15 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
         Fullscreen.OnValueChanged += ChangedFullscreen;
         Debug.Log("Initalized Fullscreen");
 
-        int targetFPS = PlayerPrefs.GetInt("TargetFPS", 1);
+        int targetFPSIndex = PlayerPrefs.GetInt("TargetFPS", 1);
         
-        if(targetFPS < 0 || targetFPS >= this.targetFPS.Length)
+        if(targetFPSIndex < 0 || targetFPSIndex >= targetFPS.Length)
         {
             Debug.LogError("Saved target fps value is out of range, Setting to default value...");
-            targetFPS = 1;
+            targetFPSIndex = 1;
         }
 
-        TargetFPS.InitalizeToggle(targetFPS, this.targetFPS);
+        TargetFPS.InitalizeToggle(targetFPSIndex, targetFPS);
         TargetFPS.OnValueChanged += ChangedTargetFPS;
         Debug.Log("Initalized TargetFPS");
 
@@ -322,13 +322,13 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
         }
         QualitySettings.vSyncCount = vSync;
 
-        int targetFPS = PlayerPrefs.GetInt("TargetFPS", 1);
-        if(targetFPS >= this.targetFPS.Length)
+        int targetFPSIndex = PlayerPrefs.GetInt("TargetFPS", 1);
+        if(targetFPSIndex >= targetFPS.Length)
         {
             Debug.LogError("Saved target fps value is out of range, Setting to default value...");
-            targetFPS = 1;
+            targetFPSIndex = 1;
         }
-        Application.targetFrameRate = this.targetFPS[targetFPS];
+        Application.targetFrameRate = targetFPS[targetFPSIndex];
     }
 
     public static ResolutionOption GetCurrentResolution()
@@ -372,14 +372,14 @@ public class GraphicsScreen : MenuScreen, ILocalizationTermFinder
 
         Fullscreen.InitalizeToggle(fullscreen);
 
-        int targetFPS = PlayerPrefs.GetInt("TargetFPS", 1);
-        if(targetFPS < 0 || targetFPS >= this.targetFPS.Length)
+        int targetFPSIndex = PlayerPrefs.GetInt("TargetFPS", 1);
+        if(targetFPSIndex < 0 || targetFPSIndex >= targetFPS.Length)
         {
             Debug.LogError("Saved target fps value is out of range, Setting to default value...");
-            targetFPS = 1;
+            targetFPSIndex = 1;
         }
 
-        TargetFPS.InitalizeToggle(targetFPS, this.targetFPS);
+        TargetFPS.InitalizeToggle(targetFPSIndex, targetFPS);
 
         Resolution.InitalizeToggle(PlayerPrefs.GetInt("Resolution"), Resolution.valueNames);
 
