@@ -258,9 +258,9 @@ public class DemoManager : Singleton<DemoManager>
     private void GetLights()
     {
         // Collects every Light in the scene, not only point lights.
-        var pointLights = FindObjectsOfType<Light>();
+        var sceneLights = FindObjectsOfType<Light>();
 
-        foreach (var light in pointLights)
+        foreach (var light in sceneLights)
         {
             LightInfo info = new LightInfo { light = light, intensity = light.intensity };
             lights.Add(info);

@@ -63,10 +63,10 @@ public class MaterialLocalizer : MonoBehaviour
        // Instantiating by default keeps the texture swaps below from changing a material asset
        // that other renderers share.
        if(createNewInstance) { material = Instantiate(material); }
-       Material[] temp = meshRenderer.materials;
+       Material[] materials = meshRenderer.materials;
        // Only the first material slot is replaced; the others stay as they were.
-       temp[0] = material;
-       meshRenderer.materials = temp;
+       materials[0] = material;
+       meshRenderer.materials = materials;
        // The new material may carry a different name, so the lookup is rebuilt before the textures
        // are applied.
        AssignLocalizedMaterials();

@@ -23,8 +23,8 @@ public class StartUpScreen : LibraryProp
     void Update()
     {
 		// Clicks are treated as busy only while the "Turn On" state itself is playing.
-		AnimatorStateInfo BrightnessT1 = this.ac_screen.GetCurrentAnimatorStateInfo(0);
-		if (BrightnessT1.IsName("Turn On"))
+		AnimatorStateInfo stateInfo = this.ac_screen.GetCurrentAnimatorStateInfo(0);
+		if (stateInfo.IsName("Turn On"))
 		{
 			this.canTrigger01 = false;
 		}
