@@ -74,9 +74,7 @@ public class CreditsText : MonoBehaviour
             {
                 if(char.IsDigit(TMPComponent.text[i]))
                 {
-                    string userNumber = BirthdaySingerNumber;
-
-                    TMPComponent.text = TMPComponent.text.Replace(TMPComponent.text.Substring(i,1), userNumber);
+                    TMPComponent.text = TMPComponent.text.Replace(TMPComponent.text.Substring(i,1), BirthdaySingerNumber);
                     Debug.Log("Birthday Singer Secret: " + TMPComponent.text);
                     return;
                 }
