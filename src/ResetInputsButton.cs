@@ -3,13 +3,13 @@ using UnityEngine;
 public class ResetInputsButton : MonoBehaviour
 {
     private UnityEngine.UI.Button button;
-    private ControlRemapScreen inputScreen;
+    private ControlRemapScreen remapScreen;
 
     private void Awake()
     {
         button = GetComponent<UnityEngine.UI.Button>();
         button.onClick.AddListener(ResetInputMapping);
-        inputScreen = GetComponentInParent<ControlRemapScreen>();
+        remapScreen = GetComponentInParent<ControlRemapScreen>();
     }
 
     /// <summary>
@@ -20,6 +20,6 @@ public class ResetInputsButton : MonoBehaviour
     {
         Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Keyboard);
         Singleton<PlayerInputController>.Instance.RewiredPlayer.controllers.maps.LoadDefaultMaps(Rewired.ControllerType.Mouse);
-        inputScreen.UpdateButtonVisuals();
+        remapScreen.UpdateButtonVisuals();
     }
 }
