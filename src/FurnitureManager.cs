@@ -15,12 +15,12 @@ public class FurnitureManager : Singleton<FurnitureManager>
 	{
 		// Fetched before the switch because the check after it reads the train set's active state
 		// once the case has run.
-		GameObject gameObject = Singleton<GameManager>.Instance.trainSet.gameObject;
+		GameObject trainSet = Singleton<GameManager>.Instance.trainSet.gameObject;
 		// Chairs shown and tape hidden by default on every call; only PopUpBook and PiggyBank
 		// override these.
 		SetLongTableChairsVisible(state: true);
 		SetYellowTapeVisible(state: false);
-		Debug.Log((object)("Setup furniture: " + Singleton<PuzzleManager>.Instance.CurrentPuzzle.Id));
+		Debug.Log("Setup furniture: " + Singleton<PuzzleManager>.Instance.CurrentPuzzle.Id);
 		switch (Singleton<PuzzleManager>.Instance.CurrentPuzzle.Id)
 		{
 		case PuzzleId.TrainSet:
@@ -29,7 +29,7 @@ public class FurnitureManager : Singleton<FurnitureManager>
 		case PuzzleId.TreasureHunt:
 			SetRightTableVisible(state: false);
 			SetLeftTableVisible(state: false);
-			gameObject.SetActive(value: false);
+			trainSet.SetActive(value: false);
 			break;
 		case PuzzleId.Microfiche:
 			SetRightTableVisible(state: true);
@@ -63,7 +63,7 @@ public class FurnitureManager : Singleton<FurnitureManager>
 		}
 		// Whenever the train set ends up active, the left table is hidden, whatever the case did.
 		// Cases that never touch the train set keep its state from before.
-		if (gameObject.activeSelf)
+		if (trainSet.activeSelf)
 		{
 			SetLeftTableVisible(state: false);
 		}

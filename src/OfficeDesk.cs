@@ -106,7 +106,7 @@ public class OfficeDesk : Resettable
 
 	private void PressButton(GameObject go)
 	{
-		Debug.Log((object)"Play ending");
+		Debug.Log("Play ending");
 		StartCoroutine(CompleteWithCredits());
 	}
 
@@ -163,7 +163,7 @@ public class OfficeDesk : Resettable
 		MenuSingleton<CreditsMenu>.Instance.gameObject.SetActive(value: true);
 		yield return MenuSingleton<CreditsMenu>.Instance.StartCredits();
 		Singleton<GameManager>.Instance.Loop();
-		Debug.Log((object)"Bunker ending obtained. Reload scene");
+		Debug.Log("Bunker ending obtained. Reload scene");
 	}
 
 	/// <summary>
