@@ -16,9 +16,9 @@ public class CallingAtParkBench : MonoBehaviour
         ///
         if (Input.GetMouseButtonDown(0))
         {
-            Ray hyperRainRay = playerCamera.ScreenPointToRay(Input.mousePosition);
+            Ray ray = playerCamera.ScreenPointToRay(Input.mousePosition);
                 RaycastHit benchCard;
-                Physics.Raycast(hyperRainRay, out benchCard);
+                Physics.Raycast(ray, out benchCard);
                 Rigidbody benchPiece = benchCard.rigidbody;
                 if (benchPiece != null)
                 {
