@@ -6,7 +6,7 @@ public class OfficeChair : LibraryProp
 	private Animator ac_chair;
 
 	[SerializeField]
-	private new bool canTrigger01 = true;
+	private bool canTrigger01 = true;
 
 	public Collider chairCollider;
 
@@ -16,7 +16,7 @@ public class OfficeChair : LibraryProp
 
 	private void Start()
 	{
-		ac_chair = base.gameObject.GetComponent<Animator>();
+		ac_chair = gameObject.GetComponent<Animator>();
 		// Only clicks within 4.8 units can start a spin. Clicks during a spin clear the trigger
 		// instead of queuing another spin.
 		InteractRange = 4.8f;
@@ -24,8 +24,8 @@ public class OfficeChair : LibraryProp
 
 	private void Update()
 	{
-		AnimatorStateInfo currentAnimatorStateInfo = ac_chair.GetCurrentAnimatorStateInfo(0);
-		if (currentAnimatorStateInfo.IsName("SpinChair"))
+		AnimatorStateInfo info = ac_chair.GetCurrentAnimatorStateInfo(0);
+		if (info.IsName("SpinChair"))
 		{
 			canTrigger01 = false;
 		}
@@ -41,7 +41,7 @@ public class OfficeChair : LibraryProp
 		{
 			Interact();
 			ac_chair.SetTrigger("SpinChair");
-			AudioManager.PlaySFX(spinChair, null, base.transform);
+			AudioManager.PlaySFX(spinChair, null, transform);
 		}
 		if (hitInfo.collider == chairCollider && !canTrigger01)
 		{

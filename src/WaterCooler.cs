@@ -22,9 +22,9 @@ public class WaterCooler : LibraryProp
 
     void Update()
     {
-		AnimatorStateInfo BrightnessT1 = this.ac_cooler.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo info = this.ac_cooler.GetCurrentAnimatorStateInfo(0);
 		// Busy only while the "WaterCooler" state plays; the trigger uses the same name.
-		if (BrightnessT1.IsName("WaterCooler"))
+		if (info.IsName("WaterCooler"))
 		{
 			this.canTrigger01 = false;
 		}

@@ -67,8 +67,8 @@ public class Waterfountain : LibraryProp
 			}
 		}
 
-		AnimatorStateInfo BrightnessT1 = this.ac_waterfountain.GetCurrentAnimatorStateInfo(0);
-		if (BrightnessT1.IsName("Short Fountain"))
+		AnimatorStateInfo info = this.ac_waterfountain.GetCurrentAnimatorStateInfo(0);
+		if (info.IsName("Short Fountain"))
 		{
 			this.canTrigger01 = false;
 		}
@@ -77,8 +77,8 @@ public class Waterfountain : LibraryProp
 			this.canTrigger01 = true;
 		}
 
-		BrightnessT1 = this.ac_waterfountain.GetCurrentAnimatorStateInfo(1);
-		if (BrightnessT1.IsName("Tall Fountain"))
+		info = this.ac_waterfountain.GetCurrentAnimatorStateInfo(1);
+		if (info.IsName("Tall Fountain"))
 		{
 			this.canTrigger02 = false;
 		}
