@@ -269,7 +269,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 			}
 		}
 
-        if (RewiredPlayer.GetButtonUp(9) || Input.GetMouseButtonUp(1))
+        if (RewiredPlayer.GetButtonUp(RewiredConsts.Action.Use) || Input.GetMouseButtonUp(1))
 		{
 
 			// lastClickedTime is shared by both buttons, giving a 0.1 s lockout between clicks.
@@ -285,7 +285,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
             }
 		}
 
-        if (RewiredPlayer.GetButtonDown(4) && Time.time > lastClickedTime) //Check mouse1 for mouse click
+        if (RewiredPlayer.GetButtonDown(RewiredConsts.Action.Interact) && Time.time > lastClickedTime) //Check mouse1 for mouse click
         {
             // mouseIsDown pairs a release with a press that was accepted, so a release whose press
             // was blocked by the lockout is ignored.
@@ -306,7 +306,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 
 		// Releasing over a clickable sends MouseUpInput instead of dropping. Releasing over a
 		// surface that is not clickable, or over nothing, drops the item unless holdRelease is set.
-		if (RewiredPlayer.GetButtonUp(4) && mouseIsDown)
+		if (RewiredPlayer.GetButtonUp(RewiredConsts.Action.Interact) && mouseIsDown)
 		{
 			mouseIsDown = false;
 			ClickableObject clickScript = null;
@@ -332,7 +332,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 
         // Runs after the drop check, so the first release after a holdRelease pickup only clears
         // the flag and the next release can drop.
-        if(RewiredPlayer.GetButtonUp(4) && HeldObject != null && HeldObject.holdRelease)
+        if(RewiredPlayer.GetButtonUp(RewiredConsts.Action.Interact) && HeldObject != null && HeldObject.holdRelease)
         {
             HeldObject.holdRelease = false;
         }
@@ -342,14 +342,14 @@ public class PlayerInputController : Singleton<PlayerInputController>
 
 	private void UpdateMovement()
     {
-        float yAxis = Mathf.Clamp(RewiredPlayer.GetAxis(0), -1f, 1f);
-        float xAxis = Mathf.Clamp(RewiredPlayer.GetAxis(1), -1f, 1f);
+        float horizontal = Mathf.Clamp(RewiredPlayer.GetAxis(RewiredConsts.Action.Horizontal_Movement), -1f, 1f);
+        float vertical = Mathf.Clamp(RewiredPlayer.GetAxis(RewiredConsts.Action.Vertical_Movement), -1f, 1f);
 
 		// ClampMagnitude stops diagonal input from moving faster than straight input.
-		Vector3 moveVector = Vector3.ClampMagnitude(transform.right * yAxis + transform.forward * xAxis, 1f);
+		Vector3 moveVector = Vector3.ClampMagnitude(transform.right * horizontal + transform.forward * vertical, 1f);
         var moveSpeed = MoveSpeed;
 
-		if (RewiredPlayer.GetButton(12))
+		if (RewiredPlayer.GetButton(RewiredConsts.Action.Sprint))
 			moveSpeed *= SprintSpeedMultiplier;
 
         // Slow movement overrides the speed completely, sprint included.
@@ -361,7 +361,7 @@ public class PlayerInputController : Singleton<PlayerInputController>
 		var v = new Vector3((moveVector * moveSpeed).x, Physics.gravity.y, (moveVector * moveSpeed).z);
 		characterController.Move(v * Time.deltaTime);
 
-        if (RewiredPlayer.GetButton(6) && CameraCrouchTransform != null)
+        if (RewiredPlayer.GetButton(RewiredConsts.Action.Crouch) && CameraCrouchTransform != null)
             crouchLerp += Time.deltaTime * CrouchSpeed;
         else
             crouchLerp -= Time.deltaTime * CrouchSpeed;
@@ -438,8 +438,8 @@ public class PlayerInputController : Singleton<PlayerInputController>
 	/// </summary>
 	private void GetLookInput(out float xLook, out float yLook)
     {
-		xLook = RewiredPlayer.GetAxis(2);
-		yLook = RewiredPlayer.GetAxis(3);
+		xLook = RewiredPlayer.GetAxis(RewiredConsts.Action.Horizontal_Look);
+		yLook = RewiredPlayer.GetAxis(RewiredConsts.Action.Vertical_Look);
 
         // These lines need UpdateLookInputs to have found all four look actions, or the action
         // maps are null. Mathf.Sign(0) returns 1, so zero input takes the positive branch, which
