@@ -409,26 +409,26 @@ public class PlayerInputController : Singleton<PlayerInputController>
     public void UpdateLookInputs()
     {
         //Check keyboard mouse
-        ControllerMap cMap = RewiredPlayer.controllers.maps.GetMap(ControllerType.Mouse, 0, "Default", "Default");
+        ControllerMap mouseMap = RewiredPlayer.controllers.maps.GetMap(ControllerType.Mouse, 0, "Default", "Default");
 
         // The keyboard loop runs second, so a keyboard binding overwrites a mouse binding for the
         // same look action.
-        for (int i = 0; i < cMap.AllMaps.Count; i++)
+        for (int i = 0; i < mouseMap.AllMaps.Count; i++)
         {
-            if (cMap.AllMaps[i].actionDescriptiveName == "Look Right") rightActionMap = cMap.AllMaps[i];
-            if (cMap.AllMaps[i].actionDescriptiveName == "Look Left") leftActionMap = cMap.AllMaps[i];
-            if (cMap.AllMaps[i].actionDescriptiveName == "Look Up") upActionMap = cMap.AllMaps[i];
-            if (cMap.AllMaps[i].actionDescriptiveName == "Look Down") downActionMap = cMap.AllMaps[i];
+            if (mouseMap.AllMaps[i].actionDescriptiveName == "Look Right") rightActionMap = mouseMap.AllMaps[i];
+            if (mouseMap.AllMaps[i].actionDescriptiveName == "Look Left") leftActionMap = mouseMap.AllMaps[i];
+            if (mouseMap.AllMaps[i].actionDescriptiveName == "Look Up") upActionMap = mouseMap.AllMaps[i];
+            if (mouseMap.AllMaps[i].actionDescriptiveName == "Look Down") downActionMap = mouseMap.AllMaps[i];
         }
 
-        ControllerMap cMap2 = RewiredPlayer.controllers.maps.GetMap(ControllerType.Keyboard, 0, "Default", "Default");
+        ControllerMap keyboardMap = RewiredPlayer.controllers.maps.GetMap(ControllerType.Keyboard, 0, "Default", "Default");
 
-        for (int i = 0; i < cMap2.AllMaps.Count; i++)
+        for (int i = 0; i < keyboardMap.AllMaps.Count; i++)
         {
-            if (cMap2.AllMaps[i].actionDescriptiveName == "Look Right") rightActionMap = cMap2.AllMaps[i];
-            if (cMap2.AllMaps[i].actionDescriptiveName == "Look Left") leftActionMap = cMap2.AllMaps[i];
-            if (cMap2.AllMaps[i].actionDescriptiveName == "Look Up") upActionMap = cMap2.AllMaps[i];
-            if (cMap2.AllMaps[i].actionDescriptiveName == "Look Down") downActionMap = cMap2.AllMaps[i];
+            if (keyboardMap.AllMaps[i].actionDescriptiveName == "Look Right") rightActionMap = keyboardMap.AllMaps[i];
+            if (keyboardMap.AllMaps[i].actionDescriptiveName == "Look Left") leftActionMap = keyboardMap.AllMaps[i];
+            if (keyboardMap.AllMaps[i].actionDescriptiveName == "Look Up") upActionMap = keyboardMap.AllMaps[i];
+            if (keyboardMap.AllMaps[i].actionDescriptiveName == "Look Down") downActionMap = keyboardMap.AllMaps[i];
         }
     }
 
