@@ -26,8 +26,7 @@ public class BreakableWall : Resettable {
     }
 
     private void UpdateClickable() {
-        HoldableObject item = PlayerInputController.Instance.HeldObject;
-        UpdateClickable(item);
+        UpdateClickable(PlayerInputController.Instance.HeldObject);
     }
 
     

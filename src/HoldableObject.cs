@@ -221,12 +221,12 @@ public class HoldableObject : Resettable {
     private System.Collections.IEnumerator DisappearRoutine(float delay) {
         yield return new WaitForSeconds(delay);
 
-        Dictionary<Renderer, Material[]> newDic = new();
+        Dictionary<Renderer, Material[]> originalMaterials = new();
         Renderer[] renderers = GetComponentsInChildren<Renderer>();
         for (int i = 0; i < renderers.Length; i++) {
             // TryAdd skips a renderer already seen, so each renderer's materials are swapped only
             // once.
-            if (!newDic.TryAdd(renderers[i], renderers[i].sharedMaterials)) {
+            if (!originalMaterials.TryAdd(renderers[i], renderers[i].sharedMaterials)) {
                 Debug.LogError("Duplicate renderer in reset trigger?! Renderer " + renderers[i].name + " is already in dictonary!");
                 continue;
             }
