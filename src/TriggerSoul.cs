@@ -19,10 +19,10 @@ public class TriggerSoul : MonoBehaviour
         
     }
 
-    void OnTriggerEnter(Collider collision)
+    void OnTriggerEnter(Collider other)
     {
         // Matching is by the exact object name, so renaming that object stops the fragment.
-        if(collision.gameObject.name == "Soul Trigger")
+        if(other.gameObject.name == "Soul Trigger")
         {
             Debug.Log("Soul");
             this.soulFragment.SetActive(true);
