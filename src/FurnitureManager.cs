@@ -29,7 +29,7 @@ public class FurnitureManager : Singleton<FurnitureManager>
 		case PuzzleId.TreasureHunt:
 			SetRightTableVisible(state: false);
 			SetLeftTableVisible(state: false);
-			trainSet.SetActive(value: false);
+			trainSet.SetActive(false);
 			break;
 		case PuzzleId.Microfiche:
 			SetRightTableVisible(state: true);

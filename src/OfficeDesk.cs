@@ -58,9 +58,9 @@ public class OfficeDesk : Resettable
 		rightLock.onUnlock += UnlockRight;
 		leftLock.onUnlock += UnlockLeft;
 		buttonClickable.OnClickDownEvent += PressButton;
-		frontLock.clickableObject.SetClickable(state: false);
-		leftLock.clickableObject.SetClickable(state: false);
-		rightLock.clickableObject.SetClickable(state: false);
+		frontLock.clickableObject.SetClickable(false);
+		leftLock.clickableObject.SetClickable(false);
+		rightLock.clickableObject.SetClickable(false);
 		leftLock.clickableObject.DisableClick = true;
 		rightLock.clickableObject.DisableClick = true;
 	}
@@ -115,17 +115,17 @@ public class OfficeDesk : Resettable
 		// Registered before the animators start so the "Soul" and "MM" events are not missed.
 		soulEventHandler.AddTrigger("Soul", delegate
 		{
-			soulFragment.SetActive(value: true);
+			soulFragment.SetActive(true);
 			Singleton<AnimationManager>.Instance.PlayAnimation(soulClip);
 		});
 		soulEventHandler.AddTrigger("MM", delegate
 		{
 			for (int l = 0; l < monstermanda.transform.childCount; l++)
 			{
-				monstermanda.transform.GetChild(l).gameObject.SetActive(value: true);
+				monstermanda.transform.GetChild(l).gameObject.SetActive(true);
 			}
-			ceiling.SetActive(value: false);
-			brokenCeiling.SetActive(value: true);
+			ceiling.SetActive(false);
+			brokenCeiling.SetActive(true);
 			for (int j = 0; j < ceilingPieces.Count; j++)
 			{
 				ceilingPieces[j].AddForce(Vector3.down * ceilingExplosiveForce, ForceMode.Impulse);
@@ -136,17 +136,17 @@ public class OfficeDesk : Resettable
 			animators[i].SetTrigger("play");
 		}
 		// The root is shown but its children are hidden until the "MM" event turns them back on.
-		monstermanda.gameObject.SetActive(value: true);
+		monstermanda.gameObject.SetActive(true);
 		Singleton<CutsceneManager>.Instance.PlayAnimatedCutscene(endCutscene);
 		float duration = endCutscene.clip.length;
 		for (int k = 0; k < monstermanda.transform.childCount; k++)
 		{
-			monstermanda.transform.GetChild(k).gameObject.SetActive(value: false);
+			monstermanda.transform.GetChild(k).gameObject.SetActive(false);
 		}
 		yield return new WaitForSeconds(1f);
 		for (int k = 0; k < joanneProps.Count; k++)
 		{
-			joanneProps[k].gameObject.SetActive(value: true);
+			joanneProps[k].gameObject.SetActive(true);
 		}
 		// Save and fade begin 1 + (duration - 4), i.e. 3 s before the clip ends. With a 20 s clip
 		// that is at 17 s.
@@ -160,7 +160,7 @@ public class OfficeDesk : Resettable
 		{
 			Singleton<DorvodorSteamworks>.Instance.UnlockAchievement("BAD_ENDING_ACHIEVEMENT_1_12");
 		}
-		MenuSingleton<CreditsMenu>.Instance.gameObject.SetActive(value: true);
+		MenuSingleton<CreditsMenu>.Instance.gameObject.SetActive(true);
 		yield return MenuSingleton<CreditsMenu>.Instance.StartCredits();
 		Singleton<GameManager>.Instance.Loop();
 		Debug.Log("Bunker ending obtained. Reload scene");

@@ -24,14 +24,14 @@ public class OfficeDoor : MonoBehaviour
 	{
 		if (Singleton<SaveManager>.Instance.Data.GetBool(TalmeRa.Dorvodor.SecondGame.SaveVariables.DoorOpened))
 		{
-			door.gameObject.SetActive(value: false);
-			brokenDoor.gameObject.SetActive(value: true);
+			door.gameObject.SetActive(false);
+			brokenDoor.gameObject.SetActive(true);
 		}
 	}
 
 	public void SetupCutscene()
 	{
-		joanne.SetActive(value: true);
+		joanne.SetActive(true);
 		StartCoroutine(WaitForPlayerAndPlayCutscene());
 	}
 
@@ -46,8 +46,8 @@ public class OfficeDoor : MonoBehaviour
 			yield return null;
 		}
 		yield return Singleton<CutsceneManager>.Instance.PlayAnimatedCutscene(cutsceneData);
-		idleJoanne.SetActive(value: true);
-		toyBin.SetActive(value: false);
+		idleJoanne.SetActive(true);
+		toyBin.SetActive(false);
 	}
 
 	/// <summary>
