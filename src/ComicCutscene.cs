@@ -49,13 +49,12 @@ public class ComicCutscene : MonoBehaviour
                 duration += Time.deltaTime;
                 instance.getPlaybackState(out var playbackState);
 
-                // Subtitles follow the VideoManager player's time in seconds, despite the variable
-                // name.
-                var ms = (float)Singleton<VideoManager>.Instance.VideoPlayer.time;
+                // Subtitles follow the VideoManager player's time in seconds.
+                var seconds = (float)Singleton<VideoManager>.Instance.VideoPlayer.time;
 
                 if (cutscene.SubtitleFile != null)
         {
-            Singleton<CutsceneManager>.Instance.UpdateSubtitle(subParser, ms, sub, cutscene.SubtitleCategory, cutscene.SubtitleFile.name);
+            Singleton<CutsceneManager>.Instance.UpdateSubtitle(subParser, seconds, sub, cutscene.SubtitleCategory, cutscene.SubtitleFile.name);
         }
 
                 yield return null;
