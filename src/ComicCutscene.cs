@@ -24,7 +24,7 @@ public class ComicCutscene : MonoBehaviour
         Cursor.visible = false;
         Cursor.lockState = CursorLockMode.Locked;
 
-        float duration = 0;
+        float elapsed = 0;
 
         StartCoroutine(DoComicCutscene());
 
@@ -44,9 +44,9 @@ public class ComicCutscene : MonoBehaviour
 
             // Timed by accumulated frame time against the clip length, not by the player's own
             // end.
-            while (duration < videoClip.length)
+            while (elapsed < videoClip.length)
             {
-                duration += Time.deltaTime;
+                elapsed += Time.deltaTime;
                 instance.getPlaybackState(out var playbackState);
 
                 // Subtitles follow the VideoManager player's time in seconds.
