@@ -287,8 +287,8 @@ public class TapeComponent : MonoBehaviour
                 var timeoutOutcomes = CurrentScene.GetRandomTimeoutOutcomes();
                 // Picks one of the scene's random timeout prompts, with equal chances. An empty
                 // list makes Random.Range(0, 0) return 0, and indexing it throws.
-                var index = timeoutOutcomes[Random.Range(0, timeoutOutcomes.Count)];
-                TimeoutCoroutine = StartCoroutine(TimeoutRoutine(CurrentScene.TimeoutTime, index));
+                var timeoutPrompt = timeoutOutcomes[Random.Range(0, timeoutOutcomes.Count)];
+                TimeoutCoroutine = StartCoroutine(TimeoutRoutine(CurrentScene.TimeoutTime, timeoutPrompt));
             }
             else
             {
@@ -559,8 +559,8 @@ public class TapeComponent : MonoBehaviour
             if (CurrentScene.RandomFailureOutcome)
             {
                 var failureOutcomes = CurrentScene.GetRandomFailureOutcomes();
-                var index = failureOutcomes[Random.Range(0, failureOutcomes.Count)];
-                AcceptPrompt(index);
+                var failurePrompt = failureOutcomes[Random.Range(0, failureOutcomes.Count)];
+                AcceptPrompt(failurePrompt);
             }
             else
             {
@@ -594,9 +594,9 @@ public class TapeComponent : MonoBehaviour
                 if (CurrentScene.RandomFailureOutcome)
                 {
                     var failureOutcomes = CurrentScene.GetRandomFailureOutcomes();
-                    var index = failureOutcomes[Random.Range(0, failureOutcomes.Count)];
+                    var failurePrompt = failureOutcomes[Random.Range(0, failureOutcomes.Count)];
                     Debug.Log(failureOutcomes.Count);
-                    AcceptPrompt(index);
+                    AcceptPrompt(failurePrompt);
                 }
                 else
                 {
