@@ -645,10 +645,10 @@ public class TV : InteractableObject
     {
         // The holdable must be captured first because DropTapeObject clears currentTapeHoldable;
         // the impulse is applied along the tape's negative forward axis, scaled by shootForce.
-        HoldableObject h = currentTapeHoldable; // DropTapeObject nulls out the held object, so we store it
+        HoldableObject tapeHoldable = currentTapeHoldable;
 
         DropTapeObject();
-        h.HeldObjRigidbody.AddForce(-h.transform.forward * shootForce, ForceMode.Impulse);
+        tapeHoldable.HeldObjRigidbody.AddForce(-tapeHoldable.transform.forward * shootForce, ForceMode.Impulse);
     }
 
     private void DropTapeObject()
