@@ -63,8 +63,7 @@ public class TapeManager : Singleton<TapeManager>
 
         // A negative saved index means that secret has not been found yet. Any other value must be
         // below SecretTapes.Length.
-        int tapeIndex = 0;
-        tapeIndex = SaveManager.Instance.Data.GetInt(SaveVariables.PatienceSecretTapeIndex);
+        int tapeIndex = SaveManager.Instance.Data.GetInt(SaveVariables.PatienceSecretTapeIndex);
         if (tapeIndex >= 0)
         {
             patienceSecretTape = SecretTapes[tapeIndex];
