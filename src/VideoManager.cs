@@ -53,7 +53,7 @@ public class VideoManager : Singleton<VideoManager>
 
     private void Start()
     {
-        if (!!MenuManager.Instance)
+        if (MenuManager.Instance)
         {
             MenuManager.Instance.Event_OnPause += Event_OnPause;
             MenuManager.Instance.Event_OnUnpause += Event_OnUnpause;
@@ -62,14 +62,14 @@ public class VideoManager : Singleton<VideoManager>
         // The end loop relies on this callback to resume playback after each seek back.
         VideoPlayer.seekCompleted += SeekCompleted;
 
-        if (!!PlayerCamera.Instance)
+        if (PlayerCamera.Instance)
             PlayerCamera.Instance.DisplaySkipButton(false, SkipToEnd);
     }
 
     private void Update()
     {
         // Scrub events are checked only while unpaused and before the end loop is reached.
-        if (!!MenuManager.Instance && !MenuManager.Instance.GameIsPaused && currentVideo != null && !videoFinished) //check for scrub events
+        if (MenuManager.Instance && !MenuManager.Instance.GameIsPaused && currentVideo != null && !videoFinished) //check for scrub events
         {
             for (int i = 0; i < currentVideo.ScrubEvents.Count; i++)
             {
@@ -183,7 +183,7 @@ public class VideoManager : Singleton<VideoManager>
             return false;
         }
 
-        if (!!SaveManager.Instance && SaveManager.Instance.Data.WatchedVideos != null && SaveManager.Instance.Data.WatchedTapes != null)
+        if (SaveManager.Instance && SaveManager.Instance.Data.WatchedVideos != null && SaveManager.Instance.Data.WatchedTapes != null)
         {
             // Either watched record is enough. A missing tape counts as unwatched.
             if (!new List<string>(SaveManager.Instance.Data.WatchedVideos).Contains(currentVideo.name) && (TV.Instance.CurrentTape == null || !SaveManager.Instance.Data.WatchedTapes.Contains(TV.Instance.CurrentTape.id)))
@@ -202,7 +202,7 @@ public class VideoManager : Singleton<VideoManager>
             // Without save data, nothing is skippable.
             if(SkipDelayCoroutine != null)
                 StopCoroutine(SkipDelayCoroutine);
-            if (!!PlayerCamera.Instance)
+            if (PlayerCamera.Instance)
             {
                 PlayerCamera.Instance.DisplaySkipButton(false);
                 if (!TV.PauseUnlocked)
@@ -315,7 +315,7 @@ public class VideoManager : Singleton<VideoManager>
 
         // The pause state is sampled before preparing, so keepVideoPlayerState honours the state
         // at the start of the call.
-        bool wasPaused = (!!MenuManager.Instance && MenuManager.Instance.GameIsPaused) || TV.TVIsPaused;
+        bool wasPaused = (MenuManager.Instance && MenuManager.Instance.GameIsPaused) || TV.TVIsPaused;
         
         VideoPlayer.clip = videoData.VideoClip;
         if(wasPaused)
@@ -405,7 +405,7 @@ public class VideoManager : Singleton<VideoManager>
                     yield return null;
                 }
 
-                if(!!PlayerCamera.Instance)
+                if(PlayerCamera.Instance)
                     PlayerCamera.Instance.DisplaySkipButton(false);
 
                 videoFinished = true;
@@ -461,7 +461,7 @@ public class VideoManager : Singleton<VideoManager>
         {
             endLoopSeek = false;
 
-            if (!!MenuManager.Instance && !MenuManager.Instance.GameIsPaused)
+            if (MenuManager.Instance && !MenuManager.Instance.GameIsPaused)
             {
                 if (TV.TVIsPaused)
                 {
