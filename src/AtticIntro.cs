@@ -32,6 +32,6 @@ public class AtticIntro : MonoBehaviour
         // next scene.
         yield return new WaitForSeconds(sfxDuration - duration + 6f);
 
-        Singleton<SceneLoadManager>.Instance.LoadScene("Cutscene", false);
+        Singleton<SceneLoadManager>.Instance.LoadScene(SceneLoadManager.CUTSCENE, false);
 	}
 }

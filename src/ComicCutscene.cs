@@ -62,7 +62,7 @@ public class ComicCutscene : MonoBehaviour
 
             // Holds for three seconds after the video before changing scene.
             yield return new WaitForSeconds(3f);
-            Singleton<SceneLoadManager>.Instance.LoadScene("Game", false);
+            Singleton<SceneLoadManager>.Instance.LoadScene(SceneLoadManager.GAME, false);
         }
     }
 }

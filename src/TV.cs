@@ -93,7 +93,7 @@ public class TV : InteractableObject
         // except on the title scene.
         if (SaveManager.Instance && SaveManager.Instance.Data.GetBool(SaveVariables.UnlockedPause))
         {
-            if(SceneManager.GetActiveScene().name != "Title")
+            if(SceneManager.GetActiveScene().name != SceneLoadManager.TITLE)
             {
                 PauseUnlocked = true;
                 if (PauseButtonHoldable)
