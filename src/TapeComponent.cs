@@ -474,7 +474,7 @@ public class TapeComponent : MonoBehaviour
 
         // Keep the scene from before the input events run. One of them may call PlayScene and
         // replace it.
-        var currentScene = CurrentScene;
+        var sceneBeforeEvents = CurrentScene;
 
         for (int i = 0; i < acceptedPrompt.EventsOnInput.Length; i++)
         {
@@ -483,7 +483,7 @@ public class TapeComponent : MonoBehaviour
         }
 
         // Stop this here because if a new scene has been played by an Event, we don't want to gather the next scene to play.
-        if (CurrentScene != currentScene)
+        if (CurrentScene != sceneBeforeEvents)
         {
             return;
         }
