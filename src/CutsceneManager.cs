@@ -274,8 +274,7 @@ public class CutsceneManager : Singleton<CutsceneManager>
 
         var sfxInstance = AudioManager.PlaySFX(data.sfx, null, sfxSource);
         // The wait follows the FMOD event's length, not how long the instance actually plays.
-        float duration = AudioManager.GetFmodEventLength(data.sfx);
-        float delay = duration;
+        float delay = AudioManager.GetFmodEventLength(data.sfx);
 
         float camLerp = 0;
         // Turning toward cameraTarget takes three seconds.
