@@ -24,7 +24,7 @@ public class ComicCutscene : MonoBehaviour
         Cursor.visible = false;
         Cursor.lockState = CursorLockMode.Locked;
 
-        float duration = 0;
+        float elapsed = 0;
 
         StartCoroutine(DoComicCutscene());
 
@@ -44,18 +44,17 @@ public class ComicCutscene : MonoBehaviour
 
             // Timed by accumulated frame time against the clip length, not by the player's own
             // end.
-            while (duration < videoClip.length)
+            while (elapsed < videoClip.length)
             {
-                duration += Time.deltaTime;
+                elapsed += Time.deltaTime;
                 instance.getPlaybackState(out var playbackState);
 
-                // Subtitles follow the VideoManager player's time in seconds, despite the variable
-                // name.
-                var ms = (float)Singleton<VideoManager>.Instance.VideoPlayer.time;
+                // Subtitles follow the VideoManager player's time in seconds.
+                var seconds = (float)Singleton<VideoManager>.Instance.VideoPlayer.time;
 
                 if (cutscene.SubtitleFile != null)
         {
-            Singleton<CutsceneManager>.Instance.UpdateSubtitle(subParser, ms, sub, cutscene.SubtitleCategory, cutscene.SubtitleFile.name);
+            Singleton<CutsceneManager>.Instance.UpdateSubtitle(subParser, seconds, sub, cutscene.SubtitleCategory, cutscene.SubtitleFile.name);
         }
 
                 yield return null;
@@ -63,7 +62,7 @@ public class ComicCutscene : MonoBehaviour
 
             // Holds for three seconds after the video before changing scene.
             yield return new WaitForSeconds(3f);
-            Singleton<SceneLoadManager>.Instance.LoadScene("Game", false);
+            Singleton<SceneLoadManager>.Instance.LoadScene(SceneLoadManager.GAME, false);
         }
     }
 }

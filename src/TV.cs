@@ -93,7 +93,7 @@ public class TV : InteractableObject
         // except on the title scene.
         if (SaveManager.Instance && SaveManager.Instance.Data.GetBool(SaveVariables.UnlockedPause))
         {
-            if(SceneManager.GetActiveScene().name != "Title")
+            if(SceneManager.GetActiveScene().name != SceneLoadManager.TITLE)
             {
                 PauseUnlocked = true;
                 if (PauseButtonHoldable)
@@ -645,10 +645,10 @@ public class TV : InteractableObject
     {
         // The holdable must be captured first because DropTapeObject clears currentTapeHoldable;
         // the impulse is applied along the tape's negative forward axis, scaled by shootForce.
-        HoldableObject h = currentTapeHoldable; // DropTapeObject nulls out the held object, so we store it
+        HoldableObject tapeHoldable = currentTapeHoldable;
 
         DropTapeObject();
-        h.HeldObjRigidbody.AddForce(-h.transform.forward * shootForce, ForceMode.Impulse);
+        tapeHoldable.HeldObjRigidbody.AddForce(-tapeHoldable.transform.forward * shootForce, ForceMode.Impulse);
     }
 
     private void DropTapeObject()
