@@ -1,161 +1,231 @@
-using System;
+using System.Collections;
 using System.Collections.Generic;
 using FMODUnity;
 using UnityEngine;
 
 /// <summary>
-/// One object that a puzzle moves to its active spot when the puzzle is set up.
+/// Owns the puzzle list, keeps at most one puzzle active, and mirrors the active puzzle into save
+/// data.
 /// </summary>
-[Serializable]
-public class PuzzleItem
-{
-	public string Name;
+public class PuzzleManager : Singleton<PuzzleManager>
+{	
+	public Puzzle CurrentPuzzle;
+	
+	public RemoveHeldObjTrigger TVRemoveObjTrigger;
+	
+	public RemoveHeldObjTrigger TableRemoveObjTrigger;
+	
+	public Transform puzzleSfxSource;
+	
+	public Puzzle[] Puzzles;
 
-	public Resettable Item;
+	[Header("Debug")]
+	public int goToPuzzleIndex;
 
-	public Transform ActiveTransform;
-
-    public HoldableObject Holdable { get; private set; }
-    public Transform DefaultRespawnTransform { get; private set; }
-
-    public bool KeepPosition;
-    public bool Disable;
-    public bool HideOnDisable;
-
-	/// <summary>
-	/// A null Item is logged and skipped. ActiveTransform becomes the item's respawn point before
-	/// Respawn moves the item there.
-	/// </summary>
-	public void Initialize()
+	private void Start()
 	{
-		if (Item == null)
+		List<string> puzzleNames = new List<string>();
+		
+		Puzzle activePuzzle = null;
+		
+		for (int i = 0; i < Puzzles.Length; i++)
 		{
-			Debug.LogError("Null puzzle item on puzzle " + Name);
+			// Check for missing puzzle names and duplicate names
+			if (string.IsNullOrEmpty(Puzzles[i].Name))
+				Debug.LogError("Puzzle manager has a puzzle with no name set on it! This can't happen!", gameObject);
+			
+			// Puzzles are saved and restored by name, so an empty or repeated name makes the
+			// loaded puzzle ambiguous; with duplicates the last match wins.
+			if (puzzleNames.Contains(Puzzles[i].Name))
+				Debug.LogError("Duplicate puzzle name '" + Puzzles[i].Name + "' found in list of puzzles! This will fuck with saving! Don't do that!", gameObject);
+				
+			puzzleNames.Add(Puzzles[i].Name);
+			
+			Puzzles[i].Initalize();
+
+			// If loading a puzzle from a save, flag the puzzle state as changed
+			if (Puzzles[i].Name == Singleton<SaveManager>.Instance.Data.CurrentPuzzle)
+			{
+				// Only the puzzle whose name matches the saved CurrentPuzzle takes the saved
+				// solved flag; every other puzzle keeps its initialized state.
+				Puzzles[i].PuzzleIsComplete = Singleton<SaveManager>.Instance.Data.CurrentPuzzleSolved;
+				activePuzzle = Puzzles[i];
+				CurrentPuzzle = Puzzles[i];
+			}
+		}
+		
+		if(activePuzzle != null)
+		{
+			if (activePuzzle.PuzzleIsComplete)
+			{
+				int tapeIndex = Singleton<SaveManager>.Instance.Data.CurrentPuzzleSolvedTapeIndex;
+
+				// A saved tape index past the end of the list falls back to 0, and the save is
+				// corrected too. An empty SolvedPuzzleTapes list still fails on the indexer below.
+				if (tapeIndex >= activePuzzle.SolvedPuzzleTapes.Count)
+				{
+					tapeIndex = 0;
+					Singleton<SaveManager>.Instance.Data.CurrentPuzzleSolvedTapeIndex = 0;
+				}
+				
+				
+				Debug.Log(activePuzzle.Name);
+
+				if (activePuzzle.SolvedPuzzleTapes[tapeIndex] == null)
+				{
+					Debug.LogError("Trying to load complete tape for puzzle " + activePuzzle.Name + " but no solved tape is set on the puzzle!");
+					return;
+				}
+				Singleton<TapeManager>.Instance.SetContinueTape(activePuzzle.SolvedPuzzleTapes[tapeIndex]);
+			}
+			else
+			{
+				// An unsolved saved puzzle is re-entered through its first enable event, so
+				// PuzzleEnabledEvents must hold at least one entry.
+				activePuzzle.PuzzleEnabledEvents[0].Run();
+				
+				if (activePuzzle.PreviousPuzzleTapes.Count > 0)
+				{
+					int tapeIndex = Singleton<SaveManager>.Instance.Data.PreviousPuzzleSolvedTapeIndex;
+
+					// Same fallback as for solved tapes: an out-of-range index resets to 0 in both
+					// the local and the save data.
+					if (tapeIndex >= activePuzzle.PreviousPuzzleTapes.Count)
+					{
+						tapeIndex = 0;
+						Singleton<SaveManager>.Instance.Data.PreviousPuzzleSolvedTapeIndex = 0;
+					}
+
+					if (activePuzzle.PreviousPuzzleTapes[tapeIndex] == null)
+					{
+						Debug.LogError("Trying to load previous tape for puzzle " + activePuzzle.Name + " but no solved tape is set on the puzzle!");
+						return;
+					}
+
+					Singleton<TapeManager>.Instance.SetContinueTape(activePuzzle.PreviousPuzzleTapes[tapeIndex]);
+				}
+				else
+					Debug.LogError("Previous puzzle tape not set on puzzle " + activePuzzle.Name, gameObject);
+			}
+		
+		}
+	}
+
+	public void EnablePuzzle(Puzzle puzzle)
+	{
+		// Guards against re-running enable, which would otherwise clear the table, reinitialize
+		// items and write the save again.
+		if (puzzle.isActive)
+		{
+			Debug.Log("Puzzle enable event for puzzle '" + puzzle.Name + "' was run, but puzzle is already enabled.");
 			return;
 		}
 
-		if (ActiveTransform != null)
-			Item.SetOverrideRespawnPosition(ActiveTransform, ActiveTransform.position, ActiveTransform.rotation);
+		// Disabling first keeps at most one puzzle active; it also runs before CurrentPuzzle is
+		// reassigned.
+		DisableAllPuzzles();
+			
+		Debug.Log("ENABLE PUZZLE: " + puzzle.Name);
+		
+		CurrentPuzzle = puzzle;
+		
+		ClearTable();
+		
+		for (int i = 0; i < puzzle.PuzzleItems.Length; i++)
+			puzzle.PuzzleItems[i].Initialize();
+		
+		puzzle.isActive = true;
 
-        // Clear out the position just incase
-        if (!KeepPosition) Item.Respawn();
+		AudioManager.PlaySFX(puzzle.startSfx, null, puzzleSfxSource);
 
-		Item.gameObject.SetActive(!Disable);
-    }
-	
-	/// <summary>
-	/// Removes the override first, so Respawn sends the item back to its default spot.
-	/// </summary>
-	public void Reset()
-	{
-        Item.RemoveOverrideRespawnPosition();
-
-        if(!KeepPosition) Item.Respawn();
-
-        Item.Reset();
-        Item.SetActiveToDefault();
+		// Update save data
+		Singleton<SaveManager>.Instance.Data.CurrentPuzzle = puzzle.Name;
+		// Entering a puzzle always marks it unsolved in the save, even if it was solved before.
+		Singleton<SaveManager>.Instance.Data.CurrentPuzzleSolved = false;
+		Singleton<SaveManager>.Instance.Save(true);
+		
+		// Update furniture state
+		Singleton<FurnitureManager>.Instance.UpdateState();
 	}
-}
-
-[Serializable]
-public class Puzzle
-{
-    [HideInInspector]
-    public bool isActive;
-
-    [HideInInspector]
-    public bool PuzzleIsComplete;
-
-	public string Name;
-    public PuzzleId Id;
-
-	public 	EventReference startSfx;
-    
-    public List<string> lockPuzzleVariables;
-    public List<string> onEnableVariables;
-    
-    public List<HoldableObject> PreviousPuzzleTapes;
-
-	public List<HoldableObject> OtherTapesToDisable;
 	
-	public List<HoldableObject> SolvedPuzzleTapes;
-	
-	public List<TapeEvent> PuzzleEnabledEvents;
-	public TapeEvent[] PuzzleDisabledEvents;
-	
-	public PuzzleItem[] PuzzleItems;
-
-	/// <summary>
-	/// Checks the items, then hooks the enable and disable events. Any bad item stops setup
-	/// entirely, so no events are hooked.
-	/// </summary>
-	public void Initalize()
+	public void DisablePuzzle(Puzzle puzzle)
 	{
-		for (var x = 0; x < PuzzleItems.Length; x++)
-		{
-			if (PuzzleItems[x].Item == null)
-			{
-				Debug.LogError("Puzzle Item on puzzle '" + Name + "' dosen't have a gameobject set!");
-				return;
-			}
+		if(!puzzle.isActive)
+			return;
+		
+		Debug.Log("DISABLE PUZZLE: " + puzzle.Name, gameObject);
+		
+		// The flag is cleared at once, while the cleanup runs as a coroutine, so isActive already
+		// reads false before that cleanup has finished.
+		puzzle.isActive = false;
 
-			if (PuzzleItems[x].ActiveTransform == null && !PuzzleItems[x].KeepPosition)
-			{
-				Debug.LogError("Puzzle Item on puzzle '" + Name + "' dosen't have an Active Transform and isn't keeping their position! This can't happen!");
-				return;
-			}
+		StartCoroutine(DisablePuzzleRoutine(puzzle));
+	}
+
+	public void DisableAllPuzzles()
+	{
+		for (int i = 0; i < Puzzles.Length; i++)
+			if (Puzzles[i].isActive)
+				DisablePuzzle(Puzzles[i]);
+	}
+	
+	public void ClearTable()
+	{
+		TableRemoveObjTrigger.RemoveObjectsInstantly();
+	}
+
+	public IEnumerator DisablePuzzleRoutine(Puzzle puzzle)
+	{
+		if (TVRemoveObjTrigger == null)
+		{
+			Debug.LogError("TV object removal trigger not set on puzzle manager!", gameObject);
+			yield break;
 		}
+		
+		// Starts the TV removal only when none is running, because RemoveObjectsInTrigger logs an
+		// error if called during a run.
+		if(TVRemoveObjTrigger.ResetHoldableCoroutine == null)
+			TVRemoveObjTrigger.RemoveObjectsInTrigger();
 
-        if(PuzzleEnabledEvents.Count == 0)
-        {
-            Debug.LogError("Missing puzzle enable events on puzzle '" + Name + "'!");
-        }
-
-		for (int i = 0; i < PuzzleEnabledEvents.Count; i++)
+		for (int i = 0; i < puzzle.PuzzleItems.Length; i++)
 		{
-            if (PuzzleEnabledEvents[i] == null)
-            {
-                Debug.LogError($"{nameof(Puzzle)} {Name} has a null enable event!");
-                continue;
-            }
-                
-			var index = i;
-			PuzzleEnabledEvents[index].AddListener(() =>
-			{
-				// Enabling does nothing once the puzzle is solved, or if any lock variable is
-				// true.
-				if (Singleton<SaveManager>.Instance.Data.PuzzleIsSolved(Name)) return;
-                
-                for (int j = 0; j < lockPuzzleVariables.Count; j++)
-                {
-                    if (Singleton<SaveManager>.Instance.Data.GetBool(lockPuzzleVariables[j])) return;
-                }
-
-                // The enable variables are set before EnablePuzzle, so code that runs during
-                // enabling sees them.
-                for (int j = 0; j < onEnableVariables.Count; j++)
-                {
-					Singleton<SaveManager>.Instance.Data.SetVariable(onEnableVariables[j],true);
-                }
-
-                Singleton<PuzzleManager>.Instance.EnablePuzzle(this);
-			});
+			PuzzleItem item = puzzle.PuzzleItems[i];
+			
+			item.Reset();
+			
+			if (item.HideOnDisable)
+				item.Item.gameObject.SetActive(false);
 		}
-
-		for (int i = 0; i < PuzzleDisabledEvents.Length; i++)
+		
+		Debug.Log("DISABLE PUZZLE: " + puzzle.Name);
+		
+		// Every tape in both lists must be non-null here, or the name lookup throws and the rest
+		// of the cleanup is skipped.
+		for (int i = 0; i < puzzle.PreviousPuzzleTapes.Count; i++)
 		{
-            TapeEvent e = PuzzleDisabledEvents[i];
-
-            if(e == null)
-            {
-                Debug.LogError($"{nameof(Puzzle)} {Name} has a null disable event!");
-                continue;
-            }
-
-			e.AddListener(() =>
-			{
-				Singleton<PuzzleManager>.Instance.DisablePuzzle(this);
-			});
+			Debug.Log("Disable tape: " + puzzle.PreviousPuzzleTapes[i].gameObject.name);
+			puzzle.PreviousPuzzleTapes[i].gameObject.SetActive(false);
+		}
+		
+		for (int i = 0; i < puzzle.OtherTapesToDisable.Count; i++)
+		{
+			Debug.Log("Disable tape: " + puzzle.OtherTapesToDisable[i].gameObject.name);
+			puzzle.OtherTapesToDisable[i].gameObject.SetActive(false);
 		}
 	}
+	
+	/// <summary>
+	/// Debug jump that takes a puzzle index; it enters the puzzle only through its first enable
+	/// event.
+	/// </summary>
+	public void GoToPuzzle(int index)
+	{
+		DisableAllPuzzles();
+
+		Puzzles[index].PuzzleEnabledEvents[0].Run();
+
+		Debug.Log("Go to puzzle: " + Puzzles[index].Name);
+	}
+
+	public string tapeEventFolder = "Assets/Resources/Data/TapeEvent";
 }
