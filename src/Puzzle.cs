@@ -119,8 +119,7 @@ public class Puzzle
                 continue;
             }
                 
-			var index = i;
-			PuzzleEnabledEvents[index].AddListener(() =>
+			PuzzleEnabledEvents[i].AddListener(() =>
 			{
 				// Enabling does nothing once the puzzle is solved, or if any lock variable is
 				// true.
