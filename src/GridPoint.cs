@@ -131,7 +131,7 @@ public class GridPoint : Resettable
 	{
 		if (piece == null)
 		{
-			Debug.LogError((object)"Piece is null", base.gameObject);
+			Debug.LogError("Piece is null", base.gameObject);
 			return;
 		}
 		piece.AssignGridPoint(this);
@@ -147,9 +147,9 @@ public class GridPoint : Resettable
 		{
 			// Offsets turn by -rotation about z, then shift by this cell. With rotation 90, offset
 			// (1,0) becomes (0,-1). Cells off the grid return null and are skipped.
-			Vector2 vector = Quaternion.Euler(0f, 0f, 0f - rotation) * piece.occupiedSpaces[i];
-			vector += position;
-			GridPoint point = trainSet.GetPoint(vector);
+			Vector2 cell = Quaternion.Euler(0f, 0f, 0f - rotation) * piece.occupiedSpaces[i];
+			cell += position;
+			GridPoint point = trainSet.GetPoint(cell);
 			if (point != null)
 			{
 				point.pieces.Add(piece);
@@ -189,13 +189,12 @@ public class GridPoint : Resettable
 		gameObject.transform.rotation = base.transform.rotation;
 		// The yaw is added on top of this cell's rotation, so the piece faces the same way as the
 		// rotation used for its offsets.
-		Vector3 vector = new Vector3(0f, rotation, 0f);
-		gameObject.transform.localEulerAngles += vector;
-		TrainPiece component = gameObject.GetComponent<TrainPiece>();
-		if ((bool)component)
+		gameObject.transform.localEulerAngles += new Vector3(0f, rotation, 0f);
+		TrainPiece trainPiece = gameObject.GetComponent<TrainPiece>();
+		if (trainPiece)
 		{
-			component.rotation = rotation;
-			component.TogglePhysics(enabled: false);
+			trainPiece.rotation = rotation;
+			trainPiece.TogglePhysics(enabled: false);
 		}
 	}
 

@@ -17,10 +17,10 @@ public class LibraryProp : MonoBehaviour
 	[ContextMenu("Fetch Ids")]
 	public void FetchIds()
 	{
-		List<LibraryProp> list = new List<LibraryProp>(Object.FindObjectsOfType<LibraryProp>());
-		for (int i = 0; i < list.Count; i++)
+		List<LibraryProp> props = new List<LibraryProp>(Object.FindObjectsOfType<LibraryProp>());
+		for (int i = 0; i < props.Count; i++)
 		{
-			Debug.Log((object)list[i].propId, list[i]);
+			Debug.Log(props[i].propId, props[i]);
 		}
 	}
 }
