@@ -198,9 +198,9 @@ public class MicrofichePuzzle : Resettable
 	{
 		if (tvIsStatic)
 		{
-			bool num = heldItem != null && heldItem is Microfiche;
-			bool flag = currentMicrofiche == null;
-			Debug.Log("Can place microfiche on TV: " + (num && flag && !clearedStaticIndexes.Contains(staticIndex)) + "\nHolding microfiche: " + (heldItem is Microfiche) + "\nMicrofiche is not currently placed on TV: " + (currentMicrofiche == null) + "\nScene is not already cleared: " + !clearedStaticIndexes.Contains(staticIndex));
+			bool holdingMicrofiche = heldItem != null && heldItem is Microfiche;
+			bool tvSlotEmpty = currentMicrofiche == null;
+			Debug.Log("Can place microfiche on TV: " + (holdingMicrofiche && tvSlotEmpty && !clearedStaticIndexes.Contains(staticIndex)) + "\nHolding microfiche: " + (heldItem is Microfiche) + "\nMicrofiche is not currently placed on TV: " + (currentMicrofiche == null) + "\nScene is not already cleared: " + !clearedStaticIndexes.Contains(staticIndex));
 		}
 		// Placing a card is allowed only during static, while holding a Microfiche, with the TV
 		// slot empty, and when the current segment is not yet cleared.
@@ -306,22 +306,22 @@ public class MicrofichePuzzle : Resettable
 	private IEnumerator ApplyStaticToMicrofiche()
 	{
 		Dictionary<Renderer, Material[]> renderersToReset = new Dictionary<Renderer, Material[]>();
-		Renderer[] componentsInChildren = currentMicrofiche.GetComponentsInChildren<Renderer>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Renderer[] renderers = currentMicrofiche.GetComponentsInChildren<Renderer>();
+		for (int i = 0; i < renderers.Length; i++)
 		{
 			// Original sharedMaterials are kept per renderer, so the card's materials can be
 			// restored after half a second. Every material slot is replaced with StaticMaterial.
-			if (!renderersToReset.TryAdd(componentsInChildren[i], componentsInChildren[i].sharedMaterials))
+			if (!renderersToReset.TryAdd(renderers[i], renderers[i].sharedMaterials))
 			{
-				Debug.LogError("Duplicate renderer in reset trigger?! Renderer " + componentsInChildren[i].name + " is already in dictonary!");
+				Debug.LogError("Duplicate renderer in reset trigger?! Renderer " + renderers[i].name + " is already in dictonary!");
 				continue;
 			}
-			List<Material> list = new List<Material>();
-			for (int j = 0; j < componentsInChildren[i].sharedMaterials.Length; j++)
+			List<Material> staticMaterials = new List<Material>();
+			for (int j = 0; j < renderers[i].sharedMaterials.Length; j++)
 			{
-				list.Add(StaticMaterial);
+				staticMaterials.Add(StaticMaterial);
 			}
-			componentsInChildren[i].sharedMaterials = list.ToArray();
+			renderers[i].sharedMaterials = staticMaterials.ToArray();
 		}
 		yield return new WaitForSeconds(0.5f);
 		foreach (KeyValuePair<Renderer, Material[]> item in renderersToReset)
@@ -338,9 +338,9 @@ public class MicrofichePuzzle : Resettable
 		currentMicrofiche.transform.parent = currentMicrofiche.respawnPosition.parent;
 		currentMicrofiche.TogglePhysics(enabled: true, toggleColliders: true);
 		currentMicrofiche.HeldObjRigidbody.AddForce(itemDeposit.transform.forward * dropForce + itemDeposit.transform.up * dropForce, ForceMode.Impulse);
-		Vector3 vector = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
+		Vector3 randomAxis = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
 		// The random factor in -1..1 can flip the torque direction or shrink it to near zero.
-		currentMicrofiche.HeldObjRigidbody.AddTorque(vector * dropTorque * UnityEngine.Random.Range(-1f, 1f));
+		currentMicrofiche.HeldObjRigidbody.AddTorque(randomAxis * dropTorque * UnityEngine.Random.Range(-1f, 1f));
 		// Clearing currentMicrofiche reopens the TV slot for the next segment.
 		currentMicrofiche = null;
 	}

@@ -176,25 +176,25 @@ public class MicrofilmReader : InteractableObject
 
 	public void UpdateImageBlur()
 	{
-		float num = Mathf.Abs(correctBlurValue - currentBlurValue);
+		float blur = Mathf.Abs(correctBlurValue - currentBlurValue);
 		// Near the focus point the blur dips below zero and is clamped to 0. With maxBlurDistance
 		// 0.2 and a distance of 0.1: 0.1 − |0.1 − 0.4|/2 = −0.05, which clamps to 0. The sharp
 		// band is about 2/3 of maxBlurDistance wide.
-		if (num < maxBlurDistance * 2f)
+		if (blur < maxBlurDistance * 2f)
 		{
-			float num2 = Mathf.Abs(num - maxBlurDistance * 2f);
-			num -= num2 / 2f;
+			float dip = Mathf.Abs(blur - maxBlurDistance * 2f);
+			blur -= dip / 2f;
 		}
-		num = Mathf.Clamp(num, 0f, maxBlur);
-		SetImageBlur(num);
+		blur = Mathf.Clamp(blur, 0f, maxBlur);
+		SetImageBlur(blur);
 	}
 
 	public void UpdateImageScaledPosition()
 	{
 		// Panning is stored unscaled and multiplied by the zoom, so the image point under the view
 		// stays fixed. At scale 2, the position is 2 × unscaledPosition.
-		Vector3 b = unscaledPosition * (backingImage.rectTransform.localScale.x - 1f);
-		backingImage.rectTransform.localPosition = unscaledPosition + b;
+		Vector3 zoomOffset = unscaledPosition * (backingImage.rectTransform.localScale.x - 1f);
+		backingImage.rectTransform.localPosition = unscaledPosition + zoomOffset;
 	}
 
 	public void SetImageBlur(float amount)
@@ -234,7 +234,7 @@ public class MicrofilmReader : InteractableObject
 		if (trayIsOpen)
 		{
 			AudioManager.PlaySFX(closeTraySfx, null, base.transform);
-			if ((bool)insertedMicrofiche)
+			if (insertedMicrofiche)
 			{
 				InteractClickable.DisableClick = false;
 				InteractClickable.SetClickable(state: true, disableClick: false);
