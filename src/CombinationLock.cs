@@ -201,27 +201,27 @@ public class CombinationLock : InteractableObject
         }
     }
 
-    IEnumerator RotateComboLockDialRoutine(CombinationWheel obj, float rotationDivisions, bool rotateForwards)
+    IEnumerator RotateComboLockDialRoutine(CombinationWheel wheel, float rotationDivisions, bool rotateForwards)
     {
         float percentage = 0;
 
-        Quaternion startRotation = obj.DialVisual.transform.rotation;
+        Quaternion startRotation = wheel.DialVisual.transform.rotation;
         // 360 / 10 gives 36 degrees per digit.
         Vector3 eulerAmount = new Vector3(0, 360 / rotationDivisions, 0);
-        if(obj.rotationAxis == RotationAxis.X)
+        if(wheel.rotationAxis == RotationAxis.X)
         {
             eulerAmount = new Vector3(360 / rotationDivisions, 0, 0);
         }
-        else if (obj.rotationAxis == RotationAxis.Y)
+        else if (wheel.rotationAxis == RotationAxis.Y)
         {
             eulerAmount = new Vector3(0, 360 / rotationDivisions, 0);
         }
-        else if (obj.rotationAxis == RotationAxis.Z)
+        else if (wheel.rotationAxis == RotationAxis.Z)
         {
             eulerAmount = new Vector3(0, 0, 360 / rotationDivisions);
         }
 
-        if (obj.inverseDirection)
+        if (wheel.inverseDirection)
         {
             eulerAmount = -eulerAmount;
         }
@@ -245,7 +245,7 @@ public class CombinationLock : InteractableObject
             {
                 percentage = 1;
             }
-            obj.DialVisual.transform.rotation = Quaternion.Lerp(startRotation, endRotation, percentage);
+            wheel.DialVisual.transform.rotation = Quaternion.Lerp(startRotation, endRotation, percentage);
         }
 
 
@@ -253,17 +253,17 @@ public class CombinationLock : InteractableObject
         // opened meanwhile.
         if (!LockIsOpen && PlayerInputController.Instance.CurrentInteractable == this)
         {
-            obj.LeftSideClickable.SetClickable(true);
-            obj.RightSideClickable.SetClickable(true);
+            wheel.LeftSideClickable.SetClickable(true);
+            wheel.RightSideClickable.SetClickable(true);
         }
     }
 
 
-    void ToggleDialClickable(GameObject obj)
+    void ToggleDialClickable(GameObject clickedObj)
     {
         for (int i = 0; i < CombinationWheels.Length; i++)
         {            
-            if (obj == CombinationWheels[i].LeftSideClickable.gameObject || obj == CombinationWheels[i].RightSideClickable.gameObject)
+            if (clickedObj == CombinationWheels[i].LeftSideClickable.gameObject || clickedObj == CombinationWheels[i].RightSideClickable.gameObject)
             {
                 CombinationWheels[i].LeftSideClickable.SetClickable(!CombinationWheels[i].LeftSideClickable.CanClick);
                 CombinationWheels[i].RightSideClickable.SetClickable(!CombinationWheels[i].RightSideClickable.CanClick);

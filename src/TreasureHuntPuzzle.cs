@@ -112,42 +112,42 @@ public class TreasureHuntPuzzle : Resettable
     {
         // Hidden first so a second click cannot start the cutscene twice while it runs.
         clickable.gameObject.SetActive(false);
-        var obj = PlayerInputController.Instance.HeldObject;
+        var toy = PlayerInputController.Instance.HeldObject;
         // The held object is cached before dropping it, because after the drop HeldObject no
         // longer points at the toy.
         PlayerInputController.Instance.DropHeldObject(true, false);
 
         //parent toy
-        obj.TogglePhysics(false, true);
+        toy.TogglePhysics(false, true);
         // Each toy type has its own socket; any other applicable toy, including the wooly one,
         // goes to toySocket.
-        if (obj == cowToy)
+        if (toy == cowToy)
         {
-            obj.transform.position = cowSocket.position;
-            obj.transform.rotation = cowSocket.rotation;
-            obj.transform.parent = cowSocket;
+            toy.transform.position = cowSocket.position;
+            toy.transform.rotation = cowSocket.rotation;
+            toy.transform.parent = cowSocket;
         }
-        else if (obj == chickenToy)
+        else if (toy == chickenToy)
         {
-            obj.transform.position = chickenSocket.position;
-            obj.transform.rotation = chickenSocket.rotation;
-            obj.transform.parent = chickenSocket;
+            toy.transform.position = chickenSocket.position;
+            toy.transform.rotation = chickenSocket.rotation;
+            toy.transform.parent = chickenSocket;
         }
-        else if (obj == bearToy)
+        else if (toy == bearToy)
         {
-            obj.transform.position = bearSocket.position;
-            obj.transform.rotation = bearSocket.rotation;
-            obj.transform.parent= bearSocket;
+            toy.transform.position = bearSocket.position;
+            toy.transform.rotation = bearSocket.rotation;
+            toy.transform.parent= bearSocket;
         }
         else
         {
-            obj.transform.position = toySocket.position;
-            obj.transform.rotation = toySocket.rotation;
-            obj.transform.parent = toySocket;
+            toy.transform.position = toySocket.position;
+            toy.transform.rotation = toySocket.rotation;
+            toy.transform.parent = toySocket;
         }
 
         // Run alongside, not awaited; its fixed delays are meant to land inside the end clip.
-        StartCoroutine(RipToy(obj));
+        StartCoroutine(RipToy(toy));
 
         float clipDuration = 0f;
         // Both camera blends take one second; the end clip's length is timed separately in
@@ -160,7 +160,7 @@ public class TreasureHuntPuzzle : Resettable
         AudioManager.StopSFX(idleSfx);
 
         //idle and take toy animation loop
-        if (obj == woolyToy)
+        if (toy == woolyToy)
         {
             //you win!
             clipDuration = goodEndClip.length;
@@ -334,7 +334,7 @@ public class TreasureHuntPuzzle : Resettable
             // This delay is tuned by hand to the bad-ending clip; the wooly toy waits 20.7 s to
             // match the good ending.
             yield return new WaitForSeconds(14.7f);
-            var sparks = default(GameObject);
+            GameObject sparks = null;
             if (item == bearToy)
             {
                 // Child index 4 of the ripped prefab is expected to carry a ParticleSystem; the
