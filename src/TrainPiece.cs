@@ -212,8 +212,8 @@ public class TrainPiece : HoldableObject
 
         Vector3 direction = (pieceEndWorldPosition - pieceStartWorldPosition).normalized;
         Vector3 direction_02 = (pieceStartWorldPosition - pieceEndWorldPosition).normalized;
-        Vector3 aaa = -pieceStartWorldPosition.normalized;
-        Vector3 bbb = -pieceEndWorldPosition.normalized;
+        Vector3 startToCenter = -pieceStartWorldPosition.normalized;
+        Vector3 endToCenter = -pieceEndWorldPosition.normalized;
 
         float offsetDist = Vector3.Distance(pieceStartWorldPosition, pieceEndWorldPosition);
         float dist_01 = offsetDist * normalizedDistance;
@@ -222,18 +222,18 @@ public class TrainPiece : HoldableObject
         if (dist_01 < dist_02)
         {
             outPosition = pieceStartWorldPosition;
-            // ccc is 1 at the ends and 0 at the midpoint. It sets how much the position pulls
+            // centerPull is 1 at the ends and 0 at the midpoint. It sets how much the position pulls
             // toward the centre versus along the straight line.
-            float ccc = Mathf.Abs(1f - (dist_01 / (offsetDist / 2)));
-            outPosition += direction * (dist_01 + addedDistance) * (1f - ccc) * 0.5f;
-            outPosition += aaa * (dist_01) * (ccc * 0.5f + 0.5f);
+            float centerPull = Mathf.Abs(1f - (dist_01 / (offsetDist / 2)));
+            outPosition += direction * (dist_01 + addedDistance) * (1f - centerPull) * 0.5f;
+            outPosition += startToCenter * (dist_01) * (centerPull * 0.5f + 0.5f);
         }
         else
         {
             outPosition = pieceEndWorldPosition;
-            float ccc = Mathf.Abs(1f - (dist_02 / (offsetDist / 2)));
-            outPosition += direction_02 * (dist_02 + addedDistance) * (1f - ccc) * 0.5f;
-            outPosition += bbb * (dist_02) * (ccc * 0.5f + 0.5f);
+            float centerPull = Mathf.Abs(1f - (dist_02 / (offsetDist / 2)));
+            outPosition += direction_02 * (dist_02 + addedDistance) * (1f - centerPull) * 0.5f;
+            outPosition += endToCenter * (dist_02) * (centerPull * 0.5f + 0.5f);
         }
 
         outPosition += centerPosition;
@@ -277,8 +277,8 @@ public class TrainPiece : HoldableObject
 
             Vector3 direction = (pieceEndWorldPosition - pieceStartWorldPosition).normalized;
             Vector3 direction_02 = (pieceStartWorldPosition - pieceEndWorldPosition).normalized;
-            Vector3 aaa = -pieceStartWorldPosition.normalized;
-            Vector3 bbb = -pieceEndWorldPosition.normalized;
+            Vector3 startToCenter = -pieceStartWorldPosition.normalized;
+            Vector3 endToCenter = -pieceEndWorldPosition.normalized;
 
             float offsetDist = Vector3.Distance(pieceStartWorldPosition, pieceEndWorldPosition);
             for (float i2 = 0; i2 <= paths[i].segments; i2++)
@@ -289,16 +289,16 @@ public class TrainPiece : HoldableObject
                 if (dist_01 < dist_02)
                 {
                     outPosition = pieceStartWorldPosition;
-                    float ccc = Mathf.Abs(1f - (dist_01 / (offsetDist / 2)));
-                    outPosition += direction * (dist_01 + paths[i].addedDistance) * (1f - ccc) * 0.5f;
-                    outPosition += aaa * (dist_01) * (ccc * 0.5f + 0.5f);
+                    float centerPull = Mathf.Abs(1f - (dist_01 / (offsetDist / 2)));
+                    outPosition += direction * (dist_01 + paths[i].addedDistance) * (1f - centerPull) * 0.5f;
+                    outPosition += startToCenter * (dist_01) * (centerPull * 0.5f + 0.5f);
                 }
                 else
                 {
                     outPosition = pieceEndWorldPosition;
-                    float ccc = Mathf.Abs(1f - (dist_02 / (offsetDist / 2)));
-                    outPosition += direction_02 * (dist_02 + paths[i].addedDistance) * (1f - ccc) * 0.5f;
-                    outPosition += bbb * (dist_02) * (ccc * 0.5f + 0.5f);
+                    float centerPull = Mathf.Abs(1f - (dist_02 / (offsetDist / 2)));
+                    outPosition += direction_02 * (dist_02 + paths[i].addedDistance) * (1f - centerPull) * 0.5f;
+                    outPosition += endToCenter * (dist_02) * (centerPull * 0.5f + 0.5f);
                 }
 
                 outPosition += centerPosition;
