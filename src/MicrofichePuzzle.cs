@@ -74,8 +74,8 @@ public class MicrofichePuzzle : Resettable
 		{
 			return false;
 		}
-		// These subscriptions are added once here and never removed in the code shown, so
-		// Initialize must not run twice on the same instance.
+		// These subscriptions are added once here and never removed, so Initialize must not run
+		// twice on the same instance.
 		itemDeposit.onDepositItem += OnDepositItemOnTV;
 		itemDeposit.onRemoveItem += OnRemoveItemOnTV;
 		PlayerInputController.Instance.OnHeldItemChanged += Event_OnHeldItemChanged;
@@ -124,30 +124,30 @@ public class MicrofichePuzzle : Resettable
 
 	private void ReceiveEp2Answer(TapeEvent tapeEvent, TapeEventSignal signal)
 	{
-		string stringValue = signal.GetStringValue();
-		SaveManager.Instance.Data.SetVariable(SaveVariables.ScaredOfInput, stringValue);
+		string answer = signal.GetStringValue();
+		SaveManager.Instance.Data.SetVariable(SaveVariables.ScaredOfInput, answer);
 	}
 
 	private void ReceiveEp8Answer(TapeEvent tapeEvent, TapeEventSignal signal)
 	{
-		string stringValue = signal.GetStringValue();
-		string text = SaveManager.Instance.Data.GetString(SaveVariables.ScaredOfInput);
+		string answer = signal.GetStringValue();
+		string scaredOfInput = SaveManager.Instance.Data.GetString(SaveVariables.ScaredOfInput);
 		// When no episode 2 answer was saved, "Episode02" becomes the forced word instead.
-		if (string.IsNullOrEmpty(text))
+		if (string.IsNullOrEmpty(scaredOfInput))
 		{
-			text = "Episode02";
+			scaredOfInput = "Episode02";
 		}
 		List<InputPrompt> allApplicableInputPrompts = TV.Instance.CurrentTape.CurrentScene.GetAllApplicableInputPrompts();
 		// If the typed answer matches any accepted word, the player is not overridden. The cast
 		// assumes every applicable prompt is a TypingPrompt, and the comparison ignores case.
 		for (int i = 0; i < allApplicableInputPrompts.Count; i++)
 		{
-			if ((allApplicableInputPrompts[i] as TypingPrompt).AcceptedWord.ToLower() == stringValue.ToLower())
+			if ((allApplicableInputPrompts[i] as TypingPrompt).AcceptedWord.ToLower() == answer.ToLower())
 			{
 				return;
 			}
 		}
-		TypingInput.Instance.OverrideForcedWord(text);
+		TypingInput.Instance.OverrideForcedWord(scaredOfInput);
 		for (int j = 0; j < afraidReplacementScenes.Count; j++)
 		{
 			TV.Instance.CurrentTape.AddReplacementScene(afraidReplacementScenes[j].originalScene, afraidReplacementScenes[j].replacementScene);
