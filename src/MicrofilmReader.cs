@@ -153,8 +153,7 @@ public class MicrofilmReader : InteractableObject
 		// The step is scaled by the current scale so zoom feels proportional. For example, at
 		// scale 2 an input of 0.1 adds 0.2 × zoomSensitivity.
 		amount *= backingImage.rectTransform.localScale.x;
-		RectTransform rectTransform = backingImage.rectTransform;
-		rectTransform.localScale += Vector3.one * (amount * zoomSensitivity);
+		backingImage.rectTransform.localScale += Vector3.one * (amount * zoomSensitivity);
 		UpdateImageScaledPosition();
 		UpdateImageBlur();
 	}
