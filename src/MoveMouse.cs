@@ -25,8 +25,8 @@ public class MoveMouse : LibraryProp
 
 	private void Update()
 	{
-		AnimatorStateInfo currentAnimatorStateInfo = ac_mouse.GetCurrentAnimatorStateInfo(0);
-		if (currentAnimatorStateInfo.IsName("PCMouse"))
+		AnimatorStateInfo stateInfo = ac_mouse.GetCurrentAnimatorStateInfo(0);
+		if (stateInfo.IsName("PCMouse"))
 		{
 			canTrigger01 = false;
 		}

@@ -47,8 +47,8 @@ public class Printer : LibraryProp
 
     void Update()
     {
-		AnimatorStateInfo BrightnessT1 = this.ac_printer.GetCurrentAnimatorStateInfo(0);
-		if (BrightnessT1.IsName("Print Paper"))
+		AnimatorStateInfo stateInfo = this.ac_printer.GetCurrentAnimatorStateInfo(0);
+		if (stateInfo.IsName("Print Paper"))
 		{
 			this.canTrigger01 = false;
 		}
@@ -83,10 +83,10 @@ public class Printer : LibraryProp
 				if (hit.collider == this.printerCollider && this.canTrigger01 == false)
 				{
                     //if animation is finished, set the print state back, it is now ready for reactivation
-                    BrightnessT1 = this.ac_printer.GetCurrentAnimatorStateInfo(0);
+                    stateInfo = this.ac_printer.GetCurrentAnimatorStateInfo(0);
                     // normalizedTime above 1 means the print clip has played through once;
                     // resetting PrintInt before that would cut it off.
-                    if (BrightnessT1.normalizedTime > 1f && this.ac_printer.IsInTransition(0) == false)
+                    if (stateInfo.normalizedTime > 1f && this.ac_printer.IsInTransition(0) == false)
                     {
                         this.ac_printer.SetInteger("PrintInt", 0);
                         AudioManager.PlaySFX(this.printerPaper, null, this.transform);

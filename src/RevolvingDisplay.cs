@@ -24,10 +24,10 @@ public class RevolvingDisplay : LibraryProp
 
     void Update()
     {
-		AnimatorStateInfo BrightnessT1 = this.ac_display.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo stateInfo = this.ac_display.GetCurrentAnimatorStateInfo(0);
 		// Each side is blocked only while its own layer plays its spin state, so both sides can
 		// spin at once.
-		if (BrightnessT1.IsName("LeftBooks"))
+		if (stateInfo.IsName("LeftBooks"))
 		{
 			this.canTrigger01 = false;
 		}
@@ -36,8 +36,8 @@ public class RevolvingDisplay : LibraryProp
 			this.canTrigger01 = true;
 		}
 
-		BrightnessT1 = this.ac_display.GetCurrentAnimatorStateInfo(1);
-		if (BrightnessT1.IsName("RightBooks"))
+		stateInfo = this.ac_display.GetCurrentAnimatorStateInfo(1);
+		if (stateInfo.IsName("RightBooks"))
 		{
 			this.canTrigger02 = false;
 		}

@@ -24,10 +24,10 @@ public class TurnPage : LibraryProp
    
     void Update()
     {
-		AnimatorStateInfo BrightnessT1 = this.ac_book.GetCurrentAnimatorStateInfo(0);
+		AnimatorStateInfo stateInfo = this.ac_book.GetCurrentAnimatorStateInfo(0);
 		// Busy only while the "Open Book" state plays; the page-turned state itself counts as
 		// free.
-		if (BrightnessT1.IsName("Open Book"))
+		if (stateInfo.IsName("Open Book"))
 		{
 			this.canTrigger01 = false;
 		}
@@ -48,10 +48,10 @@ public class TurnPage : LibraryProp
                 if (hit.collider == this.bookCollider && this.canTrigger01)
                 {
                     Interact();
-                    BrightnessT1 = this.ac_book.GetCurrentAnimatorStateInfo(0);
+                    stateInfo = this.ac_book.GetCurrentAnimatorStateInfo(0);
                     // normalizedTime above 1 with no transition means the current clip has played
                     // through, so a click mid-animation does nothing.
-                    if (BrightnessT1.normalizedTime > 1f && this.ac_book.IsInTransition(0) == false)
+                    if (stateInfo.normalizedTime > 1f && this.ac_book.IsInTransition(0) == false)
                     {
                         this.ac_book.SetBool("PageTurned", true);
                         AudioManager.PlaySFX(this.turnPage, null, this.transform);
@@ -62,10 +62,10 @@ public class TurnPage : LibraryProp
 				{
 					Interact();
 					//if animation is finished, turn the page back, it is now ready for reactivation
-                    BrightnessT1 = this.ac_book.GetCurrentAnimatorStateInfo(0);
+                    stateInfo = this.ac_book.GetCurrentAnimatorStateInfo(0);
                     // Same completion check before turning back, so the bool only flips once per
                     // finished clip.
-                    if (BrightnessT1.normalizedTime > 1f && this.ac_book.IsInTransition(0) == false)
+                    if (stateInfo.normalizedTime > 1f && this.ac_book.IsInTransition(0) == false)
                     {
                         this.ac_book.SetBool("PageTurned", false);
                         AudioManager.PlaySFX(this.turnPage, null, this.transform);
