@@ -36,7 +36,7 @@ public class FlipEmblemButton : MonoBehaviour
 
     private System.Collections.IEnumerator SetStartValueCoroutine()
     {
-        // Waits two frames, likely so onSetState listeners are added first.
+        // Waits two frames, so onSetState listeners added in that time hear the change.
         yield return null;
         yield return null;
 

@@ -267,7 +267,7 @@ public class WoodenActivityBlock : Resettable
         else
         {
             // This handler is added every time the props are shown, while onPickUpOneShot is
-            // presumed to clear after one pickup.
+            // cleared after one pickup.
             nightlight.onPickUpOneShot += delegate {
                 AudioManager.PlaySFX(pickUpNightlightSfx, null, nightlight.transform);
             };
