@@ -94,8 +94,7 @@ public class DraggableDial : Resettable {
                     if (motorDial) {
                         // A motor dial uses the raw offset, before dead zone and cap, as an
                         // absolute rotation value instead of accumulating it.
-                        float clampedRotation = mouseDeltaPos;
-                        currentRotationValue = clampedRotation * sensitivity;
+                        currentRotationValue = mouseDeltaPos * sensitivity;
                     }
 
                     // Pulls the value back to the limit and shrinks actualDelta by the overshoot,
