@@ -19,7 +19,7 @@ public class KeyLock : Resettable
     public AnimationClip unlockClip;
     public float normalizedUnlockClipTime = 0.5f;
 
-    static List<KeyLock> allKeys = new List<KeyLock>();
+    static List<KeyLock> allLocks = new List<KeyLock>();
 
 
 
@@ -27,13 +27,13 @@ public class KeyLock : Resettable
     {
         if(!base.Initialize()) return false;
 
-        allKeys.Add(this);
+        allLocks.Add(this);
         clickableObject.OnClickUpEvent += OnClick;
         return true;
     }
     private void OnDisable()
     {
-        allKeys.Remove(this);
+        allLocks.Remove(this);
     }
     private void OnEnable()
     {
