@@ -154,7 +154,7 @@ public class DraggableDial : Resettable {
 
             // The drag ends when button 4 of the Rewired player is released. A motor dial springs
             // back to rest.
-            if (!Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton(4))
+            if (!Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton((int)PlayerAction.Interact))
             {
                 isHeld = false;
                 if(motorDial) {

@@ -280,7 +280,7 @@ public class FrogOrganSocket : MonoBehaviour
 
             // Button 4 is the hold button; letting go before the snap drops the organ back under
             // physics.
-            if (holdingOrgan && !released && !Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton(4))
+            if (holdingOrgan && !released && !Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton((int)PlayerAction.Interact))
             {
                 holdingOrgan = false;
                 organ.HeldObjRigidbody.isKinematic = false;
@@ -300,7 +300,7 @@ public class FrogOrganSocket : MonoBehaviour
         float countdown = releaseZoomOutDelay;
         // Waits until the button is released or releaseZoomOutDelay runs out, whichever comes
         // first.
-        while(Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton(4) && countdown > 0)
+        while(Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton((int)PlayerAction.Interact) && countdown > 0)
         {
             countdown -= Time.deltaTime;
             yield return null;
@@ -313,7 +313,7 @@ public class FrogOrganSocket : MonoBehaviour
         originalScale = organ.transform.localScale;
         organ.transform.localScale *= growScale;
 
-        if (Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton(4))
+        if (Singleton<PlayerInputController>.Instance.RewiredPlayer.GetButton((int)PlayerAction.Interact))
         {
             // Still holding means the organ is dropped when the button is let go rather than on
             // the next click.
