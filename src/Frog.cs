@@ -131,7 +131,7 @@ public class Frog : InteractableObject
             {
                 // Each organ set reacts to its own enable events; EnableOrganSet decides from the
                 // event which set becomes active.
-                organSets[i].enableEvents[j].AddListener(new System.Action<TapeEvent>(EnableOrganSet));
+                organSets[i].enableEvents[j].AddListener(EnableOrganSet);
             }
         }
 
@@ -140,9 +140,9 @@ public class Frog : InteractableObject
             Complete();
         });
 
-        resetFrogTapeEvent.AddListener(new System.Action(ResetOrgans));
+        resetFrogTapeEvent.AddListener(ResetOrgans);
 
-        enabledFrogTapeEvent.AddListener(new System.Action(SetFrogVisible));
+        enabledFrogTapeEvent.AddListener(SetFrogVisible);
     }
 
     public void SetFrogVisible()

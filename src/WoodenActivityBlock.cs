@@ -197,7 +197,7 @@ public class WoodenActivityBlock : Resettable
         {
             if(solutions[i].enableTapeEvent != null)
             {
-                solutions[i].enableTapeEvent.AddListener(new System.Action(solutions[i].Enable));
+                solutions[i].enableTapeEvent.AddListener(solutions[i].Enable);
             }
         }
 
