@@ -48,7 +48,7 @@ public class DisplayCase : Resettable
         woolyToy.HeldObjRigidbody.isKinematic = false;
         if (shatter)
         {
-            AudioManager.PlaySFX(smashSfx, (List<FMODParamater>)null, transform);
+            AudioManager.PlaySFX(smashSfx, null, transform);
             Debug.Log(onSmash);
             onSmash?.Invoke();
             brokenGlassContainer.SetActive(true);
