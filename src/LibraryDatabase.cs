@@ -162,18 +162,18 @@ public class LibraryDatabase : ScriptableObject
 
     public List<CustomerInfo> GetAllCustomers()
     {
-        List<CustomerInfo> foundPlaylists = new List<CustomerInfo>();
+        List<CustomerInfo> foundCustomers = new List<CustomerInfo>();
 
         foreach (CheckOutHistory history in checkOutHistory)
         {
             foreach (CustomerCheckOutInfo customer in history.customers)
             {
-                if (!foundPlaylists.Contains(customer.customer))
-                    foundPlaylists.Add(customer.customer);
+                if (!foundCustomers.Contains(customer.customer))
+                    foundCustomers.Add(customer.customer);
             }
         }
 
-        return foundPlaylists;
+        return foundCustomers;
     }
 
     /// <summary>
@@ -184,16 +184,16 @@ public class LibraryDatabase : ScriptableObject
     {
         text = text.Replace(" ", "").ToLower();
 
-        List<BookInfo> foundPlaylists = new List<BookInfo>();
+        List<BookInfo> foundBooks = new List<BookInfo>();
 
         foreach (CheckOutHistory history in checkOutHistory)
         {
             if(history.book.title.Replace(" ", "").ToLower().Contains(text))
             {
-                foundPlaylists.Add(history.book);
+                foundBooks.Add(history.book);
             }
         }
 
-        return foundPlaylists;
+        return foundBooks;
     }
 }
