@@ -40,11 +40,11 @@ public class FlipEmblemActivity : EmblemActivity
 
             for(int j = 0; j < solutions[i].matches.Count; j++)
             {
-                FlipEmblemActivitySolution.ButtonValueMatch m = solutions[i].matches[j];
+                FlipEmblemActivitySolution.ButtonValueMatch match = solutions[i].matches[j];
 
                 for(int k = 0; k < buttons.Count; k++)
                 {
-                    if(buttons[k] == m.button && buttons[k].value == m.value)
+                    if(buttons[k] == match.button && buttons[k].value == match.value)
                     {
                         correct++;
                     }
