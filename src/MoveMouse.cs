@@ -35,7 +35,7 @@ public class MoveMouse : LibraryProp
 			canTrigger01 = true;
 		}
 		// Only a left click whose ray hits this mouse's own collider within 4.7 units counts.
-		if (!Input.GetMouseButtonDown(0) || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hitInfo, InteractRange) || !(hitInfo.collider == mouseCollider))
+		if (!Input.GetMouseButtonDown(0) || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hitInfo, InteractRange) || hitInfo.collider != mouseCollider)
 		{
 			return;
 		}

@@ -71,7 +71,7 @@ public class PopUpBook : Resettable
 		// Clicks within clickDelay of the last accepted one are ignored. With delay 1, after a
 		// click at 10.0 s, one at 10.6 s is ignored and 11.0 s is accepted. Since the timer starts
 		// at 0, clicks in the first clickDelay seconds after load are also ignored.
-		if (!(Time.timeSinceLevelLoad - timeSinceLastClick < clickDelay))
+		if (Time.timeSinceLevelLoad - timeSinceLastClick >= clickDelay)
 		{
 			timeSinceLastClick = Time.timeSinceLevelLoad;
 			isOpen = !isOpen;
