@@ -25,8 +25,8 @@ public class MoveMouse : LibraryProp
 
 	private void Update()
 	{
-		AnimatorStateInfo currentAnimatorStateInfo = ac_mouse.GetCurrentAnimatorStateInfo(0);
-		if (currentAnimatorStateInfo.IsName("PCMouse"))
+		AnimatorStateInfo stateInfo = ac_mouse.GetCurrentAnimatorStateInfo(0);
+		if (stateInfo.IsName("PCMouse"))
 		{
 			canTrigger01 = false;
 		}
@@ -35,7 +35,7 @@ public class MoveMouse : LibraryProp
 			canTrigger01 = true;
 		}
 		// Only a left click whose ray hits this mouse's own collider within 4.7 units counts.
-		if (!Input.GetMouseButtonDown(0) || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hitInfo, InteractRange) || !(hitInfo.collider == mouseCollider))
+		if (!Input.GetMouseButtonDown(0) || !Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out var hitInfo, InteractRange) || hitInfo.collider != mouseCollider)
 		{
 			return;
 		}

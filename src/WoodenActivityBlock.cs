@@ -197,7 +197,7 @@ public class WoodenActivityBlock : Resettable
         {
             if(solutions[i].enableTapeEvent != null)
             {
-                solutions[i].enableTapeEvent.AddListener(new System.Action(solutions[i].Enable));
+                solutions[i].enableTapeEvent.AddListener(solutions[i].Enable);
             }
         }
 
@@ -267,7 +267,7 @@ public class WoodenActivityBlock : Resettable
         else
         {
             // This handler is added every time the props are shown, while onPickUpOneShot is
-            // presumed to clear after one pickup.
+            // cleared after one pickup.
             nightlight.onPickUpOneShot += delegate {
                 AudioManager.PlaySFX(pickUpNightlightSfx, null, nightlight.transform);
             };
