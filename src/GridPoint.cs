@@ -100,7 +100,7 @@ public class GridPoint : Resettable
 					return;
 				}
 			}
-			AudioManager.PlaySFX(trainPiece.placeSfx, null, base.transform);
+			AudioManager.PlaySFX(trainPiece.placeSfx, null, transform);
 			Singleton<PlayerInputController>.Instance.DropHeldObject(activatePhysics: false, usePhysicsVomit: false);
 			AssignPiece(trainPiece, trainPiece.rotation);
 		}
@@ -131,7 +131,7 @@ public class GridPoint : Resettable
 	{
 		if (piece == null)
 		{
-			Debug.LogError("Piece is null", base.gameObject);
+			Debug.LogError("Piece is null", gameObject);
 			return;
 		}
 		piece.AssignGridPoint(this);
@@ -183,10 +183,10 @@ public class GridPoint : Resettable
 	{
 		if (parent)
 		{
-			gameObject.transform.parent = base.transform;
+			gameObject.transform.parent = transform;
 		}
-		gameObject.transform.position = base.transform.position;
-		gameObject.transform.rotation = base.transform.rotation;
+		gameObject.transform.position = transform.position;
+		gameObject.transform.rotation = transform.rotation;
 		// The yaw is added on top of this cell's rotation, so the piece faces the same way as the
 		// rotation used for its offsets.
 		gameObject.transform.localEulerAngles += new Vector3(0f, rotation, 0f);

@@ -106,7 +106,7 @@ public class MicrofilmReader : InteractableObject
 		base.Event_OnClick(clickedObject);
 		if (trayIsOpen)
 		{
-			ClickOnTray(base.gameObject);
+			ClickOnTray(gameObject);
 		}
 	}
 
@@ -220,7 +220,7 @@ public class MicrofilmReader : InteractableObject
 			AllowInsertingMicrofiche(allow: false);
 			InsertMicrofiche(heldMicrofiche);
 			heldMicrofiche = null;
-			AudioManager.PlaySFX(placeMicrofilmSfx, null, base.transform);
+			AudioManager.PlaySFX(placeMicrofilmSfx, null, transform);
 			return;
 		}
 		// A microfiche can be taken out only with the tray open and the player's hands empty.
@@ -232,7 +232,7 @@ public class MicrofilmReader : InteractableObject
 		}
 		if (trayIsOpen)
 		{
-			AudioManager.PlaySFX(closeTraySfx, null, base.transform);
+			AudioManager.PlaySFX(closeTraySfx, null, transform);
 			if (insertedMicrofiche)
 			{
 				InteractClickable.DisableClick = false;
@@ -241,7 +241,7 @@ public class MicrofilmReader : InteractableObject
 		}
 		else
 		{
-			AudioManager.PlaySFX(openTraySfx, null, base.transform);
+			AudioManager.PlaySFX(openTraySfx, null, transform);
 			InteractClickable.SetClickable(state: false, disableClick: false);
 		}
 		// This toggles the tray. When the tray opens, the image is hidden.

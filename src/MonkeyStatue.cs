@@ -43,7 +43,7 @@ public class MonkeyStatue : Resettable
 				sfxInstance.stop(STOP_MODE.IMMEDIATE);
 				sfxInstance.release();
 			}
-			sfxInstance = AudioManager.PlaySFX(onCorrectSfx, null, base.transform);
+			sfxInstance = AudioManager.PlaySFX(onCorrectSfx, null, transform);
 			SetSuccess(state: true);
 		}
 		else
@@ -53,7 +53,7 @@ public class MonkeyStatue : Resettable
 			sfxInstance.getPlaybackState(out var state);
 			if (!sfxInstance.isValid() || state == PLAYBACK_STATE.STOPPED)
 			{
-				sfxInstance = AudioManager.PlaySFX(onIncorrectSfx, null, base.transform);
+				sfxInstance = AudioManager.PlaySFX(onIncorrectSfx, null, transform);
 				Singleton<AnimationManager>.Instance.PlayAnimation(onFailClip);
 			}
 		}

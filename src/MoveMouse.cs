@@ -16,7 +16,7 @@ public class MoveMouse : LibraryProp
 
 	private void Start()
 	{
-		ac_mouse = base.gameObject.GetComponent<Animator>();
+		ac_mouse = gameObject.GetComponent<Animator>();
 		mouseCollider = GetComponent<Collider>();
 		// canTrigger01 is recomputed every frame from the animator state.
 		canTrigger01 = true;
@@ -43,7 +43,7 @@ public class MoveMouse : LibraryProp
 		if (canTrigger01)
 		{
 			ac_mouse.SetTrigger("MoveMouse");
-			AudioManager.PlaySFX(moveMouse, null, base.transform);
+			AudioManager.PlaySFX(moveMouse, null, transform);
 		}
 		if (!canTrigger01)
 		{

@@ -54,11 +54,11 @@ public class PopUpBook : Resettable
 		{
 			if (isOpen)
 			{
-				AudioManager.PlaySFX(openSfx, null, base.transform);
+				AudioManager.PlaySFX(openSfx, null, transform);
 			}
 			else
 			{
-				AudioManager.PlaySFX(closeSfx, null, base.transform);
+				AudioManager.PlaySFX(closeSfx, null, transform);
 			}
 		}
 		animator.SetBool("open", isOpen);
