@@ -380,12 +380,12 @@ namespace TalmeRa.Dorvodor.FirstGame
                 this.BatteryCompartmentClickable.gameObject.SetActive(false);
                 // The compartment is hidden before closing starts. Opening reveals it only after
                 // the animation, in BackDoorAnimFinished.
-                Singleton<AnimationManager>.Instance.PlayAnimation(BackDoorCloseClip, BackDoorAnimFinished, base.gameObject);
+                Singleton<AnimationManager>.Instance.PlayAnimation(BackDoorCloseClip, BackDoorAnimFinished, gameObject);
             }
             else
             {
                 AudioManager.PlaySFX(BackDoorOpenFmodEvent, null, transform);
-                Singleton<AnimationManager>.Instance.PlayAnimation(BackDoorOpenClip, BackDoorAnimFinished, base.gameObject);
+                Singleton<AnimationManager>.Instance.PlayAnimation(BackDoorOpenClip, BackDoorAnimFinished, gameObject);
             }
 
             // Flipped after the animation starts, so BackDoorAnimFinished sees the new state.

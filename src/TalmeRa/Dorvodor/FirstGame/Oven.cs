@@ -75,7 +75,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 		{
 			if (OvenTempratures.Count == 0 || OvenTimes.Count == 0)
 			{
-				Debug.LogError("No time or temprature values set on oven!", base.gameObject);
+				Debug.LogError("No time or temprature values set on oven!", gameObject);
 			}
 			// Index 0 of each list is the starting dial position; with an empty list this line
 			// throws after the error above is logged.

@@ -27,7 +27,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 		{
 			if (ovenColliders == null)
 			{
-				Debug.LogError("OvenEjectReset wasn't initalized!", base.gameObject);
+				Debug.LogError("OvenEjectReset wasn't initalized!", gameObject);
 			}
 			for (int i = 0; i < ovenColliders.Length; i++)
 			{
@@ -37,7 +37,7 @@ namespace TalmeRa.Dorvodor.FirstGame
 					Physics.IgnoreCollision(ovenColliders[i], objectColliders[j], false);
 				}
 			}
-			base.gameObject.layer = LayerMask.NameToLayer("HeldObject");
+			gameObject.layer = LayerMask.NameToLayer("HeldObject");
 			// Removes only this component, so it runs once per ejection.
 			Object.Destroy(this);
 		}
